@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// An empty component, distinct from the TacticalElementControl.TacticalState enum.
+/// </summary>
+public class TacticalState : MonoBehaviour {
+
+}
