@@ -1,0 +1,122 @@
+// Stand-in for the game engine's UI (not on these machines): plain state that the scripts set and the host prints; nothing is drawn.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine
+{
+    public class RectTransform : Transform
+    {
+        public Vector2 sizeDelta = new Vector2(100f, 100f);
+        public Vector2 anchoredPosition;
+        public Rect rect { get { return new Rect(-sizeDelta.x * 0.5f, -sizeDelta.y * 0.5f, sizeDelta.x, sizeDelta.y); } }
+    }
+
+    public class Font : Object { }
+}
+
+namespace UnityEngine.UI
+{
+    public class Graphic : Behaviour
+    {
+        public Color color = Color.white;
+        public bool raycastTarget = true;
+    }
+
+    public class Text : Graphic
+    {
+        public string text = "";
+        public Font font;
+        public int fontSize = 14;
+        public bool supportRichText = true;
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite;
+        public float fillAmount = 1f;
+    }
+
+    public class RawImage : Graphic { public Texture texture; }
+
+    public struct ColorBlock
+    {
+        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
+        public float colorMultiplier, fadeDuration;
+        public static ColorBlock defaultColorBlock
+        {
+            get
+            {
+                return new ColorBlock { normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f),
+                    selectedColor = new Color(0.96f, 0.96f, 0.96f), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1f, fadeDuration = 0.1f };
+            }
+        }
+    }
+
+    public class Selectable : Behaviour
+    {
+        public bool interactable = true;
+        public ColorBlock colors = ColorBlock.defaultColorBlock;
+        public Graphic targetGraphic;
+        public virtual void Select() { EventSystems.EventSystem.selected = gameObject; }
+    }
+
+    public class Button : Selectable
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+        /// <summary>A click as the pointer gives it: only an interactable, active and enabled button reacts.</summary>
+        public void Press() { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
+    }
+
+    public class Toggle : Selectable
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        bool on;
+        public bool isOn { get { return on; } set { if (on != value) { on = value; onValueChanged.Invoke(value); } } }
+    }
+
+    public class InputField : Selectable
+    {
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        public SubmitEvent onEndEdit = new SubmitEvent();
+        public Text textComponent;
+        string value = "";
+        public bool isFocused { get; private set; }
+        public string text
+        {
+            get { return value; }
+            set { string v = value ?? ""; if (v == this.value) return; this.value = v; if (textComponent != null) textComponent.text = v; onValueChanged.Invoke(v); }
+        }
+        public void ActivateInputField() { isFocused = true; }
+        public void DeactivateInputField() { isFocused = false; }
+        public override void Select() { base.Select(); isFocused = true; }
+    }
+
+    public class Canvas : Behaviour { }
+    public class CanvasScaler : Behaviour { }
+    public class GraphicRaycaster : Behaviour { }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData { }
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left, Right, Middle }
+        public InputButton button;
+        public Vector2 position;
+        public GameObject pointerPress;
+    }
+    public interface IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+
+    public class EventSystem : Behaviour
+    {
+        internal static GameObject selected;
+        public static EventSystem current { get { return Object.FindObjectOfType<EventSystem>(); } }
+        public GameObject currentSelectedGameObject { get { return selected; } }
+    }
+}
