@@ -120,6 +120,8 @@ public class DeveloperConsole : FileManager
         outputText.text = outputText.text + System.Environment.NewLine + "<color=cyan>></color>" + textToPrint;
     }
 
+    public enum ConsoleMessageTypes { Warning = 0, Error = 1 }
+
     /// <summary>
     /// Only levels 0 (orange) and 1 (red) print. Any other level prints nothing.
     /// </summary>

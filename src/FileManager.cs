@@ -29,7 +29,7 @@ public class FileManager : MonoBehaviour {
 	
 	protected string currentContents = string.Empty;
 	
-	void Start () {
+	void Awake () {
 		gameSavePath = GetSavePath();
 		saveFilePath = gameSavePath + saveFileName;
 	}

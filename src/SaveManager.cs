@@ -487,13 +487,13 @@ public class SaveManager : FileManager {
 						}
 					}
 
-					UnitSpawner us = gameObject.GetComponent<UnitSpawner>();
+					UnitSpawner interiorSpawner = gameObject.GetComponent<UnitSpawner>();
 
 					// marineRoster was emptied just above, so this loop has nothing to spawn
 					// during a save.
 					for (int i = 0; i < marineRoster.Count; i++)
 					{
-						us.SpawnMarineUnitInShipInterior(marineRoster[i], false);
+						interiorSpawner.SpawnMarineUnitInShipInterior(marineRoster[i], false);
 					}
 
 					rosterCount = gc.units[0].Count;

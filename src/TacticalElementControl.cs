@@ -21,7 +21,7 @@ public class TacticalElementControl : MonoBehaviour {
 
 	public bool tacticalElementPanelActive;
 
-	public int state;
+	public TacticalState state;
 
     void Start () {
         state = 0;
@@ -77,5 +77,5 @@ public class TacticalElementControl : MonoBehaviour {
 	/// TacticalState component.
 	/// </summary>
 	[Serializable]
-	public enum TacticalState {neutral, attack, skills, items, defend};
+	public enum TacticalState {Neutral, Attack, Skills, Items, Defend};
 }

@@ -42,6 +42,13 @@ namespace UnityEngine
             return null;
         }
 
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            List<T> r = new List<T>();
+            foreach (GameObject go in Engine.Objects()) if (go.activeInHierarchy) r.AddRange(go.GetComponents<T>());
+            return r.ToArray();
+        }
+
         public static Object Instantiate(Object original) { return Engine.Clone(original, null, null, null); }
         public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, null, null, parent); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation, null); }

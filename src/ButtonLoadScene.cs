@@ -1,0 +1,65 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// On "_Main_Menu_Buttons": continue the saved campaign or start a new one.
+/// </summary>
+public class ButtonLoadScene : MonoBehaviour
+{
+    // The commander and difficulty chosen in the menu for a new campaign.
+    public string commanderClassName = "Leader";
+    public string commanderGivenName, commanderSurname, commanderCallsign;
+    public int newGameMode = (int)GAME_MAIN.GameMode.Normal;
+
+    SaveManager GetSaveManager()
+    {
+        GameObject smObject = GameObject.Find("_SaveManager");
+        return smObject != null ? smObject.GetComponent<SaveManager>() : null;
+    }
+
+    /// <summary>
+    /// Opens the scene the save was made in: the tactical field (which then loads the stored map and units) or the
+    /// ship. Nothing happens without a valid save.
+    /// </summary>
+    public void LoadGame()
+    {
+        SaveManager sm = GetSaveManager();
+        if (!GAME_MAIN.HasValidSave(sm))
+        {
+            return;
+        }
+        SceneManager.LoadScene(sm.SavedInTacticalScene() ? "squareTileShipInterior" : "shipInteriorView");
+    }
+
+    /// <summary>
+    /// Drops the old save and goes to the ship with "_PersistNewCampaignFlag" and "_PersistCommanderData", from
+    /// which SaveManager builds the new crew. Personality stats are rolled 0..9.
+    /// </summary>
+    public void StartNewCampaign()
+    {
+        SaveManager sm = GetSaveManager();
+        if (GAME_MAIN.HasValidSave(sm))
+        {
+            sm.DeleteSaveFile();
+        }
+
+        GameObject flag = new GameObject("_PersistNewCampaignFlag");
+        flag.AddComponent<PersistObject>();
+
+        GameObject commanderObject = new GameObject("_PersistCommanderData");
+        commanderObject.AddComponent<PersistObject>();
+        PersistCommanderData pcd = commanderObject.AddComponent<PersistCommanderData>();
+        pcd.gameMode = newGameMode;
+        pcd.className = commanderClassName;
+        pcd.givenName = commanderGivenName;
+        pcd.surname = commanderSurname;
+        pcd.callsign = commanderCallsign;
+        pcd.aggression = Random.Range(0, 10);
+        pcd.initiative = Random.Range(0, 10);
+        pcd.empathy = Random.Range(0, 10);
+        pcd.confidence = Random.Range(0, 10);
+        pcd.will = Random.Range(0, 10);
+
+        SceneManager.LoadScene("shipInteriorView");
+    }
+}

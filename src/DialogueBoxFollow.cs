@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Declared by GameController, never used.
+public class DialogueBoxFollow : MonoBehaviour
+{
+}

@@ -1,0 +1,86 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// On "_Ship_Menu_Buttons" in the hub: the roster of marines aboard and the one the menus act on.
+/// </summary>
+public class ShipDeckSelection : MonoBehaviour
+{
+    public Unit[] marineRoster = new Unit[0];
+    public int marineRosterIndex;
+
+    // The portrait choice list, and the image showing the current marine's portrait (both optional).
+    public GameObject portraitSelectionPanel;
+    public Image currentPortraitImage;
+
+    public void SetMarineRoster(Unit[] roster)
+    {
+        marineRoster = roster != null ? roster : new Unit[0];
+        marineRosterIndex = Mathf.Clamp(marineRosterIndex, 0, Mathf.Max(0, marineRoster.Length - 1));
+    }
+
+    public void DelayUpdateAllRosterArmor(float delay)
+    {
+        Invoke("UpdateAllRosterArmor", delay);
+    }
+
+    /// <summary>
+    /// Re-dresses every marine in the armour it wears, by the pieces' callsigns; a piece it lacks becomes the tier 1
+    /// piece of its class (the set a new marine gets).
+    /// </summary>
+    void UpdateAllRosterArmor()
+    {
+        GameObject smObject = GameObject.Find("_SaveManager");
+        SaveManager sm = smObject != null ? smObject.GetComponent<SaveManager>() : null;
+        foreach (Unit marine in marineRoster)
+        {
+            ArmourManager am = marine != null ? marine.GetComponent<ArmourManager>() : null;
+            if (am == null)
+            {
+                continue;
+            }
+            GameObject[] pieces = { am.currentHEAD, am.currentTORSO, am.currentARMS, am.currentLEGS, am.currentPACK };
+            int[] indices = new int[pieces.Length];
+            for (int i = 0; i < pieces.Length; i++)
+            {
+                ArmorLoadout al = pieces[i] != null ? pieces[i].GetComponent<ArmorLoadout>() : null;
+                indices[i] = al != null && sm != null ? sm.GetArmorIndexByCallsign(al.callsign) : -1;
+                if (indices[i] < 0)
+                {
+                    indices[i] = Mathf.Clamp(marine.marineClass, 0, 4) * 5 + i;
+                }
+            }
+            am.QueueLoadCustomArmorSet(indices[0], indices[1], indices[2], indices[3], indices[4]);
+        }
+    }
+
+    public void HidePortraits()
+    {
+        if (portraitSelectionPanel != null)
+        {
+            portraitSelectionPanel.SetActive(false);
+        }
+    }
+
+    /// <summary>
+    /// Gives the current roster marine the portrait "P_n" (the n-th imported picture; the name is what the save
+    /// keeps) and shows its sprite when the image is wired.
+    /// </summary>
+    public void SetPortraitByName(string portraitName)
+    {
+        if (marineRosterIndex < 0 || marineRosterIndex >= marineRoster.Length || marineRoster[marineRosterIndex] == null)
+        {
+            return;
+        }
+        marineRoster[marineRosterIndex].GetComponent<UnitClass>().portrait = portraitName;
+
+        int number;
+        GameObject loaderObject = GameObject.Find("_ResourceLoader");
+        ResourceLoader loader = loaderObject != null ? loaderObject.GetComponent<ResourceLoader>() : null;
+        if (currentPortraitImage != null && loader != null && loader.sprites != null && portraitName.StartsWith("P_") &&
+            int.TryParse(portraitName.Substring(2), out number) && number >= 1 && number <= loader.sprites.Length)
+        {
+            currentPortraitImage.sprite = loader.sprites[number - 1];
+        }
+    }
+}
