@@ -13,6 +13,8 @@ public static class GameHost
     public static void Start(string scene)
     {
         Engine.Reset();
+        // The engine's runtime answers the user's config folder even before it exists; .NET answers "" then.
+        System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify));
         Quit = false;
         Application.Quitting -= OnQuit;
         Application.Quitting += OnQuit;

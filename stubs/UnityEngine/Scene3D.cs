@@ -263,6 +263,7 @@ namespace UnityEngine
         public Vector3 extents { get { return size * 0.5f; } }
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
+        public bool Contains(Vector3 p) { Vector3 lo = min, hi = max; return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z; }
         public bool IntersectRay(Ray ray, out float distance)
         {
             float tMin = 0f, tMax = float.MaxValue;
@@ -296,7 +297,8 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
                 foreach (Collider c in go.GetComponents<Collider>())
-                    if (c.enabled && c.bounds.IntersectRay(ray, out float d) && d <= maxDistance)
+                    // As in the engine, a collider that the ray starts inside is not hit.
+                    if (c.enabled && !c.bounds.Contains(ray.origin) && c.bounds.IntersectRay(ray, out float d) && d <= maxDistance)
                         hits.Add(new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) });
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));

@@ -76,23 +76,25 @@ namespace UnityEngine.UI
         public bool isOn { get { return on; } set { if (on != value) { on = value; onValueChanged.Invoke(value); } } }
     }
 
-    public class InputField : Selectable
+    public class InputField : Selectable, EventSystems.IPointerClickHandler
     {
+        static InputField focused;
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
         public Text textComponent;
         string value = "";
-        public bool isFocused { get; private set; }
+        public bool isFocused { get { return focused == this && isActiveAndEnabled; } }
         public string text
         {
             get { return value; }
             set { string v = value ?? ""; if (v == this.value) return; this.value = v; if (textComponent != null) textComponent.text = v; onValueChanged.Invoke(v); }
         }
-        public void ActivateInputField() { isFocused = true; }
-        public void DeactivateInputField() { isFocused = false; }
-        public override void Select() { base.Select(); isFocused = true; }
+        public void ActivateInputField() { focused = this; }
+        public void DeactivateInputField() { if (focused == this) focused = null; }
+        public override void Select() { base.Select(); focused = this; }
+        public void OnPointerClick(EventSystems.PointerEventData eventData) { Select(); }
     }
 
     public class Canvas : Behaviour { }
