@@ -49,7 +49,7 @@ public static partial class Scenes
         Transform canvas = Add<Canvas>("Canvas").transform;
         SaveManager sm = Add<SaveManager>("_SaveManager");
         ButtonLoadScene bls = Add<ButtonLoadScene>("_Main_Menu_Buttons");
-        Label("TitleText", canvas, sm.GetGameTitle() + " " + sm.GetGameVersion());
+        Label("TitleText", canvas, sm.GetGameTitle() + " " + sm.GetGameVersion()).gameObject.AddComponent<PulsingTextAlpha>();
 
         // The commander of a new campaign. The first field has focus (the menu's first selected object).
         Transform commander = Obj("NewCampaignPanel", canvas, true).transform;
@@ -238,6 +238,18 @@ public static partial class Scenes
         }
         uc.playerShip = Obj("PlayerShip");
         uc.playerShip.transform.position = positions[1];
+        Obj("ThrusterLight", uc.playerShip.transform).AddComponent<Light>().gameObject.AddComponent<ThrusterLightPulseTimer>();
+        Camera.main.gameObject.AddComponent<PixelatedShaderEffect>();
+
+        // The ships and the station around the player's system.
+        GameObject hunter = Obj("HunterShip");
+        hunter.transform.position = positions[1] + new Vector3(40f, 0f, 40f);
+        hunter.AddComponent<HunterShipBehavior>();
+        hunter.AddComponent<SpaceDrift>();
+        hunter.AddComponent<ShipResources>().shieldPipsObject = Obj("HunterShieldPips", hunter.transform);
+        hunter.GetComponent<ShipResources>().shieldPipsObject.AddComponent<TextMesh>();
+        hunter.GetComponent<ShipResources>().shieldPips = 3;
+        Obj("SpaceStation").AddComponent<SpaceStationRotation>().transform.position = positions[2];
 
         SystemListController slc = Obj("SystemListPanel", canvas, true).AddComponent<SystemListController>();
         slc.universeControllerObject = uc.gameObject;

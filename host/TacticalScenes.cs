@@ -47,6 +47,9 @@ public static partial class Scenes
         cam.transform.LookAt(gc.camPivot.transform.position);
         cam.gameObject.AddComponent<CameraOrbit>();
         gc.dofScatter = cam.gameObject.AddComponent<DepthOfFieldScatter>();
+        GameObject floater = Obj("StatusEffectFloater");
+        floater.AddComponent<TextMesh>();
+        floater.AddComponent<StatusFaceCamera>().cameraToLookAt = cam;
         gc.selectionMarker = Add<SelectionIndicator>("SelectionMarker");
         gc.targetingIconPrefab = Prefab("TargetingIcon");
         gc.targetingIconPrefab.AddComponent<MeshRenderer>();
@@ -151,6 +154,7 @@ public static partial class Scenes
         st.delhi.AddComponent<AudioSource>();
         GameObject thrusters = Obj("Thrusters", st.delhi.transform);
         thrusters.AddComponent<Light>();
+        thrusters.AddComponent<ThrusterLightPulseTimer>();
         thrusters.SetActive(false);
         st.delhi.AddComponent<ShipStrafingRun>().thrusters = thrusters;
         st.missileExplosion = TacEffect("MissileExplosion");
