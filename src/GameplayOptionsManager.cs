@@ -123,7 +123,7 @@ public class GameplayOptionsManager : FileManager
 		// TryParse sets its out value to 0 on failure, so a missing or unreadable key turns the
 		// option off despite this initial 1.
 		int enableActionCam = 1;
-		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "EnableActionCam"),
+		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "EnableActionCam", false),
             System.Globalization.NumberStyles.Any, 
             System.Globalization.CultureInfo.InvariantCulture, 
             out enableActionCam);
@@ -131,7 +131,7 @@ public class GameplayOptionsManager : FileManager
 		SetActionCamToggle(enableActionCam == 1);
 
 		int enableConstantPixelSize = 0;
-		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "EnableConstantPixelSize"),
+		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "EnableConstantPixelSize", false),
             System.Globalization.NumberStyles.Any,
             System.Globalization.CultureInfo.InvariantCulture,
             out enableConstantPixelSize);
@@ -139,7 +139,7 @@ public class GameplayOptionsManager : FileManager
 		SetConstantPixelSizeToggle(enableConstantPixelSize == 1);
 
 		int enemyCameraTracking = 1;
-		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "EnemyCameraTracking"),
+		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "EnemyCameraTracking", false),
             System.Globalization.NumberStyles.Any,
             System.Globalization.CultureInfo.InvariantCulture,
             out enemyCameraTracking);
@@ -147,7 +147,7 @@ public class GameplayOptionsManager : FileManager
 		SetEnemyCameraToggle(enemyCameraTracking == 1);
 
 		int useJoystick = 1;
-		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "UseJoystick"),
+		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "UseJoystick", false),
 			System.Globalization.NumberStyles.Any,
 			System.Globalization.CultureInfo.InvariantCulture,
 			out useJoystick);
@@ -170,7 +170,7 @@ public class GameplayOptionsManager : FileManager
 		}
 
 		int enableActionCam = 1;
-		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "EnableActionCam"),
+		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "EnableActionCam", false),
 			System.Globalization.NumberStyles.Any,
 			System.Globalization.CultureInfo.InvariantCulture,
 			out enableActionCam);
@@ -188,7 +188,7 @@ public class GameplayOptionsManager : FileManager
 		}
 
 		int enableConstantPixelSize = 0;
-		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "EnableConstantPixelSize"),
+		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "EnableConstantPixelSize", false),
 			System.Globalization.NumberStyles.Any,
 			System.Globalization.CultureInfo.InvariantCulture,
 			out enableConstantPixelSize);
@@ -206,7 +206,7 @@ public class GameplayOptionsManager : FileManager
 		}
 
 		int enemyCameraTracking = 0;
-		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "EnemyCameraTracking"),
+		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "EnemyCameraTracking", false),
 			System.Globalization.NumberStyles.Any,
 			System.Globalization.CultureInfo.InvariantCulture,
 			out enemyCameraTracking);
@@ -225,7 +225,7 @@ public class GameplayOptionsManager : FileManager
 			return string.Empty;
 		}
 
-		return GetValueFromKey(gameplayConfigFilePath, "ConfigGameplayVersion");
+		return GetValueFromKey(gameplayConfigFilePath, "ConfigGameplayVersion", false);
 	}
 
 	public bool GetUseJoystickToggle()
@@ -239,7 +239,7 @@ public class GameplayOptionsManager : FileManager
 		}
 
 		int useJoystick = 0;
-		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "UseJoystick"),
+		int.TryParse(GetValueFromKey(gameplayConfigFilePath, "UseJoystick", false),
 				System.Globalization.NumberStyles.Any,
 				System.Globalization.CultureInfo.InvariantCulture,
 				out useJoystick);
@@ -271,6 +271,8 @@ public class GameplayOptionsManager : FileManager
 			stringBuilder.Append(lineSplit[i] + System.Environment.NewLine);
 		}
 		WriteAllText(gameplayConfigFilePath, stringBuilder.ToString());
+		SetUseJoystickToggle(useJoystick);
+		this.useJoystick = useJoystick;
 
 		// Needs an object named "_DeveloperConsole" with a DeveloperConsole component in the
 		// scene.

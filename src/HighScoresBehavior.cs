@@ -79,10 +79,7 @@ public class HighScoresBehavior : MonoBehaviour
             /* ORDER BY DESC */
             if (scoresToDisplay >= 10)
             {
-                scores[scores.Length - 11] = scores[0];
-                versions[scores.Length - 11] = versions[0];
-
-                for (int i = scores.Length - 2; i >= (scores.Length - scoresToDisplay - 2); i--)
+                for (int i = scores.Length - 2; i > (scores.Length - scoresToDisplay - 2); i--)
                 {
                     if (i >= 0 && i < scores.Length)
                     {

@@ -3317,11 +3317,11 @@ public class SaveManager : FileManager {
 	public string[,] GetSplitLevelScoreStats()
 	{
 		string[] levelScoreStatsData = GetLevelScoreStats();		
-		// The last split entry is dropped because the file ends with a newline. Row i matches enum
+		// Row i matches enum
 		// entry i+1, so its score value is read from scoreValues[i + 1].
-		string[,] tokens = new string[levelScoreStatsData.Length-1, 3];
+		string[,] tokens = new string[levelScoreStatsData.Length, 3];
 
-		for (int i = 0; i < levelScoreStatsData.Length-1; i++)
+		for (int i = 0; i < levelScoreStatsData.Length; i++)
         {
 			string[] tokensRow = levelScoreStatsData[i].Split(' ');
 			
