@@ -1,4 +1,4 @@
-// The host's commands: key, hold, release, click, type, wait, scene, show, quit. One frame is Engine.FrameStep seconds.
+// The host's commands: key, hold, release, click, look, type, wait, scene, show, quit. One frame is Engine.FrameStep seconds.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -41,6 +41,7 @@ public static class GameHost
             case "hold": Input.Press(Key(arg)); Frames(1); break;
             case "release": Input.Release(Key(arg)); Frames(1); break;
             case "click": Click(arg); break;
+            case "look": Look(arg); break;
             case "type": Type(arg); break;
             case "wait": Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
             case "scene": UnityEngine.SceneManagement.SceneManager.LoadScene(arg); Frames(2); break;
@@ -69,6 +70,17 @@ public static class GameHost
             Input.mousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
             Input.Press(KeyCode.Mouse0); Frames(1); Input.Release(KeyCode.Mouse0);
         }
+        Frames(1);
+    }
+
+    /// <summary>Mouse-look's stand-in: turns the main camera's holder (the player) about the vertical to face NAME.</summary>
+    public static void Look(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        if (go == null || Camera.main == null) { Console.WriteLine("host: no camera or no active object named " + name); return; }
+        Transform body = Camera.main.transform.parent != null ? Camera.main.transform.parent : Camera.main.transform;
+        Vector3 d = go.transform.position - body.position;
+        body.rotation = Quaternion.Euler(0f, Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg, 0f);
         Frames(1);
     }
 

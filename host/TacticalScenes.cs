@@ -453,7 +453,8 @@ public static partial class Scenes
         ib.doorStatusObject = Label("DoorStatus", ui, "[E] Open door").gameObject;
         ib.doorStatusObject.SetActive(false);
 
-        // A crew member straight ahead, in reach; the door beside the guards.
+        // A crew member straight ahead and a door in the wall to the left, both in reach (the host only turns the
+        // player); the guards further off.
         GameObject crew = GameObject.CreatePrimitive(PrimitiveType.Capsule);
         crew.name = "CrewMember";
         crew.tag = "NPC";
@@ -461,8 +462,8 @@ public static partial class Scenes
         GameObject door = GameObject.CreatePrimitive(PrimitiveType.Cube);
         door.name = "Door";
         door.tag = "Door";
-        door.transform.position = new Vector3(3f, 1f, 4f);
-        door.transform.localScale = new Vector3(1f, 2f, 0.2f);
+        door.transform.position = new Vector3(-0.8f, 1f, 0f);
+        door.transform.localScale = new Vector3(0.2f, 2f, 1f);
         door.AddComponent<DoorHandler>();
         for (int i = 0; i < 2; i++)
         {
