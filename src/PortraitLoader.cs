@@ -42,7 +42,7 @@ public class PortraitLoader : MonoBehaviour {
 			if (Application.isEditor) {
 				importedPNGs[i] = LoadPNG(files[i].ToString());
 			} else  {
-				importedPNGs[i] = LoadPNG(savePath + files[i].ToString());
+				importedPNGs[i] = LoadPNG(savePath + files[i].Name);
 			}
 		}
 

@@ -2177,12 +2177,12 @@ public class SaveManager : FileManager {
 	}
 
 	/// <summary>
-	/// The class name is not used; class index 0 is always looked up.
+	/// The class name is looked up as its MarineClass index.
 	/// </summary>
 	int GetMarineClassBaseArmor(string className) {
 
 		int result = 0;
-		int classIndex = 0;		
+		int classIndex = (int)System.Enum.Parse(typeof(MarineClass), className);		
 
 		result = GetMarineClassBaseArmorRating(classIndex);
 
