@@ -1,0 +1,154 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>A new campaign from the main menu into the ship interior: the crew, the character sheet, portraits, recruits, the hangar.</summary>
+public class NewCampaignTests
+{
+    /// <summary>The menu's commander Ada Vance "Hawk", a Scout, at the difficulty one step above Normal (Hard).</summary>
+    static ShipDeckSelection NewCampaign(TestGame game)
+    {
+        game.Run("click CommanderGivenNameInput", "type Ada", "click CommanderSurnameInput", "type Vance", "click CommanderCallsignInput",
+            "type Hawk", "click CommanderClassButton", "click DifficultyButton", "click NewGameButton", "wait 4");
+        return GameObject.Find("_Ship_Menu_Buttons").GetComponent<ShipDeckSelection>();
+    }
+
+    // Two PNG files of one colour each, made for these tests.
+    const string RedPng4x3 = "iVBORw0KGgoAAAANSUhEUgAAAAQAAAADCAIAAAA7ljmRAAAAEElEQVR4nGP4z8AARww4OQD1MQv1NXv7ggAAAABJRU5ErkJggg==";
+    const string BluePng8x8 = "iVBORw0KGgoAAAANSUhEUgAAAAgAAAAICAIAAABLbSncAAAAEElEQVR4nGNgYPiPAw0pCQCpcD/BFMrqcwAAAABJRU5ErkJggg==";
+
+    static string SaveText(TestGame game) { return File.ReadAllText(Path.Combine(game.SaveFolder, "Save.bum")); }
+
+    static ShipDeckSelection Reload(TestGame game)
+    {
+        GameHost.Start("mainMenu");
+        game.Run("click LoadGameButton", "wait 1");
+        return GameObject.Find("_Ship_Menu_Buttons").GetComponent<ShipDeckSelection>();
+    }
+
+    [Fact]
+    public void NewCampaignGivesFourMarinesLedByTheMenusCommander()
+    {
+        using (TestGame game = new TestGame("mainMenu"))
+        {
+            ShipDeckSelection sds = NewCampaign(game);
+            Assert.Equal(4, sds.marineRoster.Length);
+            UnitClass commander = sds.marineRoster[0].GetComponent<UnitClass>();
+            Assert.True(commander.isCommander);
+            Assert.Equal(("Ada", "Vance", "Hawk", "Scout"), (commander.givenName, commander.surName, commander.callsign, commander.className));
+            // A Scout's base armour is 1, Hard adds nothing; health 4 + 0.
+            Assert.Equal((1, 1, 4), (commander.armorRating, sds.marineRoster[0].armor, commander.maximumHealth));
+            Assert.All(sds.marineRoster.Skip(1), u => Assert.False(string.IsNullOrEmpty(u.GetComponent<UnitClass>().surName)));
+            Assert.Null(GameObject.Find("_PersistCommanderData"));
+            Assert.Contains("₹1,000 Recruit Cost", GameHost.Show());
+            string save = SaveText(game);
+            Assert.Contains("GameMode 2", save);
+            Assert.Contains("MarineData 4", save);
+            Assert.Contains("givenName Ada", save);
+            Assert.Contains("ShipName0 I.S.S. Delhi", save);
+            Assert.Empty(game.Faults);
+        }
+    }
+
+    [Fact]
+    public void TalentTakenOnTheSheetIsKeptAfterSaveAndLoad()
+    {
+        using (TestGame game = new TestGame("mainMenu"))
+        {
+            ShipDeckSelection sds = NewCampaign(game);
+            sds.marineRoster[0].GetComponent<UnitClass>().level = 1;
+            game.Run("click CharacterSheetButton", "click Talent11Button");
+            Assert.Contains("TalentMessageText: <color=" + TextCodes.scoutClassColorHex + ">Scoped taken!</color>", GameHost.Show());
+            game.Run("click TalentMessageOkButton", "click SaveGameButton", "wait 1");
+            Assert.Contains("talent11 True", SaveText(game));
+
+            sds = Reload(game);
+            Unit commander = sds.marineRoster.First(u => u.GetComponent<UnitClass>().isCommander);
+            ClassTalent taken = commander.GetComponent<TalentManager>().talentList[0];
+            Assert.True(taken.talentTaken);
+            Assert.Equal("Scout_Helmet", commander.GetComponent<ArmourManager>().currentHEAD.GetComponent<ArmorLoadout>().callsign);
+            Assert.Empty(game.Faults);
+        }
+    }
+
+    [Fact]
+    public void SheetTakesOneTalentPerTierAndOnlyTiersTheLevelReached()
+    {
+        using (TestGame game = new TestGame("mainMenu"))
+        {
+            ShipDeckSelection sds = NewCampaign(game);
+            TalentManager tm = sds.marineRoster[0].GetComponent<TalentManager>();
+            game.Run("click CharacterSheetButton", "click Talent11Button");
+            Assert.False(tm.talentList[0].talentTaken);   // level 0: no tier open
+
+            sds.marineRoster[0].GetComponent<UnitClass>().level = 1;
+            game.Run("click Talent21Button", "click Talent11Button", "click Talent12Button");   // the sibling while the message shows
+            Assert.Equal(new[] { true, false, false }, tm.talentList.Take(3).Select(t => t.talentTaken));
+            game.Run("click TalentMessageOkButton", "click CharacterSheetButton");
+            Assert.False(GameObject.Find("Talent12Button").GetComponent<Button>().interactable);
+            Assert.NotNull(GameObject.Find("TalentHighlighter11"));
+        }
+    }
+
+    [Fact]
+    public void PortraitsComeFromTheFolderAndTheChosenOneIsSaved()
+    {
+        using (TestGame game = new TestGame())
+        {
+            string folder = Path.Combine(game.ConfigHome, "DorriMex", "Steam Marines 2", "Portraits");
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, "a.png"), System.Convert.FromBase64String(RedPng4x3));
+            File.WriteAllBytes(Path.Combine(folder, "b.png"), System.Convert.FromBase64String(BluePng8x8));
+            File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a portrait");
+            GameHost.Start("mainMenu");
+            ShipDeckSelection sds = NewCampaign(game);
+
+            ResourceLoader loader = GameObject.Find("_ResourceLoader").GetComponent<ResourceLoader>();
+            Assert.Equal(new[] { (4f, 3f), (8f, 8f) }, loader.sprites.Select(s => (s.rect.width, s.rect.height)));
+            game.Run("click ChangePortraitButton", "click P_2");
+            Assert.Null(GameObject.Find("PortraitSelectionPanel"));
+            Assert.Equal("P_2", sds.marineRoster[0].GetComponent<UnitClass>().portrait);
+            Assert.Same(loader.sprites[1], sds.currentPortraitImage.sprite);
+            game.Run("click SaveGameButton", "wait 1");
+
+            sds = Reload(game);
+            Assert.Equal("P_2", sds.marineRoster.First(u => u.GetComponent<UnitClass>().isCommander).GetComponent<UnitClass>().portrait);
+            Assert.Null(GameObject.Find("P_3"));
+            Assert.Empty(game.Faults);
+        }
+    }
+
+    [Fact]
+    public void RecruitJoinsTheRosterAndTheSave()
+    {
+        using (TestGame game = new TestGame("mainMenu"))
+        {
+            ShipDeckSelection sds = NewCampaign(game);
+            SaveManager sm = GameObject.Find("_SaveManager").GetComponent<SaveManager>();
+            Unit recruit = sm.AddMarineToSaveFile(sm.GenerateRandomMarine(sds.marineRoster.Select(u => u.GetComponent<UnitClass>().serialNumber).ToArray()));
+            game.Run("wait 1", "click SaveGameButton", "wait 1");
+            Assert.Equal(5, sds.marineRoster.Length);
+            Assert.Same(recruit, sds.marineRoster[4]);
+            Assert.False(string.IsNullOrEmpty(recruit.GetComponent<UnitClass>().surName));
+            Assert.Contains("MarineData 5", SaveText(game));
+        }
+    }
+
+    [Fact]
+    public void HangarIsWrittenAndReadBackBySlot()
+    {
+        using (TestGame game = new TestGame("mainMenu"))
+        {
+            NewCampaign(game);
+            GameObject.Find("GAME_MAIN").GetComponent<GAME_MAIN>().shipHangar.shipsControlled[1] =
+                new ShipHangar.ShipData { name = "Crab One", type = ShipHangar.ShipType.RoboCrab, duty = ShipHangar.ShipDuty.Patrol };
+            game.Run("click SaveGameButton", "wait 1");
+            Reload(game);
+            GameObject.Find("_SaveManager").GetComponent<SaveManager>().LoadShipData();
+            ShipHangar.ShipData ship = GameObject.Find("GAME_MAIN").GetComponent<GAME_MAIN>().shipHangar.shipsControlled[1];
+            Assert.Equal(("Crab One", ShipHangar.ShipType.RoboCrab, ShipHangar.ShipDuty.Patrol), (ship.name, ship.type, ship.duty));
+        }
+    }
+}
