@@ -62,20 +62,24 @@ public static partial class Scenes
         return cam;
     }
 
-    /// <summary>The set every scene holds: the developer console with the platform script, the options manager, the modding manager.</summary>
+    /// <summary>The set every scene holds: the developer console with the platform script, the options manager, the modding manager.
+    /// The console keeps itself through scene loads (PersistObject) with its own panel and prefabs; later scenes' copies destroy themselves.</summary>
     static DeveloperConsole ConsoleSet(Transform canvas)
     {
         DeveloperConsole dc = Add<DeveloperConsole>("_DeveloperConsole");
         dc.gameObject.AddComponent<SteamScript>();
-        dc.developerConsolePanel = Obj("DeveloperConsolePanel", canvas, true);
+        dc.gameObject.AddComponent<PersistObject>();
+        Transform kept = Obj("_ConsolePrefabs", dc.transform).transform;
+        kept.gameObject.SetActive(false);
+        dc.developerConsolePanel = Obj("DeveloperConsolePanel", dc.transform, true);
         dc.outputText = Label("ConsoleOutput", dc.developerConsolePanel.transform);
         dc.inputText = Label("ConsoleInputText", dc.developerConsolePanel.transform);
         dc.inputField = Add<InputField>("ConsoleInput", dc.developerConsolePanel.transform);
         dc.inputField.textComponent = dc.inputText;
         dc.developerConsolePanel.SetActive(false);
-        dc.fpsPrefab = Prefab("_ConsoleFPS");
+        dc.fpsPrefab = Obj("_ConsoleFPS", kept);
         dc.fpsPrefab.AddComponent<Text>().text = "FPS";
-        GameObject dialog = Obj("CorruptSaveFileDialogBox", Prefabs(), true);
+        GameObject dialog = Obj("CorruptSaveFileDialogBox", kept, true);
         Btn("CorruptSaveCloseButton", dialog.transform);
         Label("CorruptSaveText", dialog.transform);
         dc.saveFileCorruptedDialogBoxPrefab = dialog;

@@ -558,7 +558,7 @@ public class DeveloperConsole : FileManager
             System.Environment.NewLine + "setres <width> <height>: Sets resolution." +
             System.Environment.NewLine + "setfov <fov>: Sets camera field of view." +
             System.Environment.NewLine + "setfps <fps>: Tries to target the specified framerate." +
-            System.Environment.NewLine + "setrenderpath <renderpath>: Sets the render path to deferred1, deferreds, forward, or vertexlit." +
+            System.Environment.NewLine + "setrenderpath <renderpath>: Sets the render path to deferredl, deferreds, forward, or vertexlit." +
             System.Environment.NewLine + "setmaxtex <maxtex>: Sets the texture limit (default is 0)." +
             System.Environment.NewLine + "targetfps <fps>: Sets the target framerate.";
     }
