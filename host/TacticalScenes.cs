@@ -204,7 +204,8 @@ public static partial class Scenes
         ex.flashBombPrefab = TacEffect("FlashBombFlash");
         ex.smokeGrenadePrefab = TacEffect("SmokeGrenadeCloud");
         ex.acidBombPrefab = TacEffect("AcidBombSplash");
-        Add<PickupSpawner>("_PickupSpawner").pickupPrefabs = new GameObject[] { TacPickup("AmmoCratePickup"), TacPickup("MedkitPickup"), TacPickup("CreditsPickup") };
+        // The save stores pickup names, and its key reader takes a key's first match anywhere: no name holds a key ("Credits").
+        Add<PickupSpawner>("_PickupSpawner").pickupPrefabs = new GameObject[] { TacPickup("AmmoCratePickup"), TacPickup("MedkitPickup"), TacPickup("CreditPickup") };
         Add<ResourceLoader>("_ResourceLoader");
         Add<PortraitLoader>("_PortraitLoader");
         Add<FOWSystem>("FoW");

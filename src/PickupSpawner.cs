@@ -9,7 +9,8 @@ public class PickupSpawner : MonoBehaviour
 {
     public GameObject[] pickupPrefabs;
     public int randomPickupCount = 3;
-    public float randomSpawnDelay = 0.5f;
+    // No later than the enemies (UnitSpawner.enemySpawnDelay): their arrival lets TacticalFieldInit save the new field.
+    public float randomSpawnDelay = 0.3f;
 
     /// <summary>
     /// Places the named pickup on tile (x, z). A name with no matching prefab still gets a plain marker object, so

@@ -2096,13 +2096,13 @@ public class SaveManager : FileManager {
 				lineIndex++;				
 				myType = GetIntValueFromString(lines[lineIndex]);
 				lineIndex++;
-				myArmor = GetIntValueFromString(lines[lineIndex]);
-				lineIndex++;
 				myMapIndex = GetIntValueFromString(lines[lineIndex]);
 				lineIndex++;
 				myHealth = GetIntValueFromString(lines[lineIndex]);
 				lineIndex++;
 				myAction = GetIntValueFromString(lines[lineIndex]);
+				lineIndex++;
+				myArmor = GetIntValueFromString(lines[lineIndex]);
 				lineIndex++;
 				isBoss = (GetIntValueFromString(lines[lineIndex]) != 0 ? true : false);
 				lineIndex++;

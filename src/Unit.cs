@@ -1130,6 +1130,8 @@ public class Unit : NaviUnit
 
     public void UpdateUnitInfoPanelColor()
     {
+        //values too: nothing else fills a marine's overlay and side panel before its first turn reset
+        UpdateUnitInfoOverlay();
         Transform overlay = GetOverlay();
         TextMesh text = overlay != null ? overlay.GetComponentInChildren<TextMesh>(true) : null;
         if (text == null)
