@@ -21,7 +21,7 @@ public static partial class Scenes
 
         GameObject gmObj = Obj("GAME_MAIN");
         GameController gc = gmObj.AddComponent<GameController>();
-        gmObj.AddComponent<GAME_MAIN>();
+        GAME_MAIN gameMain = gmObj.AddComponent<GAME_MAIN>();
         gmObj.AddComponent<EnemyController>();
         gc.dm = gmObj.AddComponent<DialogueManager>();
         UnitSpawner us = gmObj.AddComponent<UnitSpawner>();
@@ -63,9 +63,13 @@ public static partial class Scenes
         MenuBtn("MeleeButton", bar.transform, "Melee", gc.UIMeleeButton);
         MenuBtn("CycleMarineButton", bar.transform, "Next Marine", gc.UICycleMarineButton);
         MenuBtn("ShipStrikeButton", bar.transform, "Delhi", gc.TriggerShipStrafe);
-        MenuBtn("AbilitySlot1Button", bar.transform, "Skill 1", gc.TriggerUnitAbilitySlot1);
-        MenuBtn("AbilitySlot2Button", bar.transform, "Skill 2", gc.TriggerUnitAbilitySlot2);
-        MenuBtn("AbilitySlot3Button", bar.transform, "Skill 3", gc.TriggerUnitAbilitySlot3);
+        UnityAction[] abilitySlots = { gc.TriggerUnitAbilitySlot1, gc.TriggerUnitAbilitySlot2, gc.TriggerUnitAbilitySlot3 };
+        gameMain.abilityTooltipTexts = new Text[abilitySlots.Length];
+        for (int i = 0; i < abilitySlots.Length; i++)
+        {
+            Button slot = MenuBtn("AbilitySlot" + (i + 1) + "Button", bar.transform, "Skill " + (i + 1), abilitySlots[i]);
+            gameMain.abilityTooltipTexts[i] = Label("AbilitySlot" + (i + 1) + "Tooltip", slot.transform);
+        }
         MenuBtn("EndTurnButton", bar.transform, "End Turn", gc.UIEndTurnButton);
         MenuBtn("CamRotateButton", ui, "Rotate", gc.UICamRotateButton);
         MenuBtn("CamAngleButton", ui, "Angle", gc.UICamAngleButton);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Campaign state of the run: difficulty, mission progress, score, credits, ship strikes and the player ship. The
@@ -45,6 +46,8 @@ public class GAME_MAIN : MonoBehaviour
     public WarpSystem currentWarpSystem = WarpSystem.Tioren;
     public List<ShipInstance> shipInstanceList = new List<ShipInstance> { new ShipInstance() };
     public MarineRelationshipHandler marineRelationshipHandler;
+    // One text per ability slot of the action bar: name, cost and description of the selected marine's ability.
+    public Text[] abilityTooltipTexts;
 
     void Awake()
     {
@@ -136,8 +139,8 @@ public class GAME_MAIN : MonoBehaviour
     }
 
     /// <summary>
-    /// Redraws the action bar's talent tooltips for the selected marine after its talents, abilities or costs
-    /// changed.
+    /// Redraws the action bar's talent and ability tooltips for the selected marine after its talents, abilities or
+    /// costs changed.
     /// </summary>
     public void RefreshActionBarTooltips()
     {
@@ -149,6 +152,13 @@ public class GAME_MAIN : MonoBehaviour
             {
                 tooltips.SetCurrentMarine(gc.selectedUnit);
             }
+        }
+        UnitAbilities ua = gc != null && gc.selectedUnit != null ? gc.selectedUnit.GetComponent<UnitAbilities>() : null;
+        for (int i = 0; ua != null && abilityTooltipTexts != null && i < abilityTooltipTexts.Length; i++)
+        {
+            UnitClass.UnitAbilities ability = ua.GetComponent<UnitClass>().GetUnitAbilitySlotType(i);
+            abilityTooltipTexts[i].text = ua.GetAbilityName(ability) + " (" + ua.GetAbilityCost(ability) + ")\n" +
+                ua.GetAbilityDescription(ability);
         }
     }
 

@@ -1849,7 +1849,7 @@ public class GameController: TMNController
                 int amountToMod = hardenedExoshell;
                 if (units[0][i].GetComponent<UnitClass>().armorRating + amountToMod > hardenedExoshellMax)
                 {
-                    amountToMod = hardenedExoshellMax - units[0][i].GetComponent<UnitClass>().armorRating;
+                    amountToMod = Mathf.Max(0, hardenedExoshellMax - units[0][i].GetComponent<UnitClass>().armorRating);
                 }
                 units[0][i].GetComponent<UnitClass>().ModArmor(amountToMod);
                 units[0][i].TriggerMarineCustomDialogue(units[0][i].gameObject, "Hardened Shell: +" +

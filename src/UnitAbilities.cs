@@ -36,8 +36,9 @@ public class UnitAbilities : MonoBehaviour
     {
         UnitClass uc = gc.selectedUnit.GetComponent<UnitClass>();
         // Costs are paid here before any effect runs. On failure the slot is kept and the unit
-        // only gets a refusal message.
-        if (!DeductUnitAbilityCost(uc.GetUnitAbilitySlotType(slot)))
+        // only gets a refusal message, as do an empty slot and a marine beacon on a full roster.
+        if (uc.GetUnitAbilitySlotType(slot) == UnitClass.UnitAbilities.Null || (uc.GetUnitAbilitySlotType(slot) == UnitClass.UnitAbilities.MarineBeacon &&
+            gc.units[0].Count >= GAME_MAIN.maxMarinesPerRoster) || !DeductUnitAbilityCost(uc.GetUnitAbilitySlotType(slot)))
         {
             gc.dm.MarineCantUseSkillDialogue(gc.selectedUnit.transform, "Can't use ability!");
             
@@ -63,8 +64,8 @@ public class UnitAbilities : MonoBehaviour
         // a message.
         gm.ModScore(GAME_MAIN.PlayerScoreRatings.SkillsUsed, 1);
 
-        // Values without a case here, such as Null, BasicAttack and SpaceStrike, still add to the
-        // score above but produce no effect.
+        // Values without a case here, such as BasicAttack and SpaceStrike, still add to the score
+        // above but produce no effect.
         switch (ua)
         {
             /* TACTICAL */
@@ -746,7 +747,7 @@ public class UnitAbilities : MonoBehaviour
     {
         //grenade damage
         int[] talentModifiers = TalentManager.GetTalentModifiers(gc.selectedUnit);
-        // Talent slot 17 is added after capping, so the bonus can push damage past the cap.
+        // Talent slot 17 is added to the damage before capping.
         int damageBonus = talentModifiers[17];
 
         //play animation
@@ -767,7 +768,7 @@ public class UnitAbilities : MonoBehaviour
             t = targets[i];
             // The capped amount is passed to ModHealth unchanged and shown negated, so the cap is
             // expected to return a negative value.
-            damageDealt = gc.GetCappedAoeDamage(dam, t.health) + damageBonus;
+            damageDealt = gc.GetCappedAoeDamage(dam + damageBonus, t.health);
             t.ModHealth(damageDealt);
             t.TriggerMarineDamageDialogue(-1*damageDealt, 0);
         }
@@ -952,7 +953,7 @@ public class UnitAbilities : MonoBehaviour
 
     private void UAMatrixJack()
     {
-        gc.selectedUnit.gameObject.GetComponent<UnitClass>().robotDamageTaken++;
+        gc.selectedUnit.gameObject.GetComponent<UnitClass>().robotDamageDealt++;
         gc.dm.UpdateDialogue(gc.selectedUnit.gameObject.transform, "<color=cyan>Matrix Jack</color>: You gain a permanent +1 damage bonus against Robots!");
     }
 
@@ -1022,7 +1023,7 @@ public class UnitAbilities : MonoBehaviour
 
         //robot damage up 1-3
         int rdmDmg = Random.Range(1, 4);
-        gc.selectedUnit.gameObject.GetComponent<UnitClass>().robotDamageTaken += rdmDmg;
+        gc.selectedUnit.gameObject.GetComponent<UnitClass>().robotDamageDealt += rdmDmg;
         gc.dm.UpdateDialogue(gc.selectedUnit.gameObject.transform, "<color=cyan>Nanite Slurry</color>: You gain a permanent +" + rdmDmg + " damage bonus against Robots!");
 
         //50% chance to gain +2 - 4 bonus Armor

@@ -93,6 +93,11 @@ public class UnitClass : MonoBehaviour
     public void ModArmor(int amount)
     {
         armorRating = Mathf.Max(0, armorRating + amount);
+        Unit unit = GetComponent<Unit>();
+        if (unit != null)
+        {
+            unit.UpdateUnitInfoOverlay();
+        }
     }
 
     public void ModMaxAttack(int amount)
