@@ -190,11 +190,11 @@ public class GameController: TMNController
     
     public void ReleaseActionLock()
     {
-        actionLocked = false;
-        if( overlayStatusAtLockTime == true && GetUnitOverlayStatus() == false )
+        if( actionLocked == true && overlayStatusAtLockTime == true && GetUnitOverlayStatus() == false )
         {
             ToggleUnitOverlays();
         }
+        actionLocked = false;
     }
 
     public void EngageActionLock()
@@ -1033,6 +1033,7 @@ public class GameController: TMNController
         lg.DelayedUpdateDestroyedTilesForFoW(2f);
         
         RefreshTileNodes();
+        selectedUnit.ReturnToIdleAnimationState();
     }
 
     public int GetCappedAoeDamage(int damage, int unitHealth)
@@ -1984,11 +1985,13 @@ public class GameController: TMNController
             else
             {
                 dm.MarineNotEnoughAmmoDialogue(selectedUnit.transform);
+                selectedUnit.ReturnToIdleAnimationState();
             }
         }
         else
         {
             dm.MarineCantAttackDialogue(selectedUnit.transform);
+            selectedUnit.ReturnToIdleAnimationState();
         }
         GetCameraMove().DelayedDisableActionCam();
     }
@@ -2972,7 +2975,7 @@ public class GameController: TMNController
 
     public bool GetUnitOverlayStatus()
     {
-        return overlayStatusAtLockTime;
+        return units[0].Exists(u => u.overlayShown);
     }
 
     public GameObject popupMessageBox;

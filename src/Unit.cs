@@ -47,6 +47,7 @@ public class Unit : NaviUnit
     public bool isActing;
     public bool isGuarding;
     public bool didAttack;
+    public bool overlayShown = true;
     public AnimationStateType animationState = AnimationStateType.idle;
 
     //Base weapon stats, indexed by WeaponLoadout.index (= marine class); UnitClass weapon mods add to these
@@ -69,7 +70,6 @@ public class Unit : NaviUnit
     Unit currentTarget;
     bool deathHandled;
     bool unitEventsHooked;
-    bool overlayShown = true;
     int enemyMovePolls;
 
     GameController GetGC()
