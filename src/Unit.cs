@@ -69,7 +69,6 @@ public class Unit : NaviUnit
     SidePanelController spc;
     Unit currentTarget;
     bool deathHandled;
-    bool unitEventsHooked;
     int enemyMovePolls;
 
     GameController GetGC()
@@ -106,14 +105,6 @@ public class Unit : NaviUnit
         if (IsDead() || target == null)
         {
             return false;
-        }
-
-        //nothing else registers GameController's movement callback, so marines hook it on their first move
-        GameController g = GetGC();
-        if (!unitEventsHooked && g != null && IsPlayerUnit())
-        {
-            g.InitOnUnitEvent(this);
-            unitEventsHooked = true;
         }
 
         bool moved = base.MoveTo(target, ref moves);
