@@ -855,8 +855,6 @@ public class GameController: TMNController
 
     public void ExecuteShipStrafe()
     {
-        //score
-        gm.ModScore(GAME_MAIN.PlayerScoreRatings.SpaceStrikes, 1);
         LockHandlePlayerInput();
         Invoke("UnlockHandlePlayerInput", 5f);
         shipTargeting.TriggerShipTargeting(_hoverNodeGo);
@@ -1941,7 +1939,7 @@ public class GameController: TMNController
 
     public bool HaveAmmoToFire(int ammoCost)
     {
-        return ammoFill.GetComponent<AmmoBarTween>().HaveAmmoToFire(currentAmmoCount);
+        return ammoFill.GetComponent<AmmoBarTween>().HaveAmmoToFire(ammoCost);
     }
 
     private void SelectedUnitFireWeapon(Unit currentTarget)

@@ -278,7 +278,7 @@ public class LevelGenerator : MonoBehaviour
 
     /// <summary>
     /// A tile the units stand on. Its collider lies just under y = 0 so line-of-sight checks at unit height pass over
-    /// it. It starts hidden, as MapNav.ShowAllTileNodes(false) leaves it.
+    /// it. It starts hidden, as MapNav.ShowAllTileNodes(false) leaves it (marker off, collider on for the pointer).
     /// </summary>
     TileNode CreateNode(int x, int z)
     {
@@ -301,10 +301,6 @@ public class LevelGenerator : MonoBehaviour
         foreach (Renderer r in go.GetComponents<Renderer>())
         {
             r.enabled = false;
-        }
-        foreach (Collider c in go.GetComponents<Collider>())
-        {
-            c.enabled = false;
         }
         map[node.idx] = node;
         return node;

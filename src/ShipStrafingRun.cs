@@ -163,7 +163,8 @@ public class ShipStrafingRun : MonoBehaviour
     }
 
     /// <summary>
-    /// Same blast as the timed version, but immediate and at a given object, with no ship movement.
+    /// Same blast as the timed version, but immediate and at a given object, with no ship movement and no friendly
+    /// fire scored (a sapper's or the console's blast, not the player's strike).
     /// </summary>
     public void DealExplosiveAoeDamage(GameObject target)
     {
@@ -180,7 +181,6 @@ public class ShipStrafingRun : MonoBehaviour
                 int damageTakenWithCap = GetCappedShipStrafeDamage(u.health);
                 u.ModHealth(damageTakenWithCap);
                 u.TriggerMarineDamageDialogue((-1) * damageTakenWithCap, 0);
-                gm.ModScore(GAME_MAIN.PlayerScoreRatings.FriendlyFire, 1);
             }
         }
 

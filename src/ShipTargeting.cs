@@ -75,6 +75,7 @@ public class ShipTargeting : MonoBehaviour {
                     // One strafe and 20 ammo are spent before the run starts, so the counter
                     // update below shows the new count.
                     --gameMain.shipAmmo;
+                    gameMain.ModScore(GAME_MAIN.PlayerScoreRatings.SpaceStrikes, 1);
                     sync.totalAmmoCount -= strafeAmmoRequirement;
                     gc.TweenShrinkAmmoFill();
                     target = newTarget;

@@ -22,7 +22,8 @@ public class TileNode : MonoBehaviour
     bool hovered;
     Color colorBeforeHover;
 
-    // Shown as reachable (marker drawn and clickable).
+    // Shown as reachable (marker drawn). Hidden tiles keep their colliders: the pointer still hovers them (a strike
+    // target), and GameController moves and highlights on shown tiles only.
     public bool IsVisible
     {
         get { return visible; }
@@ -83,11 +84,6 @@ public class TileNode : MonoBehaviour
         if (r != null)
         {
             r.enabled = show;
-        }
-        Collider c = GetComponent<Collider>();
-        if (c != null)
-        {
-            c.enabled = show;
         }
     }
 }
