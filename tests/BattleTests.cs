@@ -111,10 +111,10 @@ public class BattleTests
 
             game.Run("click node_12_5", "wait 1");
             Assert.Same(Node(4, 5), m.node);
-            Assert.Null(GC.selectedUnit);
+            Assert.Same(m, GC.selectedUnit);
 
             game.Run("click Target");
-            Assert.Null(GC.selectedUnit);
+            Assert.Same(m, GC.selectedUnit);
             game.Run("click SidePanel2");
             Assert.Same(GC.units[0][2], GC.selectedUnit);
             Assert.Empty(game.Faults);
