@@ -351,7 +351,7 @@ public static partial class Scenes
 
     /// <summary>
     /// One prefab per enemy kind, at its EnemyController.EnemyType index (the marine classes 0-4 have none). Ranged
-    /// kinds shoot within maxTileRange tiles (4 world units each, as EnemyController counts them); the two melee kinds
+    /// kinds shoot within maxTileRange tiles (one world unit each); the two melee kinds
     /// close in. The skeleton's name picks the animation handler and holds the clips that handler plays.
     /// </summary>
     static GameObject[] TacEnemyPrefabs()

@@ -13,7 +13,7 @@ public class EnemyController : MonoBehaviour
     private int enemyIndex;
     private float enemyActionWaitTimer = 0.1f;
     private float doorOpenRange = 1f;
-    private float tileSize = 4f;
+    private float tileSize = 1f;
 
     private GameObject doorHandlerObject;
     private DoorController doorController;
@@ -313,13 +313,13 @@ public class EnemyController : MonoBehaviour
     // continues to call itself until all moves for enemy units are 0
     private void WaitForEnemyActions()
     {
-        // Only units active in the hierarchy count. A deactivated unit with moves left cannot
-        // block the hand-off.
+        // Only units active in the hierarchy count, and one still acting (an attack landing) holds
+        // the hand-off like a move left. A deactivated unit cannot block it.
         int movesLeftCount = 0;
         for (int i = 0; i < gc.units[(int)GameController.Team.Enemy].Count; i++)
         {
             if (gc.units[(int)GameController.Team.Enemy][i].gameObject.activeInHierarchy)
-                movesLeftCount += gc.units[(int)GameController.Team.Enemy][i].GetComponent<Unit>().currMoves;
+                movesLeftCount += gc.units[(int)GameController.Team.Enemy][i].GetComponent<Unit>().currMoves + (gc.units[(int)GameController.Team.Enemy][i].isActing ? 1 : 0);
         }
 
         // Re-polls every 0.1 s. The player turn starts only when the summed moves reach exactly 0.
@@ -403,7 +403,7 @@ public class EnemyController : MonoBehaviour
                         {
                             float distance = Mathf.Abs(Vector3.Distance(currentEnemyController.gameObject.transform.position, gc.units[(int)GameController.Team.Player][i].gameObject.transform.position));
                             RaycastHit hit;
-                            // Range is in tiles, converted with tileSize: maxTileRange 5 means 20
+                            // Range is in tiles, converted with tileSize (one world unit a tile): maxTileRange 5 means 5
                             // world units. The ray starts unitPositionBuffer (0.5 up) above the
                             // enemy's position, and the target only counts if the first thing hit
                             // is tagged "Player", so cover blocks the shot.
@@ -422,7 +422,7 @@ public class EnemyController : MonoBehaviour
                     {
                         // The enemy is turned to face the target before firing.
                         gc.units[(int)GameController.Team.Enemy][enemyIndex].transform.rotation = Quaternion.LookRotation(targetUnit.gameObject.transform.position - gc.units[(int)GameController.Team.Enemy][enemyIndex].transform.position);
-                        EnemyFireOnTarget(gc.units[(int)GameController.Team.Enemy][enemyIndex], targetUnit);
+                        currentEnemyController.EnemyFireOnTarget(gc.units[(int)GameController.Team.Enemy][enemyIndex], targetUnit);
                         // Attacking uses up all remaining moves. EnemyTurn then picks the next
                         // enemy while this attack plays out on its delays.
                         gc.units[(int)GameController.Team.Enemy][enemyIndex].GetComponent<Unit>().currMoves = 0;
@@ -463,7 +463,7 @@ public class EnemyController : MonoBehaviour
                         if (distance < maxMeleeAttackRange)
                         {
                             gc.units[(int)GameController.Team.Enemy][enemyIndex].transform.rotation = Quaternion.LookRotation(targetUnit.gameObject.transform.position - gc.units[(int)GameController.Team.Enemy][enemyIndex].transform.position);
-                            EnemyFireOnTarget(gc.units[(int)GameController.Team.Enemy][enemyIndex], targetUnit);
+                            currentEnemyController.EnemyFireOnTarget(gc.units[(int)GameController.Team.Enemy][enemyIndex], targetUnit);
                             gc.units[(int)GameController.Team.Enemy][enemyIndex].GetComponent<Unit>().currMoves = 0;
                             EnemyTurn();
                         }
@@ -713,11 +713,11 @@ public class EnemyController : MonoBehaviour
         }
         else
         {
-            // Miss, 0 damage.
-            damage = 0;
+            // Miss: -1 sends the attack methods to their miss branch.
+            return -1;
         }
 
-        // Final floor. A miss, Heroic Move, evasion and full mitigation all leave 0 here, and 0
+        // Final floor. Full mitigation leaves 0 here, and 0
         // also triggers the no-damage unlock below.
         if (damage < 0)
             damage = 0;
@@ -735,13 +735,10 @@ public class EnemyController : MonoBehaviour
     {
         enemyUnit.isActing = true;
         // Invoke cannot pass arguments, so the pending attack is parked in fields and read back by
-        // PerformRangedAttack one attackEffectDelay later. A second attack started on this
-        // controller before then would overwrite them.
+        // PerformRangedAttack one attackEffectDelay later. They are the attacker's own controller's,
+        // so attacks by several enemies in one pass do not overwrite each other.
         this.ec = ec;
         this.et = et;
-        // These fields are written on the controller running the turn, not on ec. So
-        // PerformRangedAttack runs here, while the animation calls below go to the attacker's own
-        // controller.
         this.enemyUnit = enemyUnit;
         this.target = target;
         // Damage lands after the same delay as the weapon effects and sound, so the hit lines up
@@ -816,6 +813,7 @@ public class EnemyController : MonoBehaviour
         this.target = target;
         Invoke("PerformMeleeAttack", attackEffectDelay);
         enemyUnit.DelayPlayPrimaryWeaponSFX(attackEffectDelay);
+        enemyUnit.DelayDeActive(attackEffectDelay + 2f);
         ec.SetAnimationStateToIdleToCombat();
         ec.HandleAnimationState();
     }
