@@ -950,7 +950,8 @@ public class SaveManager : FileManager {
 			if (lg) {
 				GameObject persistFromInteriorFlag = GameObject.Find("_PersistFromInteriorFlag");
 				// When _PersistFromInteriorFlag exists, the stored map is not rebuilt. The units
-				// loaded later are then told to spawn randomly on a new map.
+				// loaded later are then told to spawn randomly on a new map. The flag is used up
+				// here, so a later load of this field rebuilds its stored map.
 				if (!persistFromInteriorFlag)
 				{
 					seed = GetFileSeed();
@@ -964,6 +965,7 @@ public class SaveManager : FileManager {
 				else
 				{
 					newMapGeneration = true;
+					Destroy(persistFromInteriorFlag);
 				}
 			}			
 	
@@ -1540,7 +1542,8 @@ public class SaveManager : FileManager {
 	/// <summary>
 	/// Turns a tactical save into a ship-interior save. Every mapIndex is set to -1 and
 	/// InTacticalField is set to 0. Lines starting with lowercase "enemy" are dropped; the
-	/// "EnemyUnits" header starts with a capital E, so it stays. Every LevelData line except
+	/// "EnemyUnits" header starts with a capital E, so it stays. The item pickup lines are dropped,
+	/// so a new map does not bring back the old field's pickups. Every LevelData line except
 	/// LevelDataType is dropped, and that includes LevelDataSeed, so GetFileSeed afterwards returns
 	/// -1.
 	/// </summary>
@@ -1561,7 +1564,7 @@ public class SaveManager : FileManager {
 					sb.Append ("mapIndex -1" + Environment.NewLine);
 				} else if (lines[i].Length >= "InTacticalField".Length && lines[i].Substring(0, "InTacticalField".Length) == "InTacticalField") {
 					sb.Append ("InTacticalField 0" + Environment.NewLine);
-				} else if (lines[i].Length >= "enemy".Length && lines[i].Substring(0, "enemy".Length) == "enemy") {
+				} else if ((lines[i].Length >= "enemy".Length && lines[i].Substring(0, "enemy".Length) == "enemy") || lines[i].StartsWith("Item")) {
 					continue;
 				} else if (lines[i].Length >= "LevelData".Length && lines[i].Substring(0, "LevelData".Length) == "LevelData" 
 					&& lines[i].Substring(0, "LevelDataType".Length) != "LevelDataType") {

@@ -71,7 +71,8 @@ public class TacticalButtoncControls : MonoBehaviour {
 
 	public void LoadSaveGame() {
 		GameObject go = GameObject.Find("_SaveManager");
-		go.GetComponent<SaveManager>().LoadCurrentGame();
+		// As the main menu's Load: the scene the save was made in is built afresh and loads it.
+		SceneManager.LoadScene(go.GetComponent<SaveManager>().SavedInTacticalScene() ? "squareTileShipInterior" : "shipInteriorView");
 	}
 
 	public void ConfirmSuccessfulMission() {
