@@ -63,7 +63,7 @@ public class StarMapTests
             File.WriteAllText(SavePath(game), save.Replace("MissionIndex 0", "MissionIndex 3"));
             game.Run("scene shipInteriorView", "wait 1", "click LaunchMissionButton", "wait 3");
             Assert.Equal("squareTileShipInterior", SceneManager.GetActiveScene().name);
-            Assert.NotNull(GameObject.Find("_PersistFromInteriorFlag"));
+            Assert.Null(GameObject.Find("_PersistFromInteriorFlag"));   // used up by the field's load
             // MemikVox is an ice planet: the map is made new for that type, and the save is a tactical one.
             LevelGenerator lg = Object.FindObjectOfType<LevelGenerator>();
             Assert.Equal((int)LevelGenerator.LevelType.icePlanet, lg.levelType);
