@@ -79,18 +79,11 @@ public class GAME_MAIN : MonoBehaviour
     }
 
     /// <summary>
-    /// True when sm holds a save of this version. SaveFileExists runs first for its side effect: it fills in the save
-    /// folder (FileManager's own Start is hidden by SaveManager's), which CheckSaveFile needs. Its own answer is not
-    /// used, as its first call tests the bare file name.
+    /// True when sm holds a save of this version.
     /// </summary>
     public static bool HasValidSave(SaveManager sm)
     {
-        if (sm == null)
-        {
-            return false;
-        }
-        sm.SaveFileExists();
-        return sm.CheckSaveFile();
+        return sm != null && sm.CheckSaveFile();
     }
 
     SaveManager GetSaveManager()
