@@ -2257,7 +2257,6 @@ public class GameController: TMNController
         
         if (gm.levelNumber >= levelsPerSet)
         {
-            gm.ModScore(GAME_MAIN.PlayerScoreRatings.PlanetCleared, 1);
             switch (mm.missionIndex)
             {
                 case 1:
@@ -2299,7 +2298,7 @@ public class GameController: TMNController
 
         SaveManager sm = GetSaveManager();
 
-        int playerRunScore = sm.GetPlayerRunScore();
+        int playerRunScore = gm.playerRunScore;
 
         playerWinTopText.text = string.Empty;
         playerWinLeftText.text = "<color=orange>Event\n--------\n";
@@ -2412,7 +2411,7 @@ public class GameController: TMNController
         SaveManager sm = GetSaveManager();
         sm.SaveRunScore();
 
-        int playerRunScore = sm.GetPlayerRunScore();
+        int playerRunScore = GetComponent<GAME_MAIN>().playerRunScore;
 
         sm.DeleteSaveFile();//this is really safe in here, because it deletes itself if it can
 
