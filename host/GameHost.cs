@@ -1,4 +1,4 @@
-// The host's commands: key, hold, release, click, look, type, wait, scene, show, quit. One frame is Engine.FrameStep seconds.
+// The host's commands: key, hold, release, click, hover, look, type, wait, scene, show, quit. One frame is Engine.FrameStep seconds.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -41,6 +41,7 @@ public static class GameHost
             case "hold": Input.Press(Key(arg)); Frames(1); break;
             case "release": Input.Release(Key(arg)); Frames(1); break;
             case "click": Click(arg); break;
+            case "hover": Hover(arg); break;
             case "look": Look(arg); break;
             case "type": Type(arg); break;
             case "wait": Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
@@ -70,6 +71,18 @@ public static class GameHost
             Input.mousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
             Input.Press(KeyCode.Mouse0); Frames(1); Input.Release(KeyCode.Mouse0);
         }
+        Frames(1);
+    }
+
+    static GameObject hovered;
+
+    /// <summary>The pointer moving onto NAME: pointer exit on the object last hovered, pointer enter on NAME.</summary>
+    public static void Hover(string name)
+    {
+        if (hovered != null) foreach (EventTrigger t in hovered.GetComponents<EventTrigger>()) t.OnPointerExit(new PointerEventData());
+        hovered = GameObject.Find(name);
+        if (hovered == null) { Console.WriteLine("host: no active object named " + name); return; }
+        foreach (EventTrigger t in hovered.GetComponents<EventTrigger>()) t.OnPointerEnter(new PointerEventData());
         Frames(1);
     }
 

@@ -15,6 +15,14 @@ public static partial class Scenes
         return b;
     }
 
+    /// <summary>An EventTrigger entry that calls one method, as a scene's entry does.</summary>
+    static EventTrigger.Entry Entry(EventTriggerType type, UnityAction call)
+    {
+        EventTrigger.Entry e = new EventTrigger.Entry { eventID = type };
+        e.callback.AddListener(d => call());
+        return e;
+    }
+
     static InputField Field(string name, Transform parent, UnityAction<string> onValueChanged)
     {
         InputField f = Add<InputField>(name, parent);
@@ -56,19 +64,8 @@ public static partial class Scenes
         Field("CommanderGivenNameInput", commander, v => bls.commanderGivenName = v).Select();
         Field("CommanderSurnameInput", commander, v => bls.commanderSurname = v);
         Field("CommanderCallsignInput", commander, v => bls.commanderCallsign = v);
-        string[] classes = System.Enum.GetNames(typeof(Unit.MarineClass));
-        Text classText = null;
-        classText = MenuBtn("CommanderClassButton", commander, "Class: " + bls.commanderClassName, () =>
-        {
-            bls.commanderClassName = classes[(System.Array.IndexOf(classes, bls.commanderClassName) + 1) % classes.Length];
-            classText.text = "Class: " + bls.commanderClassName;
-        }).GetComponentInChildren<Text>();
-        Text modeText = null;
-        modeText = MenuBtn("DifficultyButton", commander, "Difficulty: " + (GAME_MAIN.GameMode)bls.newGameMode, () =>
-        {
-            bls.newGameMode = (bls.newGameMode + 1) % System.Enum.GetValues(typeof(GAME_MAIN.GameMode)).Length;
-            modeText.text = "Difficulty: " + (GAME_MAIN.GameMode)bls.newGameMode;
-        }).GetComponentInChildren<Text>();
+        bls.commanderClassText = MenuBtn("CommanderClassButton", commander, "", bls.CycleCommanderClass).GetComponentInChildren<Text>();
+        bls.newGameModeText = MenuBtn("DifficultyButton", commander, "", bls.CycleNewGameMode).GetComponentInChildren<Text>();
         MenuBtn("NewGameButton", canvas, "New Game", bls.StartNewCampaign);
         MenuBtn("LoadGameButton", canvas, "Load Game", bls.LoadGame);
 
@@ -149,20 +146,10 @@ public static partial class Scenes
         MenuBtn("ChangePortraitButton", canvas, "Portrait", () => portraitPanel.SetActive(true));
 
         // Roster: the marine the sheet and portrait act on, and the camera that follows it.
-        Text selected = Label("SelectedMarineLabel", canvas, "Squad");
-        UnityAction<int> step = d =>
-        {
-            int n = sds.marineRoster.Length;
-            if (n == 0) return;
-            sds.marineRosterIndex = (sds.marineRosterIndex + d + n) % n;
-            Unit u = sds.marineRoster[sds.marineRosterIndex];
-            UnitClass uc = u.GetComponent<UnitClass>();
-            selected.text = (sds.marineRosterIndex + 1) + "/" + n + " " + uc.className + ": " + (uc.givenName + " " + uc.surName).Trim();
-            track.target = u.transform;
-            track.TrackTarget();
-        };
-        MenuBtn("PreviousMarineButton", canvas, "<", () => step(-1));
-        MenuBtn("NextMarineButton", canvas, ">", () => step(1));
+        sds.selectedMarineLabel = Label("SelectedMarineLabel", canvas, "Squad");
+        MenuBtn("PreviousMarineButton", canvas, "<", sds.SelectPreviousMarine);
+        MenuBtn("NextMarineButton", canvas, ">", sds.SelectNextMarine);
+        MenuBtn("RecruitButton", canvas, "Recruit", sds.RecruitMarine);
         MenuBtn("SquadViewButton", canvas, "Squad", track.ReturnHome);
         MenuBtn("HangarButton", canvas, "Hangar", track.ToggleTrackShipHangar);
         MenuBtn("SaveGameButton", canvas, "Save", sm.SaveFromShipInterior);
@@ -177,10 +164,19 @@ public static partial class Scenes
         UnityAction[] clicks = { csh.TalentButton11MouseClick, csh.TalentButton12MouseClick, csh.TalentButton21MouseClick,
             csh.TalentButton22MouseClick, csh.TalentButton31MouseClick, csh.TalentButton32MouseClick, csh.TalentButton41MouseClick,
             csh.TalentButton42MouseClick };
+        UnityAction[] overs = { csh.TalentButton11MouseOver, csh.TalentButton12MouseOver, csh.TalentButton21MouseOver,
+            csh.TalentButton22MouseOver, csh.TalentButton31MouseOver, csh.TalentButton32MouseOver, csh.TalentButton41MouseOver,
+            csh.TalentButton42MouseOver };
+        UnityAction[] exits = { csh.TalentButton11MouseExit, csh.TalentButton12MouseExit, csh.TalentButton21MouseExit,
+            csh.TalentButton22MouseExit, csh.TalentButton31MouseExit, csh.TalentButton32MouseExit, csh.TalentButton41MouseExit,
+            csh.TalentButton42MouseExit };
         GameObject[] talents = new GameObject[8], marks = new GameObject[8], ranks = new GameObject[4];
         for (int i = 0; i < 8; i++)
         {
             talents[i] = Btn("Talent" + tiers[i] + "Button", s, clicks[i]).gameObject;
+            EventTrigger hover = talents[i].AddComponent<EventTrigger>();
+            hover.triggers.Add(Entry(EventTriggerType.PointerEnter, overs[i]));
+            hover.triggers.Add(Entry(EventTriggerType.PointerExit, exits[i]));
             marks[i] = Add<Image>("TalentHighlighter" + tiers[i], s).gameObject;
             marks[i].SetActive(false);
             if (i < 4) ranks[i] = Add<Image>("TalentRank" + (i + 1) + "Highlighter", s).gameObject;
@@ -203,12 +199,7 @@ public static partial class Scenes
         csh.messageWindow.SetActive(false);
         MenuBtn("CloseCharacterSheetButton", s, "Close", csh.CloseCharacterSheet);
         sheet.SetActive(false);
-        MenuBtn("CharacterSheetButton", canvas, "Talents", () =>
-        {
-            if (sds.marineRoster.Length == 0) return;
-            csh.OpenCharacterSheet();
-            csh.UpdateClassLabel(csh.GetCurrentMarineClass().ToString());
-        });
+        MenuBtn("CharacterSheetButton", canvas, "Talents", csh.OpenCharacterSheet);
 
         TacticalButtoncControls tbc = Add<TacticalButtoncControls>("_ASID_Button_Control");
         tbc.GAME_MAIN = gameMain;

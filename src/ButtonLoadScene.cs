@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// On "_Main_Menu_Buttons": continue the saved campaign or start a new one.
@@ -10,6 +11,38 @@ public class ButtonLoadScene : MonoBehaviour
     public string commanderClassName = "Leader";
     public string commanderGivenName, commanderSurname, commanderCallsign;
     public int newGameMode = (int)GAME_MAIN.GameMode.Normal;
+    // The captions of the class and difficulty buttons.
+    public Text commanderClassText, newGameModeText;
+
+    void Start()
+    {
+        ShowNewCampaignChoices();
+    }
+
+    void ShowNewCampaignChoices()
+    {
+        commanderClassText.text = "Class: " + commanderClassName;
+        newGameModeText.text = "Difficulty: " + (GAME_MAIN.GameMode)newGameMode;
+    }
+
+    /// <summary>
+    /// The class button: the next of Unit.MarineClass after the chosen one, the last wrapping to the first.
+    /// </summary>
+    public void CycleCommanderClass()
+    {
+        string[] classes = System.Enum.GetNames(typeof(Unit.MarineClass));
+        commanderClassName = classes[(System.Array.IndexOf(classes, commanderClassName) + 1) % classes.Length];
+        ShowNewCampaignChoices();
+    }
+
+    /// <summary>
+    /// The difficulty button: the next of GAME_MAIN.GameMode, Death wrapping to Easy.
+    /// </summary>
+    public void CycleNewGameMode()
+    {
+        newGameMode = (newGameMode + 1) % System.Enum.GetValues(typeof(GAME_MAIN.GameMode)).Length;
+        ShowNewCampaignChoices();
+    }
 
     SaveManager GetSaveManager()
     {

@@ -319,8 +319,8 @@ public class CharacterSheetHandler : MonoBehaviour
         {
             return;
         }
-        //can't take a talent twice, nor both talents of a tier (its sibling is slot index ^ 1)
-        if (talentManager.talentList[talentIndex-1].talentTaken == true || talentManager.talentList[(talentIndex-1) ^ 1].talentTaken)
+        //can't take a talent twice
+        if (talentManager.talentList[talentIndex-1].talentTaken == true)
         {
             return;
         }

@@ -174,6 +174,7 @@ public class SaveManager : FileManager {
                 LoadMarineData(gameSavePath + saveFileName, false);
 				RefillSquadAmmoInShipInteriorSaveFile();
                 game_main.gameMode = (GAME_MAIN.GameMode)GetCurrentGameMode();
+                LoadShipData();
             }
 			else if (SceneManager.GetActiveScene().name == "universeView")
 			{

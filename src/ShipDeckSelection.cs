@@ -12,11 +12,66 @@ public class ShipDeckSelection : MonoBehaviour
     // The portrait choice list, and the image showing the current marine's portrait (both optional).
     public GameObject portraitSelectionPanel;
     public Image currentPortraitImage;
+    public Text selectedMarineLabel;
 
     public void SetMarineRoster(Unit[] roster)
     {
         marineRoster = roster != null ? roster : new Unit[0];
         marineRosterIndex = Mathf.Clamp(marineRosterIndex, 0, Mathf.Max(0, marineRoster.Length - 1));
+    }
+
+    public void SelectPreviousMarine()
+    {
+        SelectMarine(marineRosterIndex - 1);
+    }
+
+    public void SelectNextMarine()
+    {
+        SelectMarine(marineRosterIndex + 1);
+    }
+
+    /// <summary>
+    /// Makes the roster marine at index (wrapping at both ends) the one the menus act on: its label, the camera
+    /// following it, the character sheet's class caption and its portrait.
+    /// </summary>
+    void SelectMarine(int index)
+    {
+        if (marineRoster.Length == 0)
+        {
+            return;
+        }
+        marineRosterIndex = (index + marineRoster.Length) % marineRoster.Length;
+        Unit marine = marineRoster[marineRosterIndex];
+        UnitClass uc = marine.GetComponent<UnitClass>();
+        selectedMarineLabel.text = (marineRosterIndex + 1) + "/" + marineRoster.Length + " " + uc.className + ": " + (uc.givenName + " " + uc.surName).Trim();
+
+        SquadSelectionCameraTrack track = Camera.main.GetComponent<SquadSelectionCameraTrack>();
+        track.target = marine.transform;
+        track.TrackTarget();
+        GameObject.Find("_CharacterSheetHandler").GetComponent<CharacterSheetHandler>().UpdateClassLabel(uc.className);
+        ShowPortrait(uc.portrait);
+    }
+
+    /// <summary>
+    /// Pays GAME_MAIN's recruit price for a marine made as SaveManager makes the crew's, added at the end of the
+    /// roster. With the credits short of the price, or the roster full, nothing changes.
+    /// </summary>
+    public void RecruitMarine()
+    {
+        GAME_MAIN gameMain = GameObject.Find("GAME_MAIN").GetComponent<GAME_MAIN>();
+        if (gameMain.credits < gameMain.recruitMarineCost || marineRoster.Length >= GAME_MAIN.maxMarinesPerRoster)
+        {
+            return;
+        }
+        gameMain.ModCredits(-(int)gameMain.recruitMarineCost);
+
+        int[] serialNumbers = new int[marineRoster.Length];
+        for (int i = 0; i < marineRoster.Length; i++)
+        {
+            serialNumbers[i] = marineRoster[i].GetComponent<UnitClass>().serialNumber;
+        }
+        SaveManager sm = GameObject.Find("_SaveManager").GetComponent<SaveManager>();
+        sm.AddMarineToSaveFile(sm.GenerateRandomMarine(serialNumbers));
     }
 
     public void DelayUpdateAllRosterArmor(float delay)
@@ -73,14 +128,26 @@ public class ShipDeckSelection : MonoBehaviour
             return;
         }
         marineRoster[marineRosterIndex].GetComponent<UnitClass>().portrait = portraitName;
+        ShowPortrait(portraitName);
+    }
 
+    /// <summary>
+    /// The sprite of portrait "P_n" in the image when it is wired; none for a marine without a portrait.
+    /// </summary>
+    void ShowPortrait(string portraitName)
+    {
         int number;
         GameObject loaderObject = GameObject.Find("_ResourceLoader");
         ResourceLoader loader = loaderObject != null ? loaderObject.GetComponent<ResourceLoader>() : null;
-        if (currentPortraitImage != null && loader != null && loader.sprites != null && portraitName.StartsWith("P_") &&
+        Sprite sprite = null;
+        if (loader != null && loader.sprites != null && portraitName.StartsWith("P_") &&
             int.TryParse(portraitName.Substring(2), out number) && number >= 1 && number <= loader.sprites.Length)
         {
-            currentPortraitImage.sprite = loader.sprites[number - 1];
+            sprite = loader.sprites[number - 1];
+        }
+        if (currentPortraitImage != null)
+        {
+            currentPortraitImage.sprite = sprite;
         }
     }
 }

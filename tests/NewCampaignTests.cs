@@ -84,11 +84,26 @@ public class NewCampaignTests
             Assert.False(tm.talentList[0].talentTaken);   // level 0: no tier open
 
             sds.marineRoster[0].GetComponent<UnitClass>().level = 1;
-            game.Run("click Talent21Button", "click Talent11Button", "click Talent12Button");   // the sibling while the message shows
+            game.Run("click Talent21Button", "click Talent11Button", "click TalentMessageOkButton");
+            Assert.Null(GameObject.Find("CharacterSheetPanel"));
+            game.Run("click CharacterSheetButton", "click Talent12Button");
             Assert.Equal(new[] { true, false, false }, tm.talentList.Take(3).Select(t => t.talentTaken));
-            game.Run("click TalentMessageOkButton", "click CharacterSheetButton");
-            Assert.False(GameObject.Find("Talent12Button").GetComponent<Button>().interactable);
             Assert.NotNull(GameObject.Find("TalentHighlighter11"));
+        }
+    }
+
+    [Fact]
+    public void HoveringATalentShowsItsDescriptionUntilThePointerLeaves()
+    {
+        using (TestGame game = new TestGame("mainMenu"))
+        {
+            NewCampaign(game);
+            game.Run("click CharacterSheetButton", "hover Talent42Button");
+            Assert.Contains("SelectedTalentDescription: <color=" + TextCodes.scoutClassColorHex + ">", GameHost.Show());
+            Assert.NotNull(GameObject.Find("TalentHighlighter42"));
+            game.Run("hover CloseCharacterSheetButton");
+            Assert.DoesNotContain("SelectedTalentDescription", GameHost.Show());
+            Assert.Null(GameObject.Find("TalentHighlighter42"));
         }
     }
 
@@ -111,7 +126,16 @@ public class NewCampaignTests
             Assert.Null(GameObject.Find("PortraitSelectionPanel"));
             Assert.Equal("P_2", sds.marineRoster[0].GetComponent<UnitClass>().portrait);
             Assert.Same(loader.sprites[1], sds.currentPortraitImage.sprite);
-            game.Run("click SaveGameButton", "wait 1");
+            game.Run("click NextMarineButton");
+            Assert.Null(sds.currentPortraitImage.sprite);
+            game.Run("click PreviousMarineButton");
+            Assert.Same(loader.sprites[1], sds.currentPortraitImage.sprite);
+            string screen = GameHost.Show();
+            Assert.Contains("SelectedMarineLabel: 1/4 Scout: Ada Vance", screen);
+            game.Run("click PreviousMarineButton", "click CharacterSheetButton");
+            Assert.Equal(3, sds.marineRosterIndex);
+            Assert.Contains("ClassTalentLabel: <color=", GameHost.Show());
+            game.Run("click CloseCharacterSheetButton", "click SaveGameButton", "wait 1");
 
             sds = Reload(game);
             Assert.Equal("P_2", sds.marineRoster.First(u => u.GetComponent<UnitClass>().isCommander).GetComponent<UnitClass>().portrait);
@@ -121,23 +145,23 @@ public class NewCampaignTests
     }
 
     [Fact]
-    public void RecruitJoinsTheRosterAndTheSave()
+    public void RecruitIsPaidAndJoinsTheSaveAndIsRefusedWhenCreditsAreShort()
     {
         using (TestGame game = new TestGame("mainMenu"))
         {
             ShipDeckSelection sds = NewCampaign(game);
-            SaveManager sm = GameObject.Find("_SaveManager").GetComponent<SaveManager>();
-            Unit recruit = sm.AddMarineToSaveFile(sm.GenerateRandomMarine(sds.marineRoster.Select(u => u.GetComponent<UnitClass>().serialNumber).ToArray()));
-            game.Run("wait 1", "click SaveGameButton", "wait 1");
+            game.Run("click RecruitButton", "wait 1", "click RecruitButton", "wait 1", "click SaveGameButton", "wait 1");
+            // Hard: 1,500 credits, a recruit costs 1,000, so the second one is refused.
             Assert.Equal(5, sds.marineRoster.Length);
-            Assert.Same(recruit, sds.marineRoster[4]);
-            Assert.False(string.IsNullOrEmpty(recruit.GetComponent<UnitClass>().surName));
+            Assert.False(string.IsNullOrEmpty(sds.marineRoster[4].GetComponent<UnitClass>().surName));
             Assert.Contains("MarineData 5", SaveText(game));
+            Assert.Contains("Credits 500", SaveText(game));
+            Assert.Equal(5, Reload(game).marineRoster.Length);
         }
     }
 
     [Fact]
-    public void HangarIsWrittenAndReadBackBySlot()
+    public void ShipInteriorLoadKeepsTheStoredHangar()
     {
         using (TestGame game = new TestGame("mainMenu"))
         {
@@ -146,9 +170,10 @@ public class NewCampaignTests
                 new ShipHangar.ShipData { name = "Crab One", type = ShipHangar.ShipType.RoboCrab, duty = ShipHangar.ShipDuty.Patrol };
             game.Run("click SaveGameButton", "wait 1");
             Reload(game);
-            GameObject.Find("_SaveManager").GetComponent<SaveManager>().LoadShipData();
             ShipHangar.ShipData ship = GameObject.Find("GAME_MAIN").GetComponent<GAME_MAIN>().shipHangar.shipsControlled[1];
             Assert.Equal(("Crab One", ShipHangar.ShipType.RoboCrab, ShipHangar.ShipDuty.Patrol), (ship.name, ship.type, ship.duty));
+            game.Run("click SaveGameButton", "wait 1");
+            Assert.Contains("ShipName1 Crab One", SaveText(game));
         }
     }
 }

@@ -115,6 +115,19 @@ namespace UnityEngine.EventSystems
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 
+    public enum EventTriggerType { PointerEnter, PointerExit }
+
+    /// <summary>Calls its entries of a pointer event's type when the host delivers that event.</summary>
+    public class EventTrigger : MonoBehaviour
+    {
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+        [Serializable] public class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
+        public System.Collections.Generic.List<Entry> triggers = new System.Collections.Generic.List<Entry>();
+        void Execute(EventTriggerType id, BaseEventData data) { foreach (Entry e in triggers.ToArray()) if (e.eventID == id) e.callback.Invoke(data); }
+        public void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
+        public void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
+    }
+
     public class EventSystem : Behaviour
     {
         internal static GameObject selected;
