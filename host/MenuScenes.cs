@@ -1,5 +1,5 @@
 // The menu scenes as the host builds them: mainMenu (new campaign, load, options, high scores), the hub shipInteriorView
-// (roster, character sheet, portraits, hangar, save, launch) and the star map universeView (warp buttons).
+// (roster, character sheet, portraits, hangar, save, launch, star map) and the star map universeView (warp buttons, ship).
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -206,6 +206,8 @@ public static partial class Scenes
         tbc.canvas = canvas.gameObject;
         tbc.missionManagerObject = missionManager;
         MenuBtn("LaunchMissionButton", canvas, "Launch Mission", tbc.ReturnToLevel);
+        ButtonLoadScene bls = Add<ButtonLoadScene>("_Scene_Buttons");
+        MenuBtn("StarMapButton", canvas, "Star Map", () => bls.LoadScene("universeView"));
         ConsoleSet(canvas);
     }
 
@@ -247,6 +249,8 @@ public static partial class Scenes
         uc.systemListController = slc;
         MenuBtn("WarpGarkoddButton", slc.transform, "Garkodd", slc.WarpToGarkoddSystem);
         MenuBtn("WarpTiorenButton", slc.transform, "Tioren", slc.WarpToTiorenSystem);
+        ButtonLoadScene bls = Add<ButtonLoadScene>("_Scene_Buttons");
+        MenuBtn("ShipButton", canvas, "Ship", () => bls.LoadScene("shipInteriorView"));
         ConsoleSet(canvas);
     }
 }

@@ -3,7 +3,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
-/// On "_Main_Menu_Buttons": continue the saved campaign or start a new one.
+/// On "_Main_Menu_Buttons": continue the saved campaign or start a new one. The ship interior and the star map hold
+/// one for their buttons to each other's scene.
 /// </summary>
 public class ButtonLoadScene : MonoBehaviour
 {
@@ -16,7 +17,10 @@ public class ButtonLoadScene : MonoBehaviour
 
     void Start()
     {
-        ShowNewCampaignChoices();
+        if (commanderClassText != null)
+        {
+            ShowNewCampaignChoices();
+        }
     }
 
     void ShowNewCampaignChoices()
@@ -48,6 +52,11 @@ public class ButtonLoadScene : MonoBehaviour
     {
         GameObject smObject = GameObject.Find("_SaveManager");
         return smObject != null ? smObject.GetComponent<SaveManager>() : null;
+    }
+
+    public void LoadScene(string sceneName)
+    {
+        SceneManager.LoadScene(sceneName);
     }
 
     /// <summary>

@@ -42,15 +42,22 @@ public class StarMapTests
     }
 
     [Fact]
-    public void SystemAndShipPositionComeBackFromTheSaveAndAWarpToThatSystemIsRefused()
+    public void StarMapIsReachedFromTheShipAndTheWarpedSystemIsKeptThroughTheShip()
     {
         using (TestGame game = NewCampaign())
         {
-            game.Run("scene universeView", "wait 1", "click WarpGarkoddButton", "wait 7", "scene universeView", "wait 1");
+            game.Run("click StarMapButton", "wait 1", "click WarpGarkoddButton", "wait 7", "click ShipButton", "wait 3");
+            Assert.Equal("shipInteriorView", SceneManager.GetActiveScene().name);
+            Assert.Equal(GAME_MAIN.WarpSystem.Garkodd, GameMain().currentWarpSystem);
+            game.Run("click SaveGameButton", "wait 1");
+            Assert.Contains("CurrentWarpSystem 0", File.ReadAllText(SavePath(game)));
+
+            game.Run("click StarMapButton", "wait 1");
             Assert.Equal(GAME_MAIN.WarpSystem.Garkodd, GameMain().currentWarpSystem);
             Assert.Equal(Garkodd, Object.FindObjectOfType<UniverseController>().playerShip.transform.position);
             game.Run("click WarpGarkoddButton");
             Assert.False(Object.FindObjectOfType<SystemListController>().shipIsWarping);
+            Assert.Empty(game.Faults);
         }
     }
 
