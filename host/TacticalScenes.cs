@@ -62,7 +62,6 @@ public static partial class Scenes
         MenuBtn("GuardButton", bar.transform, "Guard", gc.UIGuardButton);
         MenuBtn("MeleeButton", bar.transform, "Melee", gc.UIMeleeButton);
         MenuBtn("CycleMarineButton", bar.transform, "Next Marine", gc.UICycleMarineButton);
-        MenuBtn("ShipStrikeButton", bar.transform, "Delhi", gc.TriggerShipStrafe);
         UnityAction[] abilitySlots = { gc.TriggerUnitAbilitySlot1, gc.TriggerUnitAbilitySlot2, gc.TriggerUnitAbilitySlot3 };
         gameMain.abilityTooltipTexts = new Text[abilitySlots.Length];
         for (int i = 0; i < abilitySlots.Length; i++)

@@ -502,6 +502,8 @@ public class SaveManager : FileManager {
 			}
 			else
 			{
+				currentlySavingFile = false;
+				HideSavingMessage();
 				return; 
 			}									
 		}
@@ -517,6 +519,8 @@ public class SaveManager : FileManager {
 				// With an empty player list nothing is written, so the existing file stays as it
 				// is.
 				if (gc.units[0].Count <= 0) {
+					currentlySavingFile = false;
+					HideSavingMessage();
 					return;
 				}
 

@@ -85,7 +85,7 @@ public class MissionEndTests
     }
 
     [Fact]
-    public void SquadDyingShowsTheLossWithTheRunScoreRecordedAndDeletesTheSave()
+    public void SquadDyingShowsTheLossWithTheRunScoreRecordedDeletesTheSaveAndLaterSavesWriteNothing()
     {
         using (TestGame game = Field())
         {
@@ -101,6 +101,10 @@ public class MissionEndTests
             Assert.StartsWith("10 ", File.ReadAllText(Path.Combine(game.SaveFolder, "RunScores.bum")));
             Assert.False(File.Exists(Path.Combine(game.SaveFolder, "Save.bum")));
 
+            // With no marine left a save writes nothing, and a second one neither waits on the first nor repeats itself.
+            game.Run("click MenuButton", "click SaveGameButton", "wait 1", "click SaveGameButton", "wait 1");
+            Assert.False(GameObject.Find("_SaveManager").GetComponent<SaveManager>().currentlySavingFile);
+            Assert.Null(GameObject.Find("SavingMessage"));
             game.Run("wait 6", "click EnemyWinMainMenuButton", "wait 1");
             Assert.Equal("mainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Empty(game.Faults);
