@@ -9,7 +9,7 @@ public class ArmourManager : MonoBehaviour
     public Color tintColourHead = Color.white, tintColourArms = Color.white, tintColourLegs = Color.white,
         tintColourPack = Color.white;
 
-    static readonly string[] pieceNames = { "Helmet", "Chestplate", "Vambraces", "Leggings", "Pack" };
+    static string[] pieceNames = { "Helmet", "Chestplate", "Vambraces", "Leggings", "Pack" };
     const int piecesPerTier = 25;
 
     /// <summary>

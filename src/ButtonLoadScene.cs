@@ -50,8 +50,7 @@ public class ButtonLoadScene : MonoBehaviour
 
     SaveManager GetSaveManager()
     {
-        GameObject smObject = GameObject.Find("_SaveManager");
-        return smObject != null ? smObject.GetComponent<SaveManager>() : null;
+        return GameObject.Find("_SaveManager").GetComponent<SaveManager>();
     }
 
     public void LoadScene(string sceneName)

@@ -16,12 +16,7 @@ public class CameraMove : MonoBehaviour
     void Start()
     {
         destination = transform.position;
-        GameObject gomObject = GameObject.Find("_GameplayOptionsManager");
-
-        if (gomObject != null)
-        {
-            gom = gomObject.GetComponent<GameplayOptionsManager>();
-        }
+        gom = GameObject.Find("_GameplayOptionsManager").GetComponent<GameplayOptionsManager>();
     }
 
     void Update()
@@ -47,7 +42,7 @@ public class CameraMove : MonoBehaviour
     /// </summary>
     public void Follow(Transform target)
     {
-        if (target.GetComponent<EnemyController>() != null && gom != null && !gom.GetEnemyCameraToggle())
+        if (target.GetComponent<EnemyController>() != null && !gom.GetEnemyCameraToggle())
         {
             return;
         }
@@ -71,7 +66,7 @@ public class CameraMove : MonoBehaviour
 
     public void EnableActionCam(Transform target)
     {
-        if (gom != null && !gom.GetActionCamToggle())
+        if (!gom.GetActionCamToggle())
         {
             return;
         }

@@ -38,9 +38,8 @@ public class ClassTalent
         Unit targetUnit = target != null && target != owner ? target.GetComponent<Unit>() : null;
         UnitClass targetClass = targetUnit != null ? targetUnit.GetComponent<UnitClass>() : null;
         bool hasTarget = targetUnit != null && targetClass != null && targetUnit.health > 0;
-        GameObject gameMain = GameObject.Find("GAME_MAIN");
-        GameController gc = gameMain != null ? gameMain.GetComponent<GameController>() : null;
-        bool centerMass = gc == null || gc.subtargetMode == GameController.SubtargetMode.CenterMass;
+        GameController gc = GameObject.Find("GAME_MAIN").GetComponent<GameController>();
+        bool centerMass = gc.subtargetMode == GameController.SubtargetMode.CenterMass;
         string effect = null;
         int value;
 
@@ -148,10 +147,7 @@ public class ClassTalent
         {
             attacksAtLastUse = ownerUnit.currAttacks;
             string talentName = Regex.Replace(talent.ToString(), "(?<=[a-z])(?=[A-Z])", " ");
-            if (gc != null && gc.dm != null)
-            {
-                gc.dm.UpdateDialogue(owner.transform, "<color=cyan>" + talentName + "</color>: " + effect);
-            }
+            gc.dm.UpdateDialogue(owner.transform, "<color=cyan>" + talentName + "</color>: " + effect);
         }
     }
 

@@ -15,8 +15,8 @@ public class DialogueManager : MonoBehaviour
     Transform speaker;
     float hideTime;
     bool showing;
-    readonly Queue<KeyValuePair<Transform, string>> pendingLines = new Queue<KeyValuePair<Transform, string>>();
-    readonly Queue<bool> pendingIsMarine = new Queue<bool>();
+    Queue<KeyValuePair<Transform, string>> pendingLines = new Queue<KeyValuePair<Transform, string>>();
+    Queue<bool> pendingIsMarine = new Queue<bool>();
 
     /// <summary>
     /// Shows a rich-text line over the speaker for lineDuration seconds and prints it to the log. interrupt replaces
@@ -103,11 +103,6 @@ public class DialogueManager : MonoBehaviour
         dialogueBox.SetActive(false);
     }
 
-    static string Pick(params string[] lines)
-    {
-        return lines[Random.Range(0, lines.Length)];
-    }
-
     public void MarineCantUseSkillDialogue(Transform marine, string text)
     {
         UpdateDialogue(marine, text, true);
@@ -115,43 +110,42 @@ public class DialogueManager : MonoBehaviour
 
     public void MarineCantGuardDialogue(Transform marine)
     {
-        UpdateDialogue(marine, Pick("Not enough Action to dig in!", "Can't hold this spot, I'm spent!"), true);
+        UpdateDialogue(marine, "Not enough Action to dig in!", true);
     }
 
     public void MarineCantMeleeDialogue(Transform marine)
     {
-        UpdateDialogue(marine, Pick("No Attacks left for a beatdown!", "Too gassed to swing!"), true);
+        UpdateDialogue(marine, "No Attacks left for a beatdown!", true);
     }
 
     public void MarineWingItDialogue(Transform marine)
     {
-        UpdateDialogue(marine, Pick("<color=cyan>Wing It</color>: Eh, I'll wing it! +1 Attack!",
-            "<color=cyan>Wing It</color>: Making it up as I go! +1 Attack!"));
+        UpdateDialogue(marine, "<color=cyan>Wing It</color>: Eh, I'll wing it! +1 Attack!");
     }
 
     public void MarineNotEnoughAmmoDialogue(Transform marine)
     {
-        UpdateDialogue(marine, Pick("Squad ammo's too low to fire!", "I'm clicking empty here!"), true);
+        UpdateDialogue(marine, "Squad ammo's too low to fire!", true);
     }
 
     public void MarineCantAttackDialogue(Transform marine)
     {
-        UpdateDialogue(marine, Pick("No Attacks left!", "I've got nothing left this turn!"), true);
+        UpdateDialogue(marine, "No Attacks left!", true);
     }
 
     public void MarineTargetKillDialogue(Transform marine)
     {
-        UpdateDialogue(marine, Pick("Target down!", "Scratch one!", "Hostile neutralized!"));
+        UpdateDialogue(marine, "Target down!");
     }
 
     public void MarineMovingDialogue(Transform marine)
     {
-        UpdateDialogue(marine, Pick("Moving!", "On my way!", "Relocating!"));
+        UpdateDialogue(marine, "Moving!");
     }
 
     public void MarineGuardingDialogue(Transform marine)
     {
-        UpdateDialogue(marine, Pick("Holding this position!", "On guard!", "Nothing gets past me!"));
+        UpdateDialogue(marine, "Holding this position!");
     }
 
     public void MarineNotEnoughShipAmmo(Transform marine)
@@ -170,19 +164,19 @@ public class DialogueManager : MonoBehaviour
         switch (marineClass)
         {
             case Unit.MarineClass.Leader:
-                line = Pick("Leader, on point.", "Ready to lead.");
+                line = "Leader, on point.";
                 break;
             case Unit.MarineClass.Scout:
-                line = Pick("Scout, eyes open.", "Scout here, what's the play?");
+                line = "Scout, eyes open.";
                 break;
             case Unit.MarineClass.Grenadier:
-                line = Pick("Grenadier, ready to blow something up.", "Who needs a door?");
+                line = "Grenadier, ready to blow something up.";
                 break;
             case Unit.MarineClass.Support:
-                line = Pick("Support, locked and loaded.", "Support here, got your back.");
+                line = "Support, locked and loaded.";
                 break;
             default:
-                line = Pick("Engineer, tools ready.", "Engineer here, what needs fixing?");
+                line = "Engineer, tools ready.";
                 break;
         }
         UpdateDialogue(marine.transform, isCommander ? "Commander on deck. " + line : line, true);

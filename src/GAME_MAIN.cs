@@ -83,13 +83,12 @@ public class GAME_MAIN : MonoBehaviour
     /// </summary>
     public static bool HasValidSave(SaveManager sm)
     {
-        return sm != null && sm.CheckSaveFile();
+        return sm.CheckSaveFile();
     }
 
     SaveManager GetSaveManager()
     {
-        GameObject smObject = GameObject.Find("_SaveManager");
-        return smObject != null ? smObject.GetComponent<SaveManager>() : null;
+        return GameObject.Find("_SaveManager").GetComponent<SaveManager>();
     }
 
     /// <summary>
@@ -101,7 +100,7 @@ public class GAME_MAIN : MonoBehaviour
         playerRunScore += scoreValues[(int)rating] * count;
 
         SaveManager sm = GetSaveManager();
-        if (sm != null && rating != PlayerScoreRatings.None)
+        if (rating != PlayerScoreRatings.None)
         {
             if (!sm.LevelScoresFileExists())
             {
@@ -123,9 +122,8 @@ public class GAME_MAIN : MonoBehaviour
 
     public void FlagCurrentMissionSuccess()
     {
-        GameObject mmObject = GameObject.Find("_MissionManager");
-        MissionManager mm = mmObject != null ? mmObject.GetComponent<MissionManager>() : null;
-        if (mm != null && mm.missionIndex >= 0 && mm.missionIndex < missionStatusFlags.Length)
+        MissionManager mm = GameObject.Find("_MissionManager").GetComponent<MissionManager>();
+        if (mm.missionIndex >= 0 && mm.missionIndex < missionStatusFlags.Length)
         {
             missionStatusFlags[mm.missionIndex] = ShipCommunications.MissionStatus.Success;
         }

@@ -2972,7 +2972,14 @@ public class GameController: TMNController
 
     public bool GetUnitOverlayStatus()
     {
-        return units[0].Exists(u => u.overlayShown);
+        for (int i = 0; i < units[0].Count; i++)
+        {
+            if (units[0][i].overlayShown)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     public GameObject popupMessageBox;

@@ -25,13 +25,9 @@ public class LevelGenerator : MonoBehaviour
     public int levelType;
 
     public MapNav mapNav;
-    // Optional looks for the three kinds of cell; plain cubes are built when they are not set.
-    public GameObject nodePrefab;
-    public GameObject wallPrefab;
-    public GameObject doorPrefab;
 
     GameObject[] walls = new GameObject[mazeDimension * mazeDimension];
-    readonly List<GameObject> levelObjects = new List<GameObject>();
+    List<GameObject> levelObjects = new List<GameObject>();
 
     /// <summary>
     /// Waits until every Start of the scene has run, then builds the level. A new map is made when the hub sent
@@ -59,8 +55,7 @@ public class LevelGenerator : MonoBehaviour
 
     SaveManager GetSaveManager()
     {
-        GameObject smObject = GameObject.Find("_SaveManager");
-        return smObject != null ? smObject.GetComponent<SaveManager>() : null;
+        return GameObject.Find("_SaveManager").GetComponent<SaveManager>();
     }
 
     /// <summary>
@@ -106,11 +101,7 @@ public class LevelGenerator : MonoBehaviour
         }
         RefreshNodesCache();
 
-        SaveManager sm = GetSaveManager();
-        if (sm != null)
-        {
-            sm.SetMazeRoom(mazeRoom, mazeDimension, seed);
-        }
+        GetSaveManager().SetMazeRoom(mazeRoom, mazeDimension, seed);
         levelGenerationComplete = true;
         return seed;
     }
@@ -232,9 +223,7 @@ public class LevelGenerator : MonoBehaviour
     {
         if (mapNav == null)
         {
-            GameObject gameMain = GameObject.Find("GAME_MAIN");
-            GameController gc = gameMain != null ? gameMain.GetComponent<GameController>() : null;
-            mapNav = gc != null && gc.map != null ? gc.map : FindObjectOfType<MapNav>();
+            mapNav = GameObject.Find("GAME_MAIN").GetComponent<GameController>().map;
         }
     }
 
@@ -253,23 +242,15 @@ public class LevelGenerator : MonoBehaviour
         walls = new GameObject[mazeDimension * mazeDimension];
     }
 
-    // Builds a cell object at (x, y, z): the prefab, or a cube whose box collider is given size and centre.
-    GameObject CreateCellObject(GameObject prefab, string objectName, int x, float y, int z, Vector3 scale, Vector3 boxSize, Vector3 boxCenter, Transform parent)
+    // Builds a cell object at (x, y, z): a cube whose box collider is given size and centre.
+    GameObject CreateCellObject(string objectName, int x, float y, int z, Vector3 scale, Vector3 boxSize, Vector3 boxCenter, Transform parent)
     {
-        GameObject go;
-        if (prefab != null)
-        {
-            go = (GameObject)Instantiate(prefab, new Vector3(x, y, z), Quaternion.identity);
-        }
-        else
-        {
-            go = GameObject.CreatePrimitive(PrimitiveType.Cube);
-            go.transform.position = new Vector3(x, y, z);
-            go.transform.localScale = scale;
-            BoxCollider box = go.GetComponent<BoxCollider>();
-            box.size = boxSize;
-            box.center = boxCenter;
-        }
+        GameObject go = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        go.transform.position = new Vector3(x, y, z);
+        go.transform.localScale = scale;
+        BoxCollider box = go.GetComponent<BoxCollider>();
+        box.size = boxSize;
+        box.center = boxCenter;
         go.name = objectName;
         go.transform.SetParent(parent, true);
         levelObjects.Add(go);
@@ -282,19 +263,12 @@ public class LevelGenerator : MonoBehaviour
     /// </summary>
     TileNode CreateNode(int x, int z)
     {
-        GameObject go = CreateCellObject(nodePrefab, "node_" + x + "_" + z, x, 0f, z, new Vector3(1f, 0.1f, 1f), Vector3.one, new Vector3(0f, -0.6f, 0f),
+        GameObject go = CreateCellObject("node_" + x + "_" + z, x, 0f, z, new Vector3(1f, 0.1f, 1f), Vector3.one, new Vector3(0f, -0.6f, 0f),
             mapNav != null ? mapNav.transform : transform);
         go.tag = "Node";
         go.layer = mapNav != null ? mapNav.tilesLayer : 0;
-        TileNode node = go.GetComponent<TileNode>();
-        if (node == null)
-        {
-            node = go.AddComponent<TileNode>();
-        }
-        if (go.GetComponent<Animation>() == null)
-        {
-            go.AddComponent<Animation>();
-        }
+        TileNode node = go.AddComponent<TileNode>();
+        go.AddComponent<Animation>();
         node.idx = x + mazeDimension * z;
         node.mapnav = mapNav;
         node.tileTypeMask = mazeRoom[x, z] == (int)NodeType.closedDoor ? TileNode.TileType.Wall : TileNode.TileType.Normal;
@@ -308,19 +282,15 @@ public class LevelGenerator : MonoBehaviour
 
     void CreateWall(int x, int z)
     {
-        walls[x + mazeDimension * z] = CreateCellObject(wallPrefab, "WallTile_" + x + "_" + z, x, 0.5f, z, Vector3.one, new Vector3(1f, 2f, 1f), Vector3.zero, transform);
+        walls[x + mazeDimension * z] = CreateCellObject("WallTile_" + x + "_" + z, x, 0.5f, z, Vector3.one, new Vector3(1f, 2f, 1f), Vector3.zero, transform);
     }
 
     void CreateDoor(int x, int z, bool closed)
     {
-        GameObject go = CreateCellObject(doorPrefab, "door_" + x + "_" + z, x, 0.5f, z, Vector3.one, new Vector3(1f, 2f, 1f), Vector3.zero, transform);
+        GameObject go = CreateCellObject("door_" + x + "_" + z, x, 0.5f, z, Vector3.one, new Vector3(1f, 2f, 1f), Vector3.zero, transform);
         go.tag = "Door";
         go.layer = 0;
-        DoorHandler door = go.GetComponent<DoorHandler>();
-        if (door == null)
-        {
-            door = go.AddComponent<DoorHandler>();
-        }
+        DoorHandler door = go.AddComponent<DoorHandler>();
         door.levelGenerator = this;
         door.ShowDoorState(closed);
     }

@@ -23,8 +23,7 @@ public class MissionManager : MonoBehaviour
 
     SaveManager GetSaveManager()
     {
-        GameObject smObject = GameObject.Find("_SaveManager");
-        return smObject != null ? smObject.GetComponent<SaveManager>() : null;
+        return GameObject.Find("_SaveManager").GetComponent<SaveManager>();
     }
 
     /// <summary>
@@ -56,10 +55,9 @@ public class MissionManager : MonoBehaviour
     /// </summary>
     public void SetAbortMissionSaveFile()
     {
-        GameObject gameMainObject = GameObject.Find("GAME_MAIN");
-        GAME_MAIN gm = gameMainObject != null ? gameMainObject.GetComponent<GAME_MAIN>() : null;
+        GAME_MAIN gm = GameObject.Find("GAME_MAIN").GetComponent<GAME_MAIN>();
         SaveManager sm = GetSaveManager();
-        if (gm == null || missionIndex < 0 || missionIndex >= gm.missionStatusFlags.Length)
+        if (missionIndex < 0 || missionIndex >= gm.missionStatusFlags.Length)
         {
             return;
         }

@@ -20,7 +20,7 @@ public class PickupSpawner : MonoBehaviour
     {
         Vector3 position = new Vector3(x, 0f, z);
         GameObject prefab = null;
-        foreach (GameObject p in pickupPrefabs ?? new GameObject[0])
+        foreach (GameObject p in pickupPrefabs)
         {
             if (p != null && p.name == prefabName)
             {
@@ -60,9 +60,8 @@ public class PickupSpawner : MonoBehaviour
     /// </summary>
     void SpawnRandomItemPickups()
     {
-        GameObject masterObject = GameObject.Find("MasterObject");
-        LevelGenerator lg = masterObject != null ? masterObject.GetComponent<LevelGenerator>() : null;
-        if (lg == null || pickupPrefabs == null || pickupPrefabs.Length == 0)
+        LevelGenerator lg = GameObject.Find("MasterObject").GetComponent<LevelGenerator>();
+        if (pickupPrefabs.Length == 0)
         {
             return;
         }

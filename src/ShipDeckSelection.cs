@@ -85,8 +85,7 @@ public class ShipDeckSelection : MonoBehaviour
     /// </summary>
     void UpdateAllRosterArmor()
     {
-        GameObject smObject = GameObject.Find("_SaveManager");
-        SaveManager sm = smObject != null ? smObject.GetComponent<SaveManager>() : null;
+        SaveManager sm = GameObject.Find("_SaveManager").GetComponent<SaveManager>();
         foreach (Unit marine in marineRoster)
         {
             ArmourManager am = marine != null ? marine.GetComponent<ArmourManager>() : null;
@@ -99,7 +98,7 @@ public class ShipDeckSelection : MonoBehaviour
             for (int i = 0; i < pieces.Length; i++)
             {
                 ArmorLoadout al = pieces[i] != null ? pieces[i].GetComponent<ArmorLoadout>() : null;
-                indices[i] = al != null && sm != null ? sm.GetArmorIndexByCallsign(al.callsign) : -1;
+                indices[i] = al != null ? sm.GetArmorIndexByCallsign(al.callsign) : -1;
                 if (indices[i] < 0)
                 {
                     indices[i] = Mathf.Clamp(marine.marineClass, 0, 4) * 5 + i;
@@ -137,10 +136,9 @@ public class ShipDeckSelection : MonoBehaviour
     void ShowPortrait(string portraitName)
     {
         int number;
-        GameObject loaderObject = GameObject.Find("_ResourceLoader");
-        ResourceLoader loader = loaderObject != null ? loaderObject.GetComponent<ResourceLoader>() : null;
+        ResourceLoader loader = GameObject.Find("_ResourceLoader").GetComponent<ResourceLoader>();
         Sprite sprite = null;
-        if (loader != null && loader.sprites != null && portraitName.StartsWith("P_") &&
+        if (loader.sprites != null && portraitName.StartsWith("P_") &&
             int.TryParse(portraitName.Substring(2), out number) && number >= 1 && number <= loader.sprites.Length)
         {
             sprite = loader.sprites[number - 1];

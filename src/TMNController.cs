@@ -18,11 +18,7 @@ public class TMNController : MonoBehaviour
 
     public virtual void Start()
     {
-        GameObject consoleGo = GameObject.Find("_DeveloperConsole");
-        if (consoleGo != null)
-        {
-            developerConsole = consoleGo.GetComponent<DeveloperConsole>();
-        }
+        developerConsole = GameObject.Find("_DeveloperConsole").GetComponent<DeveloperConsole>();
 
         if (map == null)
         {

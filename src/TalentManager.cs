@@ -22,8 +22,8 @@ public class TalentManager : MonoBehaviour
     public List<ClassTalent> talentList = NewTalentList();
 
     // Enemy accuracy taken by Suppressing Fire, given back once an enemy turn has passed.
-    readonly List<EnemyController> suppressedEnemies = new List<EnemyController>();
-    readonly List<int> suppressedAmounts = new List<int>();
+    List<EnemyController> suppressedEnemies = new List<EnemyController>();
+    List<int> suppressedAmounts = new List<int>();
     bool enemyTurnSeen;
     GameController gc;
 

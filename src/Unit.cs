@@ -51,10 +51,10 @@ public class Unit : NaviUnit
     public AnimationStateType animationState = AnimationStateType.idle;
 
     //Base weapon stats, indexed by WeaponLoadout.index (= marine class); UnitClass weapon mods add to these
-    static readonly int[] baseWeaponDamage = { 3, 4, 3, 2, 3 };
-    static readonly int[] baseWeaponAccuracy = { 75, 80, 65, 70, 70 };
-    static readonly int[] baseWeaponCritRange = { 10, 20, 10, 10, 15 };
-    static readonly int[] baseWeaponCritDamage = { 2, 3, 2, 2, 2 };
+    static int[] baseWeaponDamage = { 3, 4, 3, 2, 3 };
+    static int[] baseWeaponAccuracy = { 75, 80, 65, 70, 70 };
+    static int[] baseWeaponCritRange = { 10, 20, 10, 10, 15 };
+    static int[] baseWeaponCritDamage = { 2, 3, 2, 2, 2 };
     const float aimFalloffStart = 2f;       //world units before distance starts costing accuracy
     const int aimPenaltyPerUnit = 4;        //hit chance lost per world unit beyond that
     const int marineWeaponDamageType = 1;   //kinetic
@@ -1034,9 +1034,8 @@ public class Unit : NaviUnit
                 clips.Add(clip);
             }
         }
-        GameObject gameMain = GameObject.Find("GAME_MAIN");
-        GAME_MAIN gm = gameMain != null ? gameMain.GetComponent<GAME_MAIN>() : null;
-        if (clips.Count > 0 && gm != null)
+        GAME_MAIN gm = GameObject.Find("GAME_MAIN").GetComponent<GAME_MAIN>();
+        if (clips.Count > 0)
         {
             PreTriggerSFX();
             GetComponent<AudioSource>().PlayOneShot(clips[Random.Range(0, clips.Count)], gm.GetSFXVolume());

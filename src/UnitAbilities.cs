@@ -36,8 +36,8 @@ public class UnitAbilities : MonoBehaviour
     {
         UnitClass uc = gc.selectedUnit.GetComponent<UnitClass>();
         // Costs are paid here before any effect runs. On failure the slot is kept and the unit
-        // only gets a refusal message, as do an empty slot and a marine beacon on a full roster.
-        if (uc.GetUnitAbilitySlotType(slot) == UnitClass.UnitAbilities.Null || (uc.GetUnitAbilitySlotType(slot) == UnitClass.UnitAbilities.MarineBeacon &&
+        // only gets a refusal message, as does a marine beacon on a full roster.
+        if ((uc.GetUnitAbilitySlotType(slot) == UnitClass.UnitAbilities.MarineBeacon &&
             gc.units[0].Count >= GAME_MAIN.maxMarinesPerRoster) || !DeductUnitAbilityCost(uc.GetUnitAbilitySlotType(slot)))
         {
             gc.dm.MarineCantUseSkillDialogue(gc.selectedUnit.transform, "Can't use ability!");
@@ -64,8 +64,8 @@ public class UnitAbilities : MonoBehaviour
         // a message.
         gm.ModScore(GAME_MAIN.PlayerScoreRatings.SkillsUsed, 1);
 
-        // Values without a case here, such as BasicAttack and SpaceStrike, still add to the score
-        // above but produce no effect.
+        // Values without a case here, such as Null, BasicAttack and SpaceStrike, still add to the
+        // score above but produce no effect.
         switch (ua)
         {
             /* TACTICAL */

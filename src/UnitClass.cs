@@ -16,7 +16,7 @@ public class UnitClass : MonoBehaviour
 
     // Abilities whose effect in UnitAbilities does more than print a line. Null, BasicAttack and SpaceStrike have
     // no effect there, and the placeholders (Flamethrower, beacons other than the marine one, ...) only talk.
-    static readonly UnitAbilities[] randomAbilityPool =
+    static UnitAbilities[] randomAbilityPool =
     {
         UnitAbilities.AdrenalShot, UnitAbilities.Medkit, UnitAbilities.SecurityReset, UnitAbilities.AmmoCrate,
         UnitAbilities.FragBomb, UnitAbilities.FlashBomb, UnitAbilities.SmokeGrenade, UnitAbilities.AcidBomb,
@@ -29,7 +29,7 @@ public class UnitClass : MonoBehaviour
     };
 
     // Titles by level; the commander is always "Commander".
-    static readonly string[] rankTitles = { "Private", "Corporal", "Sergeant", "Lieutenant", "Captain" };
+    static string[] rankTitles = { "Private", "Corporal", "Sergeant", "Lieutenant", "Captain" };
     public const int maxLevel = 4;
     public const int experiencePerLevel = 3;
 
@@ -232,12 +232,7 @@ public class UnitClass : MonoBehaviour
 
     Unit GetMostWoundedSquadmate(Unit self)
     {
-        GameObject gameMain = GameObject.Find("GAME_MAIN");
-        GameController gc = gameMain != null ? gameMain.GetComponent<GameController>() : null;
-        if (gc == null || gc.units == null)
-        {
-            return null;
-        }
+        GameController gc = GameObject.Find("GAME_MAIN").GetComponent<GameController>();
         Unit best = null;
         int bestMissing = 0;
         foreach (Unit u in gc.units[Constants.PLAYER])
@@ -275,9 +270,8 @@ public class UnitClass : MonoBehaviour
         }
         if (string.IsNullOrEmpty(surName))
         {
-            GameObject smObject = GameObject.Find("_SaveManager");
-            SaveManager sm = smObject != null ? smObject.GetComponent<SaveManager>() : null;
-            if (sm != null && sm.surnamesList != null && sm.surnamesList.Length > 0)
+            SaveManager sm = GameObject.Find("_SaveManager").GetComponent<SaveManager>();
+            if (sm.surnamesList != null && sm.surnamesList.Length > 0)
             {
                 surName = sm.GetRandomSurName().Trim();
             }

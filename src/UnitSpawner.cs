@@ -20,7 +20,7 @@ public class UnitSpawner : MonoBehaviour
     public float rosterSpacing = 1.5f;
 
     const int mapStride = LevelGenerator.mazeDimension;
-    readonly List<UnitClass> unnamedMarines = new List<UnitClass>();
+    List<UnitClass> unnamedMarines = new List<UnitClass>();
 
     static T FindOnObject<T>(string objectName) where T : Component
     {
@@ -113,8 +113,8 @@ public class UnitSpawner : MonoBehaviour
 
     void NameNewMarines()
     {
-        SaveManager sm = FindOnObject<SaveManager>("_SaveManager");
-        if (sm == null || sm.surnamesList == null || sm.surnamesList.Length == 0)
+        SaveManager sm = GameObject.Find("_SaveManager").GetComponent<SaveManager>();
+        if (sm.surnamesList == null || sm.surnamesList.Length == 0)
         {
             return;
         }
@@ -266,13 +266,10 @@ public class UnitSpawner : MonoBehaviour
 
         bool dead = loadedFromSave && health <= 0;
         TileNode node = dead ? null : GetSpawnNode(mapIndex, false);
-        SaveManager sm = FindOnObject<SaveManager>("_SaveManager");
+        SaveManager sm = GameObject.Find("_SaveManager").GetComponent<SaveManager>();
         GameObject go = (GameObject)Instantiate(prefab, NodePosition(node, mapIndex), Quaternion.identity);
         go.tag = "Enemy";
-        if (sm != null && sm.enemyUnitsTransform != null)
-        {
-            go.transform.SetParent(sm.enemyUnitsTransform, true);
-        }
+        go.transform.SetParent(sm.enemyUnitsTransform, true);
 
         Unit u = go.GetComponent<Unit>();
         UnitClass uc = go.GetComponent<UnitClass>();
@@ -324,8 +321,8 @@ public class UnitSpawner : MonoBehaviour
     /// </summary>
     void EnemyUnitRandomSpawns()
     {
-        GAME_MAIN gm = FindOnObject<GAME_MAIN>("GAME_MAIN");
-        SaveManager sm = FindOnObject<SaveManager>("_SaveManager");
+        GAME_MAIN gm = GameObject.Find("GAME_MAIN").GetComponent<GAME_MAIN>();
+        SaveManager sm = GameObject.Find("_SaveManager").GetComponent<SaveManager>();
         List<int> types = new List<int>();
         for (int i = 0; enemyPrefabs != null && i < enemyPrefabs.Length; i++)
         {
@@ -335,22 +332,18 @@ public class UnitSpawner : MonoBehaviour
             }
         }
 
-        int levelNumber = gm != null ? gm.levelNumber : 0;
-        int count = types.Count == 0 ? 0 : baseEnemyCount + levelNumber + (gm != null ? Mathf.Max(0, gm.gameMode - GAME_MAIN.GameMode.Normal) : 0);
+        int count = types.Count == 0 ? 0 : baseEnemyCount + gm.levelNumber + Mathf.Max(0, gm.gameMode - GAME_MAIN.GameMode.Normal);
         for (int i = 0; i < count; i++)
         {
             int type = types[Random.Range(0, types.Count)];
             UnitClass template = enemyPrefabs[type].GetComponent<UnitClass>();
             bool boss = i == count - 1;
             SpawnEnemyUnitAtPosition(type, -1, template != null ? template.maximumHealth : 4, template != null ? template.maximumAction : 4,
-                template != null ? template.armorRating : 0, false, boss, boss ? levelNumber + 1 : 0, false, false, 0, false, 0, false, false);
+                template != null ? template.armorRating : 0, false, boss, boss ? gm.levelNumber + 1 : 0, false, false, 0, false, 0, false, false);
         }
 
-        if (sm != null)
-        {
-            sm.enemyUnitCount = units[1].Count;
-            sm.CheckEnemyUnitsLoaded();
-        }
+        sm.enemyUnitCount = units[1].Count;
+        sm.CheckEnemyUnitsLoaded();
     }
 
     /***************** DEMO PATH *****************/

@@ -24,8 +24,7 @@ public class UniverseController : MonoBehaviour
         {
             systemListController = FindObjectOfType<SystemListController>();
         }
-        GameObject smObject = GameObject.Find("_SaveManager");
-        SaveManager sm = smObject != null ? smObject.GetComponent<SaveManager>() : null;
+        SaveManager sm = GameObject.Find("_SaveManager").GetComponent<SaveManager>();
         if (playerShip != null && GAME_MAIN.HasValidSave(sm))
         {
             playerShip.transform.position = sm.GetPlayerShipPosition();
@@ -36,8 +35,7 @@ public class UniverseController : MonoBehaviour
     {
         if (gm == null)
         {
-            GameObject gameMain = GameObject.Find("GAME_MAIN");
-            gm = gameMain != null ? gameMain.GetComponent<GAME_MAIN>() : null;
+            gm = GameObject.Find("GAME_MAIN").GetComponent<GAME_MAIN>();
         }
         return gm;
     }

@@ -92,13 +92,15 @@ public class AbilityTests
             commander.currAttacks = 2;
             int score = Score();
 
-            // "3 Action" with 2 left, and an empty slot: refused, nothing paid or scored.
-            game.Run("click AbilitySlot1Button", "click AbilitySlot2Button");
+            // "3 Action" with 2 left: refused, nothing paid or scored; an empty slot costs nothing, scores and does nothing.
+            game.Run("click AbilitySlot1Button");
             Assert.Equal((2, 2, score, UA.Medkit), (commander.currMoves, commander.currAttacks, Score(), uc.unitAbilities[0]));
+            game.Run("click AbilitySlot2Button");
+            Assert.Equal((2, 2, score + 2), (commander.currMoves, commander.currAttacks, Score()));
 
             // "2 Attack": paid in attacks only; the eighth marine warps in beside the squad.
             game.Run("click AbilitySlot3Button");
-            Assert.Equal((2, 0, score + 2, UA.Null), (commander.currMoves, commander.currAttacks, Score(), uc.unitAbilities[2]));
+            Assert.Equal((2, 0, score + 4, UA.Null), (commander.currMoves, commander.currAttacks, Score(), uc.unitAbilities[2]));
             Assert.Equal(GAME_MAIN.maxMarinesPerRoster, gc.units[0].Count);
             Unit newcomer = gc.units[0].Last();
             Assert.Contains(newcomer, newcomer.node.units);
@@ -108,7 +110,7 @@ public class AbilityTests
             commander.currAttacks = 2;
             game.Run("click AbilitySlot3Button");
             Assert.Equal((2, UA.MarineBeacon, GAME_MAIN.maxMarinesPerRoster), (commander.currAttacks, uc.unitAbilities[2], gc.units[0].Count));
-            Assert.Equal(3, game.Log.Count(l => l == "[Dialogue] Leader: Can't use ability!"));
+            Assert.Equal(2, game.Log.Count(l => l == "[Dialogue] Leader: Can't use ability!"));
             Assert.Empty(game.Faults);
         }
     }

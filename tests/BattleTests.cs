@@ -148,7 +148,7 @@ public class BattleTests
             game.Run("click CycleTargetButton", "wait 1", "click AttackButton", "wait 3");
             Assert.True(e.enemyIsDead && !e.gameObject.activeSelf);
             Assert.DoesNotContain(e, e.node.units);
-            Assert.Contains(game.Log, l => Regex.IsMatch(l, "(Target down|Scratch one|Hostile neutralized)!$"));
+            Assert.Contains(game.Log, l => l.EndsWith("Target down!"));
             Assert.Equal(180, ammo.totalAmmoCount);
             Assert.Empty(game.Faults);
         }
@@ -229,7 +229,7 @@ public class BattleTests
             game.Run("click " + m.name, "click CycleTargetButton", "wait 1", "click AttackButton", "wait 1");
             Assert.Equal(4, e.health);
             Assert.Equal(2, m.currAttacks);
-            Assert.Contains(game.Log, l => l.EndsWith("Squad ammo's too low to fire!") || l.EndsWith("I'm clicking empty here!"));
+            Assert.Contains(game.Log, l => l.EndsWith("Squad ammo's too low to fire!"));
             game.Run("click node_3_9", "wait 1");
             Assert.Same(Node(3, 9), m.node);
 
@@ -237,7 +237,7 @@ public class BattleTests
             m.SetAttack(0);
             game.Run("click CycleTargetButton", "wait 1", "click AttackButton", "wait 1");
             Assert.Equal(4, e.health);
-            Assert.Contains(game.Log, l => l.EndsWith("No Attacks left!") || l.EndsWith("I've got nothing left this turn!"));
+            Assert.Contains(game.Log, l => l.EndsWith("No Attacks left!"));
             game.Run("click node_3_10", "wait 1");
             Assert.Same(Node(3, 10), m.node);
         }
@@ -292,7 +292,7 @@ public class BattleTests
 
             m.SetAttack(0);
             game.Run("click MeleeButton");
-            Assert.Contains(game.Log, l => l.EndsWith("No Attacks left for a beatdown!") || l.EndsWith("Too gassed to swing!"));
+            Assert.Contains(game.Log, l => l.EndsWith("No Attacks left for a beatdown!"));
         }
     }
 }

@@ -10,7 +10,7 @@ public class EnemyTurnTests
     // personality effects.
     static TestGame Field(out GameController gc)
     {
-        Random.InitState(1);
+        Random.InitState(4);
         TestGame game = new TestGame("mainMenu");
         game.Run("click NewGameButton", "wait 3", "click LaunchMissionButton", "wait 10");
         gc = GameObject.Find("GAME_MAIN").GetComponent<GameController>();
