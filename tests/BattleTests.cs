@@ -117,6 +117,14 @@ public class BattleTests
             Assert.Same(m, GC.selectedUnit);
             game.Run("click SidePanel2");
             Assert.Same(GC.units[0][2], GC.selectedUnit);
+
+            // No way leads into the far room; round the wall stub (9, 4) to (11, 5) is five steps, not three.
+            Put(m, 9, 4).SetAction(100);
+            game.Run("click " + m.name);
+            Assert.False(Node(45, 48).IsVisible);
+            game.Run("click node_11_5", "wait 2");
+            Assert.Same(Node(11, 5), m.node);
+            Assert.Equal(95, m.currMoves);
             Assert.Empty(game.Faults);
         }
     }

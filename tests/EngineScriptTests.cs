@@ -221,17 +221,4 @@ public class EngineScriptTests
         GameHost.Frames(2);
         Assert.Equal(new Vector3(Screen.width / 2f + 60f, Screen.height / 2f + 30f, 10f), tracker.transform.position);
     }
-
-    [Fact]
-    public void AchievementUnlockReachesThePlatformStandIn()
-    {
-        SteamScript steam = null;
-        Scene(() => steam = Make<SteamScript>("_DeveloperConsole"));
-        GameHost.Frames(1);
-        steam.UnlockWinOneLevel();
-        steam.IncrementMarinesKilled();
-        steam.IncrementMarinesKilled();
-        Assert.Contains("SM2_WIN_ONE_LEVEL", Steamworks.SteamUserStats.Achievements);
-        Assert.Equal(2, Steamworks.SteamUserStats.Stats["SM2_Marines_Killed"]);
-    }
 }

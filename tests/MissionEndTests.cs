@@ -56,6 +56,7 @@ public class MissionEndTests
         using (TestGame game = Field())
         {
             GameController gc = GC;
+            Steamworks.SteamUserStats.Achievements.Clear();
             int enemies = gc.units[1].Count;
             int[] veteran = gc.units[0].Select(m => m.GetComponent<UnitClass>().veteran).ToArray();
             foreach (Unit e in gc.units[1].ToArray()) e.TriggerDeath(gc.units[0][1]);
@@ -65,6 +66,7 @@ public class MissionEndTests
             game.Run("wait 2.5");
             Assert.True(gc.playerWinUIObject.activeSelf);
             Assert.False(gc.playerWinContinueButton.activeSelf);
+            Assert.Equal(new[] { "SM2_WIN_ONE_LEVEL" }, Steamworks.SteamUserStats.Achievements);
             int score = 100 + 10 * enemies;
             Assert.Contains("Level 1 of 3 cleared!\n\nRun Score: " + score, gc.playerWinTopText.text);
             Assert.Equal(enemies.ToString(), Column(gc, "Player Unit Killed"));

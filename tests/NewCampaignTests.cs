@@ -110,10 +110,10 @@ public class NewCampaignTests
     [Fact]
     public void PortraitsComeFromTheFolderAndTheChosenOneIsSaved()
     {
-        using (TestGame game = new TestGame())
+        using (TestGame game = new TestGame("shipInteriorView"))
         {
-            string folder = Path.Combine(game.ConfigHome, "DorriMex", "Steam Marines 2", "Portraits");
-            Directory.CreateDirectory(folder);
+            // The ship's portrait loader makes its folder when missing; the files go there before the campaign starts.
+            string folder = Directory.GetDirectories(game.ConfigHome, "Portraits", SearchOption.AllDirectories).Single();
             File.WriteAllBytes(Path.Combine(folder, "a.png"), System.Convert.FromBase64String(RedPng4x3));
             File.WriteAllBytes(Path.Combine(folder, "b.png"), System.Convert.FromBase64String(BluePng8x8));
             File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a portrait");
