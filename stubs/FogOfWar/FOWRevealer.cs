@@ -1,4 +1,5 @@
-// Stands in for the fog-of-war package's FOWRevealer: marks a squad member that uncovers the map around itself.
+// Small working replacement of the third-party fog-of-war package's FOWRevealer:
+// marks a squad member that uncovers the map around itself.
 using UnityEngine;
 
 public class FOWRevealer : MonoBehaviour

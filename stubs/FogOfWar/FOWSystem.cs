@@ -1,4 +1,5 @@
-// Stands in for the fog-of-war package's FOWSystem: no fog is drawn; units outside every revealer's range are hidden.
+// Small working replacement of the third-party fog-of-war package's FOWSystem:
+// no fog is drawn; units outside every revealer's range are hidden.
 using UnityEngine;
 
 public class FOWSystem : MonoBehaviour

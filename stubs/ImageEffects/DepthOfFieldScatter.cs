@@ -1,4 +1,4 @@
-// Stands in for the standard image effects' DepthOfFieldScatter camera effect; the blur is visual only, so nothing is drawn.
+// Stand-in for the standard image effects' DepthOfFieldScatter camera effect: it keeps its focal object and draws nothing.
 using UnityEngine;
 
 public class DepthOfFieldScatter : MonoBehaviour

@@ -1,4 +1,5 @@
-// Stands in for the tile-map navigation package's MapNav: the grid of TileNodes, their neighbour links and the path search.
+// Small working replacement of the third-party tile-map navigation package's MapNav:
+// the grid of TileNodes, their neighbour links and the path search.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
-// Stands in for the tile-map navigation package's NaviUnit: a unit on the grid that walks paths and reports its moves.
+// Small working replacement of the third-party tile-map navigation package's NaviUnit:
+// a unit on the grid that walks paths and reports its moves.
 using UnityEngine;
 
 public class NaviUnit : MonoBehaviour

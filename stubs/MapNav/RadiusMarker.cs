@@ -1,4 +1,5 @@
-// Stands in for the tile-map navigation package's RadiusMarker: keeps where a range circle is shown; drawing it is visual only.
+// Small working replacement of the third-party tile-map navigation package's RadiusMarker:
+// keeps where a range circle is shown; drawing it is visual only.
 using UnityEngine;
 
 public class RadiusMarker : MonoBehaviour

@@ -1,4 +1,5 @@
-// Stands in for the tile-map navigation package's SelectionIndicator: a marker that sits over the selected unit.
+// Small working replacement of the third-party tile-map navigation package's SelectionIndicator:
+// a marker that sits over the selected unit.
 using UnityEngine;
 
 public class SelectionIndicator : MonoBehaviour

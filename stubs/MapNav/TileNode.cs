@@ -1,4 +1,5 @@
-// Stands in for the tile-map navigation package's TileNode: one grid cell, its type, the units on it and its marker.
+// Small working replacement of the third-party tile-map navigation package's TileNode:
+// one grid cell, its type, the units on it and its marker.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -16,16 +16,19 @@ namespace Steamworks
             return true;
         }
         public static bool GetStat(string name, out int data) { Stats.TryGetValue(name, out data); return true; }
-        public static bool SetStat(string name, int data) { Stats[name] = data; return true; }
+        public static bool SetStat(string name, int data)
+        {
+            Stats[name] = data;
+            UnityEngine.Debug.Log("[platform stand-in] stat set: " + name + " = " + data);
+            return true;
+        }
     }
 
-    public struct GameOverlayActivated_t { public byte m_bActive; }
+    public struct GameOverlayActivated_t { }
 
     public sealed class Callback<T>
     {
         public delegate void DispatchDelegate(T param);
-        public static readonly List<DispatchDelegate> Registered = new List<DispatchDelegate>();
-        DispatchDelegate handler;
-        public static Callback<T> Create(DispatchDelegate func) { Registered.Add(func); return new Callback<T> { handler = func }; }
+        public static Callback<T> Create(DispatchDelegate func) { return new Callback<T>(); }
     }
 }

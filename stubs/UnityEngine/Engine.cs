@@ -21,7 +21,6 @@ namespace UnityEngine
         public static Action<string> SceneBuilder;
         /// <summary>Seconds of one frame.</summary>
         public static float FrameStep = 1f / 30f;
-        public static int FrameCount { get; private set; }
 
         internal static void Register(GameObject go) { objects.Add(go); }
         public static IEnumerable<GameObject> Objects() { return objects.ToArray(); }
@@ -67,7 +66,6 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.Advance(FrameStep);
-            FrameCount++;
             List<MonoBehaviour> live = new List<MonoBehaviour>();
             foreach (GameObject go in Objects())
                 if (!go.destroyed && go.activeInHierarchy)
@@ -97,7 +95,6 @@ namespace UnityEngine
 
         internal static void QueueInvoke(MonoBehaviour mb, string method, float delay) { invokes.Add((mb, method, Time.time + Math.Max(0f, delay))); }
         internal static void CancelInvoke(MonoBehaviour mb, string method) { invokes.RemoveAll(i => i.target == (object)mb && (method == null || i.method == method)); }
-        internal static bool IsInvoking(MonoBehaviour mb, string method) { return invokes.Exists(i => i.target == (object)mb && i.method == method); }
 
         internal static void QueueDestroy(Object obj, float time) { destroyQueue.Add((obj, time)); }
 
@@ -151,7 +148,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in Objects()) DestroyNow(go);
             objects.Clear(); destroyQueue.Clear(); invokes.Clear();
-            building = 0; pendingScene = null; FrameCount = 0;
+            building = 0; pendingScene = null;
             SceneManager.Clear();
             Time.Reset();
             Input.Clear();
@@ -179,7 +176,6 @@ namespace UnityEngine
             GameObject go = new GameObject(src.name);
             building--;
             go.tag = src.tag; go.layer = src.layer; go.activeSelf_ = src.activeSelf_;
-            go.sceneName = SceneManager.GetActiveScene().name;
             map[src] = go;
             if (src.transform is RectTransform srt)
             {
@@ -214,8 +210,7 @@ namespace UnityEngine
             for (Type t = src.GetType(); t != null && t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || f.DeclaringType.Assembly == typeof(Engine).Assembly && !f.IsPublic) continue;
-                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+                    if (f.IsNotSerialized || f.IsInitOnly || !f.IsPublic) continue;
                     f.SetValue(dst, CopyValue(f.GetValue(src), map));
                 }
         }

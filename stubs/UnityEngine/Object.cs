@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -28,7 +27,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Engine.QueueDestroy(obj, Time.time + t); }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -49,24 +47,17 @@ namespace UnityEngine
             return r.ToArray();
         }
 
-        public static Object Instantiate(Object original) { return Engine.Clone(original, null, null, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, null, null, parent); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Engine.Clone(original, position, rotation, parent); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, null, null, parent); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, position, rotation, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Engine.Clone(original, position, rotation, parent); }
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public enum PrimitiveType { Capsule, Cube, Plane }
 
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelf_ = true;
         internal bool persistent;
-        internal string sceneName;
         string goName;
 
         public override string name { get { return goName; } set { goName = value; } }
@@ -76,14 +67,12 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelf_; } }
         public bool activeInHierarchy { get { return activeSelf_ && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-        public Scene scene { get { return new Scene(persistent ? "DontDestroyOnLoad" : sceneName); } }
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
         public GameObject(string name, params Type[] components)
         {
             goName = name;
-            sceneName = SceneManager.GetActiveScene().name;
             bool rect = Array.IndexOf(components, typeof(RectTransform)) >= 0;
             transform = rect ? new RectTransform() : new Transform();
             transform.gameObject = this;
@@ -113,7 +102,6 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public T GetComponent<T>() { foreach (Component c in components) if (!c.destroyed && c is T t) return t; return default(T); }
-        public Component GetComponent(Type type) { foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c; return null; }
         public T[] GetComponents<T>() { List<T> r = new List<T>(); foreach (Component c in components) if (!c.destroyed && c is T t) r.Add(t); return r.ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { T[] all = GetComponentsInChildren<T>(includeInactive); return all.Length > 0 ? all[0] : default(T); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -146,23 +134,14 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) { foreach (GameObject go in Engine.Objects()) if (go.tag == tag && go.activeInHierarchy) return go; return null; }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> r = new List<GameObject>();
-            foreach (GameObject go in Engine.Objects()) if (go.tag == tag && go.activeInHierarchy) r.Add(go);
-            return r.ToArray();
-        }
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             GameObject go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
             go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
             switch (type)
             {
-                case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
-                case PrimitiveType.Capsule: case PrimitiveType.Cylinder: go.AddComponent<CapsuleCollider>(); break;
+                case PrimitiveType.Capsule: go.AddComponent<CapsuleCollider>(); break;
                 case PrimitiveType.Plane: go.AddComponent<BoxCollider>().size = new Vector3(10f, 0f, 10f); break;
                 default: go.AddComponent<BoxCollider>(); break;
             }
@@ -177,11 +156,8 @@ namespace UnityEngine
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public bool CompareTag(string t) { return gameObject.tag == t; }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
     }
 
     public class Behaviour : Component
@@ -195,9 +171,7 @@ namespace UnityEngine
         internal bool awoken, started;
 
         public void Invoke(string methodName, float time) { Engine.QueueInvoke(this, methodName, time); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
         public static void print(object message) { Debug.Log(message); }
     }
 
@@ -220,7 +194,6 @@ namespace UnityEngine
         public Transform parent { get { return parent_; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t.parent_ != null) t = t.parent_; return t; } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
         public Vector3 lossyScale { get { return parent_ == null ? localScale : Vector3.Scale(parent_.lossyScale, localScale); } }
@@ -235,7 +208,6 @@ namespace UnityEngine
             set { localRotation = parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
@@ -246,7 +218,6 @@ namespace UnityEngine
             Vector3 s = lossyScale, l = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(s.x == 0 ? 0 : l.x / s.x, s.y == 0 ? 0 : l.y / s.y, s.z == 0 ? 0 : l.z / s.z);
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
@@ -258,8 +229,6 @@ namespace UnityEngine
             if (worldPositionStays) { position = pos; rotation = rot; }
         }
         public void SetAsLastSibling() { if (parent_ != null) { parent_.children.Remove(this); parent_.children.Add(this); } }
-        public void SetAsFirstSibling() { if (parent_ != null) { parent_.children.Remove(this); parent_.children.Insert(0, this); } }
-        public int GetSiblingIndex() { return parent_ == null ? 0 : parent_.children.IndexOf(this); }
 
         public Transform Find(string n)
         {
@@ -274,16 +243,13 @@ namespace UnityEngine
             return t;
         }
 
-        public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 worldPosition) { Vector3 d = worldPosition - position; if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d); }
         public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
-        public void Rotate(Vector3 euler) { Rotate(euler.x, euler.y, euler.z); }
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-        public void Translate(Vector3 t) { position = position + rotation * t; }
     }
 }

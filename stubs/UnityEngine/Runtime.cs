@@ -10,21 +10,17 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float fixedTime { get { return time; } }
-        public static float fixedDeltaTime = 0.02f;
         public static float realtimeSinceStartup { get; private set; }
         public static float timeScale = 1f;
-        public static int frameCount { get { return Engine.FrameCount; } }
 
         internal static void Advance(float step)
         {
-            unscaledDeltaTime = step;
             deltaTime = step * timeScale;
             time += deltaTime;
             realtimeSinceStartup += step;
         }
-        internal static void Reset() { time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0f; timeScale = 1f; }
+        internal static void Reset() { time = deltaTime = realtimeSinceStartup = 0f; timeScale = 1f; }
     }
 
     public enum KeyCode
@@ -47,28 +43,22 @@ namespace UnityEngine
         JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9
     }
 
-    /// <summary>Keys, axes, mouse position and buttons as the host sets them for each frame.</summary>
+    /// <summary>Keys, mouse position and buttons as the host sets them for each frame; axes stay at rest.</summary>
     public static class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static Vector3 mousePosition;
 
         public static void Press(KeyCode k) { if (held.Add(k)) down.Add(k); }
         public static void Release(KeyCode k) { if (held.Remove(k)) up.Add(k); }
-        public static void SetAxis(string axis, float value) { axes[axis] = value; }
         internal static void EndFrame() { down.Clear(); up.Clear(); }
-        internal static void Clear() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); mousePosition = Vector3.zero; }
+        internal static void Clear() { held.Clear(); down.Clear(); up.Clear(); mousePosition = Vector3.zero; }
 
         public static bool GetKey(KeyCode k) { return held.Contains(k); }
         public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
-        public static bool GetMouseButton(int b) { return GetKey(KeyCode.Mouse0 + b); }
         public static bool GetMouseButtonDown(int b) { return GetKeyDown(KeyCode.Mouse0 + b); }
-        public static bool GetMouseButtonUp(int b) { return GetKeyUp(KeyCode.Mouse0 + b); }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
-        public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
+        public static float GetAxis(string axisName) { return 0f; }
     }
 
     public static class Debug
@@ -77,7 +67,6 @@ namespace UnityEngine
         public static event Action<string> LogWritten;
         static void Write(string line) { Console.WriteLine(line); LogWritten?.Invoke(line); }
         public static void Log(object message) { Write(message == null ? "Null" : message.ToString()); }
-        public static void LogWarning(object message) { Write("Warning: " + message); }
         public static void LogError(object message) { Write("Error: " + message); }
         public static void LogException(Exception e) { Write("Exception: " + e); }
     }
@@ -87,7 +76,6 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static int targetFrameRate = -1;
         public static string unityVersion { get { return "stand-in"; } }
-        public static bool isPlaying { get { return true; } }
         public static event Action Quitting;
         public static void Quit() { Quitting?.Invoke(); }
     }
@@ -117,7 +105,6 @@ namespace UnityEngine
     public static class QualitySettings
     {
         public static int masterTextureLimit;
-        public static int vSyncCount = 1;
     }
 
     public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
@@ -146,18 +133,12 @@ namespace UnityEngine
             }
             return null;
         }
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
     }
 
     public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2, DeferredShading = 3 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 }
 
 namespace UnityEngine.SceneManagement
@@ -169,7 +150,6 @@ namespace UnityEngine.SceneManagement
         readonly string sceneName;
         public Scene(string name) { sceneName = name; }
         public string name { get { return sceneName; } }
-        public bool IsValid() { return sceneName != null; }
         public static bool operator ==(Scene a, Scene b) { return a.sceneName == b.sceneName; }
         public static bool operator !=(Scene a, Scene b) { return a.sceneName != b.sceneName; }
         public override bool Equals(object o) { return o is Scene s && s == this; }
@@ -201,8 +181,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
         public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
     }
 
@@ -211,8 +189,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
         public void Invoke(T0 arg) { foreach (UnityAction<T0> c in calls.ToArray()) c(arg); }
     }
 }

@@ -15,10 +15,7 @@ namespace UnityEngine
     {
         public Shader shader;
         public Color color = Color.white;
-        public Texture mainTexture;
         public Material(Shader shader) { if (shader == null) throw new ArgumentNullException("shader"); this.shader = shader; name = shader.name; }
-        public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name; }
-        public void SetFloat(string property, float value) { }
     }
 
     public class Renderer : Component
@@ -26,12 +23,10 @@ namespace UnityEngine
         public bool enabled = true;
         Material mat;
         public Material material { get { return mat ?? (mat = new Material(Shader.Find("Standard"))); } set { mat = value; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
     public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
-    public class MeshFilter : Component { }
 
     public class Texture : Object { public virtual int width { get; protected set; } public virtual int height { get; protected set; } }
 
@@ -76,7 +71,6 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
@@ -85,7 +79,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float intensity = 1f;
-        public float range = 10f;
         public Color color = Color.white;
         public LightType type = LightType.Point;
     }
@@ -93,7 +86,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
         public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
 
         public static Camera main
@@ -127,15 +119,13 @@ namespace UnityEngine
         }
     }
 
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-
-    public class AnimationClip : Object { public float length = 1f; public WrapMode wrapMode; }
+    public class AnimationClip : Object { }
 
     public class AnimationState
     {
         public string name;
         public AnimationClip clip;
-        public float time, speed = 1f;
+        public float time;
         public bool enabled;
     }
 
@@ -143,12 +133,9 @@ namespace UnityEngine
     public class Animation : Behaviour, IEnumerable
     {
         public AnimationClip clip;
-        public bool playAutomatically = true;
-        public WrapMode wrapMode;
         public List<AnimationState> states = new List<AnimationState>();
         public string playing;
 
-        public bool isPlaying { get { return playing != null; } }
         public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
         public void AddClip(AnimationClip c, string newName) { states.Add(new AnimationState { name = newName, clip = c }); }
         public bool Play() { return Play(clip != null ? clip.name : states.Count > 0 ? states[0].name : null); }
@@ -162,7 +149,6 @@ namespace UnityEngine
             return true;
         }
         public void Stop() { playing = null; foreach (AnimationState s in states) s.enabled = false; }
-        public bool IsPlaying(string name) { return playing == name; }
         public IEnumerator GetEnumerator() { return states.GetEnumerator(); }
     }
 
@@ -172,28 +158,17 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
-    public class AudioClip : Object { public float length; }
+    public class AudioClip : Object { }
 
     /// <summary>Plays nothing; keeps what was asked so that a caller can be checked.</summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
-        public bool loop, playOnAwake = true, mute;
+        public float volume = 1f;
         public AudioClip lastPlayed;
-        public bool isPlaying { get { return false; } }
-        public void Play() { lastPlayed = clip; }
-        public void Stop() { }
-        public void PlayOneShot(AudioClip c) { lastPlayed = c; }
         public void PlayOneShot(AudioClip c, float volumeScale) { lastPlayed = c; }
     }
 
-    public class ParticleSystem : Component
-    {
-        public bool isPlaying;
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-    }
+    public class ParticleSystem : Component { }
 
     // ---- Physics: axis-aligned boxes in world space.
 
@@ -201,15 +176,12 @@ namespace UnityEngine
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float d) { return origin + direction * d; }
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public struct LayerMask
@@ -217,13 +189,11 @@ namespace UnityEngine
         public int value;
         public static implicit operator int(LayerMask m) { return m.value; }
         public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-        public static int NameToLayer(string name) { return name == "Default" ? 0 : name == "Ignore Raycast" ? 2 : name == "UI" ? 5 : -1; }
     }
 
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
         internal virtual Vector3 Extents { get { return new Vector3(0.5f, 0.5f, 0.5f); } }
         internal virtual Vector3 Center { get { return Vector3.zero; } }
         public Bounds bounds
@@ -242,19 +212,12 @@ namespace UnityEngine
         internal override Vector3 Extents { get { return size * 0.5f; } }
         internal override Vector3 Center { get { return center; } }
     }
-    public class SphereCollider : Collider
-    {
-        public Vector3 center; public float radius = 0.5f;
-        internal override Vector3 Extents { get { return new Vector3(radius, radius, radius); } }
-        internal override Vector3 Center { get { return center; } }
-    }
     public class CapsuleCollider : Collider
     {
         public Vector3 center; public float radius = 0.5f, height = 2f;
         internal override Vector3 Extents { get { return new Vector3(radius, height * 0.5f, radius); } }
         internal override Vector3 Center { get { return center; } }
     }
-    public class MeshCollider : Collider { }
 
     public struct Bounds
     {
@@ -288,7 +251,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
 
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
@@ -299,7 +261,7 @@ namespace UnityEngine
                 foreach (Collider c in go.GetComponents<Collider>())
                     // As in the engine, a collider that the ray starts inside is not hit.
                     if (c.enabled && !c.bounds.Contains(ray.origin) && c.bounds.IntersectRay(ray, out float d) && d <= maxDistance)
-                        hits.Add(new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) });
+                        hits.Add(new RaycastHit { collider = c, distance = d });
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
@@ -314,10 +276,6 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask);
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(new Ray(origin, direction), out RaycastHit hit, maxDistance, layerMask);
         }
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
         {

@@ -10,8 +10,6 @@ namespace UnityEngine
         public Vector2 anchoredPosition;
         public Rect rect { get { return new Rect(-sizeDelta.x * 0.5f, -sizeDelta.y * 0.5f, sizeDelta.x, sizeDelta.y); } }
     }
-
-    public class Font : Object { }
 }
 
 namespace UnityEngine.UI
@@ -19,24 +17,17 @@ namespace UnityEngine.UI
     public class Graphic : Behaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
     }
 
     public class Text : Graphic
     {
         public string text = "";
-        public Font font;
-        public int fontSize = 14;
-        public bool supportRichText = true;
     }
 
     public class Image : Graphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
     }
-
-    public class RawImage : Graphic { public Texture texture; }
 
     public struct ColorBlock
     {
@@ -56,8 +47,7 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
         public ColorBlock colors = ColorBlock.defaultColorBlock;
-        public Graphic targetGraphic;
-        public virtual void Select() { EventSystems.EventSystem.selected = gameObject; }
+        public virtual void Select() { }
     }
 
     public class Button : Selectable
@@ -80,9 +70,7 @@ namespace UnityEngine.UI
     {
         static InputField focused;
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
         public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
         public Text textComponent;
         string value = "";
         public bool isFocused { get { return focused == this && isActiveAndEnabled; } }
@@ -92,13 +80,11 @@ namespace UnityEngine.UI
             set { string v = value ?? ""; if (v == this.value) return; this.value = v; if (textComponent != null) textComponent.text = v; onValueChanged.Invoke(v); }
         }
         public void ActivateInputField() { focused = this; }
-        public void DeactivateInputField() { if (focused == this) focused = null; }
         public override void Select() { base.Select(); focused = this; }
         public void OnPointerClick(EventSystems.PointerEventData eventData) { Select(); }
     }
 
     public class Canvas : Behaviour { }
-    public class CanvasScaler : Behaviour { }
     public class GraphicRaycaster : Behaviour { }
 }
 
@@ -107,9 +93,6 @@ namespace UnityEngine.EventSystems
     public class BaseEventData { }
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
-        public InputButton button;
-        public Vector2 position;
         public GameObject pointerPress;
     }
     public interface IEventSystemHandler { }
@@ -128,10 +111,5 @@ namespace UnityEngine.EventSystems
         public void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
     }
 
-    public class EventSystem : Behaviour
-    {
-        internal static GameObject selected;
-        public static EventSystem current { get { return Object.FindObjectOfType<EventSystem>(); } }
-        public GameObject currentSelectedGameObject { get { return selected; } }
-    }
+    public class EventSystem : Behaviour { }
 }
