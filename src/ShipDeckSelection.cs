@@ -36,10 +36,6 @@ public class ShipDeckSelection : MonoBehaviour
     /// </summary>
     void SelectMarine(int index)
     {
-        if (marineRoster.Length == 0)
-        {
-            return;
-        }
         marineRosterIndex = (index + marineRoster.Length) % marineRoster.Length;
         Unit marine = marineRoster[marineRosterIndex];
         UnitClass uc = marine.GetComponent<UnitClass>();
