@@ -398,7 +398,7 @@ public static partial class Scenes
             uc.isRobot = n[14] == 1;
             ec.weaponFireSFX1 = TacClip(f[1] + "_Fire");
             ec.moveSFX1 = ec.moveSFX2 = ec.moveSFX3 = ec.moveSFX4 = TacClip(f[1] + "_Step");
-            ec.hitDamageSFX1 = TacClip(f[1] + "_Hit");
+            ec.hitDamageSFX1 = ec.hitDamageSFX2 = ec.hitDamageSFX3 = ec.hitDamageSFX4 = TacClip(f[1] + "_Hit");
 
             // The first child carries the body renderer that targeting reads as "seen": a MeshRenderer, or for the
             // Ripsaw the skeleton's SkinnedMeshRenderer.

@@ -33,6 +33,7 @@ public class AmmoBarTween : MonoBehaviour {
 	private Color yellowColor = new Vector4(1.0f, 1.0f, 0.0f, 1.0f);
 	private Color orangeColor = new Vector4(1.0f, 0.5f, 0.0f, 1.0f);
 	private Color redColor = new Vector4(1.0f, 0.0f, 0.0f, 1.0f);
+	private Color fullColor;
 
 	// fill bar visible dimension buffers
 	int horizontalFillBarInsetBuffer = -8;
@@ -56,6 +57,7 @@ public class AmmoBarTween : MonoBehaviour {
 		lastAmmoFillWidth = 1.00f;
 
 		ammoFillImage = this.gameObject.GetComponent<Image>();
+		fullColor = ammoFillImage.color;
 
 		UpdateBar();
 		TweenFill(currentAmmoFillWidth);
@@ -68,8 +70,8 @@ public class AmmoBarTween : MonoBehaviour {
 			UpdateBar();
 		}
 
-		// fill bar if needed
-		if (lastAmmoFillWidth < currentAmmoFillWidth + fillWidthTolerance) {
+		// fill bar if needed, whatever the size of the change
+		if (lastAmmoFillWidth != currentAmmoFillWidth) {
 			// t = 4 × deltaTime, so at 60 fps each frame closes about 6.7% of the remaining gap.
 			float tween = Mathf.Lerp(lastAmmoFillWidth, currentAmmoFillWidth, lerpSpeed * Time.deltaTime);
 			TweenFill(tween);
@@ -128,6 +130,8 @@ public class AmmoBarTween : MonoBehaviour {
 			ammoFillImage.color = orangeColor;
 		} else if (tweenWidth <= redThreshold) {
 			ammoFillImage.color = redColor;
+		} else {
+			ammoFillImage.color = fullColor;
 		}
 	}
 }

@@ -5,9 +5,8 @@ public class ArmourManager : MonoBehaviour
     // The worn pieces: children named "<callsign>(Clone)", each with its ArmorLoadout (SaveManager cuts the name
     // at "(").
     public GameObject currentHEAD, currentTORSO, currentARMS, currentLEGS, currentPACK;
-    // There is no torso tint; the save writes the head tint for the chest.
-    public Color tintColourHead = Color.white, tintColourArms = Color.white, tintColourLegs = Color.white,
-        tintColourPack = Color.white;
+    public Color tintColourHead = Color.white, tintColourTorso = Color.white, tintColourArms = Color.white,
+        tintColourLegs = Color.white, tintColourPack = Color.white;
 
     static string[] pieceNames = { "Helmet", "Chestplate", "Vambraces", "Leggings", "Pack" };
     const int piecesPerTier = 25;

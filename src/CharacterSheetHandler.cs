@@ -458,7 +458,7 @@ public class CharacterSheetHandler : MonoBehaviour
         switch (marineClass)
         {
             case Unit.MarineClass.Leader:
-                description = "<color=" + TextCodes.leaderClassColorHex + ">Flak Cannon" + System.Environment.NewLine + " Tier 1]</color>" + System.Environment.NewLine + System.Environment.NewLine + "Ranged attacks penetrate target armor by " + (-1).ToString() + ".";
+                description = "<color=" + TextCodes.leaderClassColorHex + ">Flak Cannon" + System.Environment.NewLine + " [Tier 1]</color>" + System.Environment.NewLine + System.Environment.NewLine + "Ranged attacks penetrate target armor by " + (-1).ToString() + ".";
                 break;
             case Unit.MarineClass.Scout:
                 description = "<color=" + TextCodes.scoutClassColorHex + ">Scoped" + System.Environment.NewLine + " [Tier 1]</color>" + System.Environment.NewLine + System.Environment.NewLine + "Ranged attacks gain an extra " + 15.ToString() + "% chance to hit.";

@@ -115,6 +115,11 @@ public class DeveloperConsole : FileManager
         moddingManager = GameObject.Find("_ModdingManager").GetComponent<ModdingManager>();
     }
 
+    private void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
     public void PrintText(string textToPrint)
     {
         outputText.text = outputText.text + System.Environment.NewLine + "<color=cyan>></color>" + textToPrint;
@@ -160,7 +165,7 @@ public class DeveloperConsole : FileManager
             inputChangeCount = -1;
         }
 
-        if (inputChangeCount % 2 == 0)
+        if (inputChangeCount % 2 == 0 && inputField.text.Length > 0)
         {
             string t = inputField.text;
             t = t.Remove(t.Length - 1, 1);
@@ -1011,7 +1016,7 @@ public class DeveloperConsole : FileManager
 
         for (int c = 0; c < cards.Length; c++)
         {
-            if (AreMatching(cards[c], currentRank))
+            if (cards[c] != -1 && AreMatching(cards[c], currentRank))
             {
                 match = cards[c];
                 cards[c] = -1;
@@ -1422,6 +1427,8 @@ public class DeveloperConsole : FileManager
     {
         if (SceneManager.GetActiveScene().name == "mainMenu")
         {
+            // A poll still pending from another scene would open a second dialog.
+            CancelInvoke("DetectSaveFileCorrupted");
             saveFileCorruptedDialogBox = Instantiate(saveFileCorruptedDialogBoxPrefab);
             saveFileCorruptedDialogBox.transform.SetParent(GameObject.Find("Canvas").transform);
             saveFileCorruptedDialogBox.transform.localPosition = new Vector3(0f, 0f, 0f);

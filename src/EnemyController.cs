@@ -779,7 +779,7 @@ public class EnemyController : MonoBehaviour
                     target.TriggerWillDamageReductionDialogue(damage);
             }
             // WILLPOWER ONLY DAMAGE REDUCTION END
-            target.TriggerMarineDamageDialogue(damage, weaponDamageType);
+            target.TriggerMarineDamageDialogue(damage, ec.weaponDamageType);
             // One point of armour integrity is lost on every hit that reaches here, even when
             // damage is 0.
             target.gameObject.GetComponent<UnitClass>().ModArmor(-1);
@@ -841,7 +841,7 @@ public class EnemyController : MonoBehaviour
                     target.TriggerWillDamageReductionDialogue(damage);
             }
             // WILLPOWER ONLY DAMAGE REDUCTION END
-            target.TriggerMarineDamageDialogue(damage, weaponDamageType);
+            target.TriggerMarineDamageDialogue(damage, ec.weaponDamageType);
             // Armour integrity drops by one per hit regardless of the damage dealt.
             target.gameObject.GetComponent<UnitClass>().ModArmor(-1);
             target.ModHealth(-1 * damage);
@@ -952,13 +952,13 @@ public class EnemyController : MonoBehaviour
                 GetComponent<AudioSource>().PlayOneShot(hitDamageSFX1, gm.GetSFXVolume());
                 break;
             case 1:
-                GetComponent<AudioSource>().PlayOneShot(hitDamageSFX1, gm.GetSFXVolume());
+                GetComponent<AudioSource>().PlayOneShot(hitDamageSFX2, gm.GetSFXVolume());
                 break;
             case 2:
-                GetComponent<AudioSource>().PlayOneShot(hitDamageSFX1, gm.GetSFXVolume());
+                GetComponent<AudioSource>().PlayOneShot(hitDamageSFX3, gm.GetSFXVolume());
                 break;
             case 3:
-                GetComponent<AudioSource>().PlayOneShot(hitDamageSFX1, gm.GetSFXVolume());
+                GetComponent<AudioSource>().PlayOneShot(hitDamageSFX4, gm.GetSFXVolume());
                 break;
         }
     }

@@ -295,8 +295,10 @@ public class FileManager : MonoBehaviour {
 	protected void AppendAllText(string filePath, string contents) {
 		if (filePath == GetSaveFileCompletePath()) {
 			// Appending to the cache keeps it equal to the file only if the cache already held the
-			// full file; an empty cache gains just the appended text.
-			currentContents += contents;
+			// full file; an empty cache stays empty, so the next read goes to the disk.
+			if (currentContents.Length != 0) {
+				currentContents += contents;
+			}
 			File.AppendAllText(filePath, contents);
 		}
 		else {
@@ -338,6 +340,7 @@ public class FileManager : MonoBehaviour {
 			File.Delete(GetSavePath() + (invalidFilePrepend + saveFileNameBackup));
 			File.Move((GetSavePath() + saveFileName), (GetSavePath() + (invalidFilePrepend + saveFileName)));
 			File.Move((GetSavePath() + saveFileNameBackup), (GetSavePath() + (invalidFilePrepend + saveFileNameBackup)));
+			currentContents = string.Empty;
 		}
 		else
 		{
@@ -379,7 +382,7 @@ public class FileManager : MonoBehaviour {
 	
 	public bool SaveFileExists() {
 		// HACK For some reason this kept playing up on MacOSX releases.
-		saveFilePath = gameSavePath + saveFileName;
+		saveFilePath = GetSavePath() + saveFileName;
 		
 		if (gameSavePath.Length == 0) {
 			gameSavePath = GetSavePath();

@@ -1728,7 +1728,7 @@ public class GameController: TMNController
                 wingItChance = modifiers[(int)TalentClass.Modifiers.WingItChance];
                 if (wingItChance != 0)
                 {
-                    if (wingItChance >= UnityEngine.Random.Range(0, 100))
+                    if (wingItChance > UnityEngine.Random.Range(0, 100))
                     {
                         units[0][i].ModAttack(1);
                         dm.MarineWingItDialogue(units[0][i].transform);
@@ -1839,7 +1839,7 @@ public class GameController: TMNController
             //reset stacking modifiers right here...hardened exoshell updates as well
             modifiers = TalentManager.GetTalentModifiers(units[0][i]);
 
-            //+1 Armor per Turn, capped at +2. Hardened Exosuit
+            //Armor per Turn, capped at the talent's maximum rating (+2 up to 4 on the sheet). Hardened Exosuit
             hardenedExoshell = modifiers[(int)TalentClass.Modifiers.HardenedExoshell];
             hardenedExoshellMax = modifiers[(int)TalentClass.Modifiers.HardenedExoshellMax];
 
@@ -1942,8 +1942,9 @@ public class GameController: TMNController
         return ammoFill.GetComponent<AmmoBarTween>().HaveAmmoToFire(ammoCost);
     }
 
-    private void SelectedUnitFireWeapon(Unit currentTarget)
+    private bool SelectedUnitFireWeapon(Unit currentTarget)
     {
+        bool fired = false;
         if (selectedUnit.GetComponent<Unit>().currAttacks > 0)
         {
             WeaponLoadout wl = selectedUnit.GetComponent<WeaponLoadout>();
@@ -1955,6 +1956,7 @@ public class GameController: TMNController
                 PreSelectedUnitAttack();
                 selectedUnit.GetComponent<Unit>().FireWeapon(currentTarget);
                 Invoke("TweenShrinkAmmoFill", 0.7f);
+                fired = true;
 
 
                 GameObject closestWitness = null;
@@ -1992,6 +1994,7 @@ public class GameController: TMNController
             selectedUnit.ReturnToIdleAnimationState();
         }
         GetCameraMove().DelayedDisableActionCam();
+        return fired;
     }
 
 
@@ -2633,7 +2636,7 @@ public class GameController: TMNController
                     ResetTargetingInfo();
                     Invoke("ReleaseActionLock", 2f);
 
-                    SelectedUnitFireWeapon(currentTarget);
+                    bool fired = SelectedUnitFireWeapon(currentTarget);
 
                     FlagAsNeutralState();
                     tacticalElementControl.GetComponent<TacticalElementControl>().HideTacticalElementPanel();
@@ -2641,7 +2644,7 @@ public class GameController: TMNController
                     int[] modifiers = TalentManager.GetTalentModifiers(selectedUnit);
                     int painter = modifiers[44];
 
-                    if (painter != 0)
+                    if (painter != 0 && fired)
                     {
                         ExecuteTargetPainting();
                     }

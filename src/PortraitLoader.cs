@@ -136,9 +136,11 @@ public class PortraitLoader : MonoBehaviour {
 		Rect restRect;
 
 		for (int i = 0; i < importedPNGs.Length; i++) {
-			restRect = new Rect(0, 0, importedPNGs[i].width, importedPNGs[i].height);
-			Sprite sprite = Sprite.Create(importedPNGs[i], restRect, new Vector2(0, 0), 1.0f);
-			sprites[i] = sprite;
+			if (importedPNGs[i] != null) {
+				restRect = new Rect(0, 0, importedPNGs[i].width, importedPNGs[i].height);
+				Sprite sprite = Sprite.Create(importedPNGs[i], restRect, new Vector2(0, 0), 1.0f);
+				sprites[i] = sprite;
+			}
 		}
 
 		GameObject resourceLoaderObject = GameObject.Find("_ResourceLoader");

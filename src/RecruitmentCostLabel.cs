@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Writes GAME_MAIN's recruit cost into the label every frame. It keeps searching for GAME_MAIN
-/// while it is missing.
+/// while it is missing, and leaves the label as it is until then.
 /// </summary>
 public class RecruitmentCostLabel : MonoBehaviour {
 	GameObject gameMainObject;
@@ -23,7 +23,9 @@ public class RecruitmentCostLabel : MonoBehaviour {
 			InitializeGameMain();
 		}
 
-		UpdateRecruitmentCostLabel();
+		if (gameMain) {
+			UpdateRecruitmentCostLabel();
+		}
 	}
 
 	void InitializeGameMain() {

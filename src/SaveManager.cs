@@ -607,8 +607,9 @@ public class SaveManager : FileManager {
 		ArmourManager m;
 		// Each record is "marine j", then the stats in a fixed order, the eight talent lines, the
 		// counters, the three abilities, unitActionSize marineAction lines, and five 6-line armour
-		// blocks. LoadMarineData depends on this exact order and length.
-		for (int j = 0; j < MarineCount; j++) {
+		// blocks. LoadMarineData depends on this exact order and length. Every unit is visited, so
+		// the dead ones skipped leave exactly MarineCount records.
+		for (int j = 0; j < gc.units[0].Count; j++) {
 			u = gc.units[0][j].GetComponent<Unit>();
 			if (u.playerUnitIsDead == false)
 			{
@@ -704,7 +705,7 @@ public class SaveManager : FileManager {
 					armorType = "chest";
 					armorName = GetArmorStringFromArmorName(m.currentTORSO.name);
 					armorCallsign = m.currentTORSO.GetComponent<ArmorLoadout>().callsign;
-					sb.Append(GetArmorStringToFile(armorType, armorName, armorCallsign, m.tintColourHead));
+					sb.Append(GetArmorStringToFile(armorType, armorName, armorCallsign, m.tintColourTorso));
 
 					armorType = "arms";
 					armorName = GetArmorStringFromArmorName(m.currentARMS.name);
@@ -1183,9 +1184,9 @@ public class SaveManager : FileManager {
         seed = GetIntValueFromString(lines[index]);
         mazeRoom = new int[mazeDimension, mazeDimension];
 
-        // The level type is read from the seed line too. The following index++ only skips over the
-        // LevelDataType line.
-        levelType = GetIntValueFromString(lines[index]);
+        // The level type is read from the LevelDataType line after the seed. The following index++
+        // skips over it.
+        levelType = GetIntValueFromString(lines[index + 1]);
         index++;
         for (int i = 0; i < mazeDimension; i++)
         {
@@ -1332,7 +1333,7 @@ public class SaveManager : FileManager {
             string filePath = ReadAllText(gameSavePath + saveFileName);
             lines = filePath.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
             int lineIndex = GetLineOfKeyFromLines(lines, key);
-            lines[lineIndex] = key + value;
+            lines[lineIndex] = key + " " + value;
 
             StringBuilder sb = new StringBuilder();
 
@@ -1617,7 +1618,8 @@ public class SaveManager : FileManager {
     {
         if (SaveFileInUse())
         {
-            Invoke("LoadMarineRelationshipData", saveFileInUseRetryDelay);
+            Invoke("DeleteSaveFile", saveFileInUseRetryDelay);
+            return;
         }
         File.Delete(gameSavePath + saveFileName);
     }

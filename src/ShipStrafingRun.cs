@@ -29,7 +29,7 @@ public class ShipStrafingRun : MonoBehaviour
 	{
 		// Hidden waypoint object; its position is used as an offset for the approach and flipped
 		// to make the exit point.
-		originalPosition = GameObject.CreatePrimitive(PrimitiveType.Capsule);
+		originalPosition = new GameObject();
 		originalPosition.transform.position = new Vector3(16.0f, targetElevation, 16.0f);
 
         gc = GameObject.Find("GAME_MAIN").GetComponent<GameController>();

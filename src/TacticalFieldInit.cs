@@ -19,6 +19,10 @@ public class TacticalFieldInit : MonoBehaviour {
         SceneManager.sceneLoaded += LevelLoadSave;
     }
 
+    private void OnDestroy() {
+        SceneManager.sceneLoaded -= LevelLoadSave;
+    }
+
     private void LevelLoadSave(Scene newScene, LoadSceneMode newLoadSceneMode) {
         // Polls every saveDelay (about one frame at 60 fps) until both flags are set. There is no
         // retry limit.
@@ -37,7 +41,7 @@ public class TacticalFieldInit : MonoBehaviour {
     
     // This is done to allow any map objects that hide/vanish based on player interaction to run before finally saving the new current position.
     private void SaveTacticalFieldToFile() {
-        // In any other scene nothing is saved and the handler stays subscribed.
+        // In any other scene nothing is saved and the handler stays subscribed until this object goes.
         if(SceneManager.GetActiveScene() == SceneManager.GetSceneByName("squareTileShipInterior")) {
             sm.LoadMarineRelationshipData();
             // A further frame passes after the relationship data loads, before the field is

@@ -771,11 +771,6 @@ public class UnitAbilities : MonoBehaviour
             damageDealt = gc.GetCappedAoeDamage(dam + damageBonus, t.health);
             t.ModHealth(damageDealt);
             t.TriggerMarineDamageDialogue(-1*damageDealt, 0);
-        }
-
-        // Only the last target in the list plays the hit animation.
-        if (t != null)
-        {
             t.gameObject.GetComponent<EnemyController>().TriggerHitAnimation();
         }
         if (damageBonus != 0)

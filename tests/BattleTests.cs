@@ -243,6 +243,10 @@ public class BattleTests
 
             GC.ammoFill.GetComponent<AmmoBarTween>().totalAmmoCount = 200;
             m.SetAttack(0);
+            // A painter who cannot fire paints nothing: the squad, sure to hit, holds its fire.
+            m.marineClass = (int)Unit.MarineClass.Engineer;
+            m.GetComponent<TalentManager>().talentList[7].talentTaken = true;
+            foreach (Unit u in GC.units[0]) u.GetComponent<UnitClass>().weaponAccuracyMod = 100;
             game.Run("click CycleTargetButton", "wait 1", "click AttackButton", "wait 1");
             Assert.Equal(4, e.health);
             Assert.Contains(game.Log, l => l.EndsWith("No Attacks left!"));

@@ -56,6 +56,9 @@ public class ConsoleTests
             Assert.Equal(1280, Screen.width);
             Cmd(game, "setres wide 600");
             Assert.EndsWith("Window resolution set to 0, 600", Output);
+            // A cleared card matches nothing, so most hands clear within their ten turns.
+            Cmd(game, "runshs");
+            Assert.InRange(int.Parse(Regex.Match(Output, @"Successes: (\d+)/50000").Groups[1].Value), 25000, 40000);
             Assert.Empty(game.Faults);
         }
     }

@@ -43,6 +43,12 @@ public class EngineScriptTests
         Assert.Equal(Color.red, bar.GetComponent<Image>().color);
         Assert.True(bar.GetComponent<RectTransform>().sizeDelta.x < Screen.width * 0.3f * 0.25f);
         Assert.False(bar.HaveAmmoToFire(41));
+
+        // A refill takes the warning colour away; a drop of more than half the bar still shrinks it.
+        bar.TweenFullAmmoBar(); GameHost.Frames(60);
+        Assert.Equal(Color.white, bar.GetComponent<Image>().color);
+        bar.TweenAmmoBar(50); GameHost.Frames(60);
+        Assert.True(bar.GetComponent<RectTransform>().sizeDelta.x < Screen.width * 0.3f * 0.3f);
     }
 
     [Fact]

@@ -185,7 +185,9 @@ public class MissionEndTests
             Assert.Equal("1", Column(gc, "Planet Cleared"));
             Assert.Equal("MissionStatus1 1", Saved(game, "MissionStatus1"));
 
-            game.Run("wait 2.5", "click PlayerWinContinueButton", "wait 3");
+            game.Run("wait 2.5", "click PlayerWinContinueButton");
+            Assert.Equal("LevelNumber 0", Saved(game, "LevelNumber"));
+            game.Run("wait 3");
             Assert.Equal("shipInteriorView", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Equal("MissionStatus1 1", Saved(game, "MissionStatus1"));
             Assert.Equal("InTacticalField 0", Saved(game, "InTacticalField"));

@@ -111,7 +111,7 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (Transform child in go.transform) DestroyNow(child.gameObject);
-                foreach (Component c in go.components) { c.destroyed = true; if (c is MonoBehaviour mb) CancelInvoke(mb, null); }
+                foreach (Component c in go.components) { c.destroyed = true; if (c is MonoBehaviour mb) Destroyed(mb); }
                 go.destroyed = true;
                 if (go.transform.parent_ != null) go.transform.parent_.children.Remove(go.transform);
                 objects.Remove(go);
@@ -120,9 +120,16 @@ namespace UnityEngine
             {
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
-                if (c is MonoBehaviour mb) CancelInvoke(mb, null);
+                if (c is MonoBehaviour mb) Destroyed(mb);
             }
             else obj.destroyed = true;
+        }
+
+        /// <summary>A destroyed behaviour's Invokes go, and OnDestroy runs where it had woken.</summary>
+        static void Destroyed(MonoBehaviour mb)
+        {
+            CancelInvoke(mb, null);
+            if (mb.awoken) Send(mb, "OnDestroy");
         }
 
         internal static void RequestScene(string name) { pendingScene = name; }
