@@ -77,7 +77,7 @@ public class SidePanelController : MonoBehaviour {
 					{
 						sidePanels[i].SetActive(true);
 					}
-					sidePanelsUnitInfoPanelUITargetFollow[i].target = gc.units[0][i].gameObject; 
+					sidePanelsUnitInfoPanelUITargetFollow[i].target = gc.units[Constants.PLAYER][i].gameObject; 
 					sideUnitInfoPanelUI[i].targetFollow = sidePanelsUnitInfoPanelUITargetFollow[i];
 					sideUnitInfoPanelUI[i].UpdatePanel();
 				}
@@ -94,9 +94,9 @@ public class SidePanelController : MonoBehaviour {
 		// -1 means no panel is highlighted when the unit is not in the player list.
 		selectedMarineIndex = -1;
 		
-		for(int i = 0; i < gc.units[0].Count; ++i)
+		for(int i = 0; i < gc.units[Constants.PLAYER].Count; ++i)
 		{
-			if(selectedUnit == gc.units[0][i])
+			if(selectedUnit == gc.units[Constants.PLAYER][i])
 			{
 				selectedMarineIndex = i;
 				break;
