@@ -10,7 +10,7 @@ public class SidePanelMouseInteraction : MonoBehaviour, IPointerClickHandler
 
 	void Start()
 	{
-		gc = GameObject.Find("GAME_MAIN").GetComponent<GameController>() as GameController;
+		gc = GameObject.Find("GAME_MAIN").GetComponent<GameController>();
 	}
 
 	public void OnPointerClick(PointerEventData eventData)

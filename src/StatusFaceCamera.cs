@@ -21,7 +21,7 @@ public class StatusFaceCamera : MonoBehaviour
         targetWasNull = true;
 
         // Find the text mesh once here instead of in Update(), where it was not reliably found.
-        textMesh = GameObject.Find("StatusEffectFloater").GetComponent<TextMesh>() as TextMesh;
+        textMesh = GameObject.Find("StatusEffectFloater").GetComponent<TextMesh>();
     }
 
     void Update()
