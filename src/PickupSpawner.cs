@@ -31,7 +31,7 @@ public class PickupSpawner : MonoBehaviour
         GameObject pickup;
         if (prefab != null)
         {
-            pickup = (GameObject)Instantiate(prefab, position, Quaternion.identity);
+            pickup = Instantiate(prefab, position, Quaternion.identity);
         }
         else
         {

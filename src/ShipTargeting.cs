@@ -35,7 +35,7 @@ public class ShipTargeting : MonoBehaviour {
     {
         // Replaces the prefab reference with the scene copy; later audio and strafe calls go to
         // the copy.
-        delhi = (GameObject)Instantiate(delhi, delhi.transform.position, Quaternion.identity);
+        delhi = Instantiate(delhi, delhi.transform.position, Quaternion.identity);
         ssr = delhi.GetComponent<ShipStrafingRun>();
 
         // Delayed so GAME_MAIN has set shipAmmo before the counter is drawn.
