@@ -93,7 +93,7 @@ public class AmmoBarTween : MonoBehaviour {
 
 		totalAmmoCount = currentAmmoCount;
 		// Fill fraction: 150 of 200 rounds gives 0.75. maxAmmoCount must not be zero.
-		currentAmmoFillWidth = (float)totalAmmoCount/(float)maxAmmoCount;
+		currentAmmoFillWidth = (float)totalAmmoCount/maxAmmoCount;
     }
 
     public void TweenFullAmmoBar() {
@@ -109,7 +109,7 @@ public class AmmoBarTween : MonoBehaviour {
 			totalAmmoCount = totalAmmoCount + 20;
 		}
 
-		currentAmmoFillWidth = (float)totalAmmoCount/(float)maxAmmoCount;
+		currentAmmoFillWidth = (float)totalAmmoCount/maxAmmoCount;
 	}
 
     public bool HaveAmmoToFire(int ammoCost) {
