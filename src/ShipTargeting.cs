@@ -67,7 +67,7 @@ public class ShipTargeting : MonoBehaviour {
                 gameMain = GameObject.Find("GAME_MAIN").GetComponent<GAME_MAIN>();
             }
 
-            var sync = gc.ammoFill.GetComponent<AmmoBarTween>();
+            var ammoBarTween = gc.ammoFill.GetComponent<AmmoBarTween>();
             if (gameMain.shipAmmo > 0)
             {
                 if (gc.HaveAmmoToFire(strafeAmmoRequirement)) // Your marine does have the required amount of ammo to fire!
@@ -76,7 +76,7 @@ public class ShipTargeting : MonoBehaviour {
                     // update below shows the new count.
                     --gameMain.shipAmmo;
                     gameMain.ModScore(GAME_MAIN.PlayerScoreRatings.SpaceStrikes, 1);
-                    sync.totalAmmoCount -= strafeAmmoRequirement;
+                    ammoBarTween.totalAmmoCount -= strafeAmmoRequirement;
                     gc.TweenShrinkAmmoFill();
                     target = newTarget;
                     ssr.StrafeTarget(target);
