@@ -253,10 +253,10 @@ public class ShipStrafingRun : MonoBehaviour
 	void RotateTowardTarget()
 	{
 		// RotateTowards turns at most the step in radians per frame, so the ship banks gradually.
-		var tarRot = target.transform.position - transform.position;
+		var targetDirection = target.transform.position - transform.position;
 		float step = strafingRotationSpeed * Time.deltaTime;
 		
-		Vector3 newDir = Vector3.RotateTowards(transform.forward, tarRot, step, 0.0f);
+		Vector3 newDir = Vector3.RotateTowards(transform.forward, targetDirection, step, 0.0f);
 		transform.rotation = Quaternion.LookRotation(newDir);
 	}
 	
