@@ -56,12 +56,12 @@ public class ShipResources : MonoBehaviour
 
     public void RenderShieldPips()
     {
-        string str = string.Empty;
+        string pips = string.Empty;
         for (int i = 1; i <= shieldPips; i++)
         {
-            str += "/";
+            pips += "/";
         }
-        textMesh.text = str;
+        textMesh.text = pips;
     }
 
     public bool IsBoardable()
