@@ -69,7 +69,6 @@ public class SystemListController : MonoBehaviour {
     public float CalculateWarpTime() {
         float distanceToTarget = Mathf.Abs(Vector3.Distance(universeController.playerShip.transform.position, universeController.GetTargetSystemPosition()));
         // A fixed 4 s plus distance at 2800 units per second: a 5600-unit trip takes 4 + 2 = 6 s.
-        float calculatedWarpTime = 4.0f + (distanceToTarget / warpSpeed);
-        return calculatedWarpTime;
+        return 4.0f + (distanceToTarget / warpSpeed);
     }
 }
