@@ -24,7 +24,7 @@ public class TacticalElementControl : MonoBehaviour {
 	public TacticalState state;
 
     void Start () {
-        state = 0;
+        state = TacticalState.Neutral;
         gameController = gameMain.GetComponent<GameController>();
         HideTacticalElementPanel();
 	}
