@@ -32,7 +32,7 @@ public class ActiveTalentTooltips : MonoBehaviour
             else
             {
                 // talentList index i holds talent (i + 1) of the class's block of eight, as CharacterSheetHandler assigns them.
-                string talentName = ((TalentManager.MarineTalents)(talentIndex + 1 + 8 * marine.marineClass)).ToString();
+                string talentName = ((TalentManager.MarineTalents)(talentIndex + 1 + TalentManager.talentSlots * marine.marineClass)).ToString();
                 talentTooltipTexts[i].text = System.Text.RegularExpressions.Regex.Replace(talentName, "(?<=[a-z])([A-Z])", " $1");
                 talentTooltipTexts[i].enabled = true;
             }
