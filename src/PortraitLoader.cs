@@ -89,7 +89,7 @@ public class PortraitLoader : MonoBehaviour {
 	void LoadPNGSIntoPortraits() {
 		sprites = new Sprite[importedPNGs.Length];
 
-		Rect restRect;
+		Rect spriteRect;
 
 		GameObject developerConsoleObject = GameObject.Find("_DeveloperConsole");
 		DeveloperConsole dc;
@@ -99,10 +99,10 @@ public class PortraitLoader : MonoBehaviour {
 
 		for (int i = 0; i < importedPNGs.Length; i++) {
 			if (importedPNGs[i] != null) {
-				restRect = new Rect(0, 0, importedPNGs[i].width, importedPNGs[i].height);
+				spriteRect = new Rect(0, 0, importedPNGs[i].width, importedPNGs[i].height);
 				// Pivot (0,0) is the bottom-left corner. At 1 pixel per unit, a 128-pixel image is
 				// 128 units wide.
-				Sprite sprite = Sprite.Create(importedPNGs[i], restRect, new Vector2(0, 0), 1.0f);
+				Sprite sprite = Sprite.Create(importedPNGs[i], spriteRect, new Vector2(0, 0), 1.0f);
 				sprites[i] = sprite;
 
 				// Create GameObject and have to put it under the
@@ -133,12 +133,12 @@ public class PortraitLoader : MonoBehaviour {
 	void LoadPNGSIntoResourceLoader() {
 		sprites = new Sprite[importedPNGs.Length];
 
-		Rect restRect;
+		Rect spriteRect;
 
 		for (int i = 0; i < importedPNGs.Length; i++) {
 			if (importedPNGs[i] != null) {
-				restRect = new Rect(0, 0, importedPNGs[i].width, importedPNGs[i].height);
-				Sprite sprite = Sprite.Create(importedPNGs[i], restRect, new Vector2(0, 0), 1.0f);
+				spriteRect = new Rect(0, 0, importedPNGs[i].width, importedPNGs[i].height);
+				Sprite sprite = Sprite.Create(importedPNGs[i], spriteRect, new Vector2(0, 0), 1.0f);
 				sprites[i] = sprite;
 			}
 		}
