@@ -19,7 +19,7 @@ public class DeveloperConsole : FileManager
     private string lastCommand = string.Empty; // Most recent command. Used to repeat with "up" key.
     private int inputChangeCount = -1;
     private bool isInputLocked = false;
-    private RenderingPath rp = RenderingPath.UsePlayerSettings;
+    private RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
 
     private ModdingManager moddingManager;
     private SteamScript steamScript;
@@ -96,9 +96,9 @@ public class DeveloperConsole : FileManager
             inputField.onValueChanged.AddListener(delegate { InputChange(); });
         }
 
-        // Captures the starting rendering path. Update reapplies rp to whatever Camera.main is
-        // every frame, so set it through rp, not on the camera.
-        rp = Camera.main.renderingPath;
+        // Captures the starting rendering path. Update reapplies renderingPath to whatever
+        // Camera.main is every frame, so set it through renderingPath, not on the camera.
+        renderingPath = Camera.main.renderingPath;
         // Only the object found as "_DeveloperConsole" survives. Any other copy destroys itself.
         // Destroy takes effect at the end of the frame, so the rest of Start still runs on the
         // copy being destroyed.
@@ -182,11 +182,11 @@ public class DeveloperConsole : FileManager
     {
         // Override updating the rendering path.
         // This should cascade properly to the canvas and other cameras, as well as all scenes.
-        if (Camera.main.renderingPath != rp)
+        if (Camera.main.renderingPath != renderingPath)
         {
             // Runs every frame, so a camera with a different path in a newly loaded scene is
             // switched back on the first frame.
-            Camera.main.renderingPath = rp;
+            Camera.main.renderingPath = renderingPath;
         }
 
         if (Input.GetKeyUp(KeyCode.BackQuote))
@@ -736,22 +736,22 @@ public class DeveloperConsole : FileManager
             case "deferredl":
                 Debug.Log("Setting render path to deferred lighting!");
                 PrintText("Setting render path to deferred lighting!");
-                rp = RenderingPath.DeferredLighting;
+                renderingPath = RenderingPath.DeferredLighting;
                 break;
             case "deferreds":
                 Debug.Log("Setting render path to deferred shading!");
                 PrintText("Setting render path to deferred shading!");
-                rp = RenderingPath.DeferredShading;
+                renderingPath = RenderingPath.DeferredShading;
                 break;
             case "forward":
                 Debug.Log("Setting render path to forward!");
                 PrintText("Setting render path to forward!");
-                rp = RenderingPath.Forward;
+                renderingPath = RenderingPath.Forward;
                 break;
             case "vertexlit":
                 Debug.Log("Setting render path to vertex lit!");
                 PrintText("Setting render path to vertex lit!");
-                rp = RenderingPath.VertexLit;
+                renderingPath = RenderingPath.VertexLit;
                 break;
             default:
                 PrintText("Render path \"" + path + "\" not recognized.");
