@@ -102,9 +102,9 @@ public class DeveloperConsole : FileManager
         // Only the object found as "_DeveloperConsole" survives. Any other copy destroys itself.
         // Destroy takes effect at the end of the frame, so the rest of Start still runs on the
         // copy being destroyed.
-        GameObject listObject = GameObject.Find("_DeveloperConsole");
+        GameObject consoleObject = GameObject.Find("_DeveloperConsole");
 
-        if (listObject != gameObject)
+        if (consoleObject != gameObject)
         {
             Destroy(gameObject, 0.0f);
         }
@@ -167,14 +167,14 @@ public class DeveloperConsole : FileManager
 
         if (inputChangeCount % 2 == 0 && inputField.text.Length > 0)
         {
-            string t = inputField.text;
-            t = t.Remove(t.Length - 1, 1);
+            string input = inputField.text;
+            input = input.Remove(input.Length - 1, 1);
             // Setting inputField.text below fires onValueChanged again. This flag makes that
             // re-entrant call return at once, so it neither advances the count nor strips a second
             // character.
             skipNextInputChange = true;
-            inputField.text = t;
-            inputText.text = t;
+            inputField.text = input;
+            inputText.text = input;
         }
     }
 
