@@ -673,7 +673,7 @@ public class DeveloperConsole : FileManager
 
         if (fps == null)
         { 
-            fps = Instantiate(fpsPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            fps = Instantiate(fpsPrefab, Vector3.zero, Quaternion.identity);
         }
 
         PrintText("Showing FPS in upper left corner of the screen.");
