@@ -257,8 +257,8 @@ public class GameplayOptionsManager : FileManager
 			WriteDefaultGameplayConfig(gameplayConfigFilePath);
 		}
 
-		string allLines = ReadAllText(gameplayConfigFilePath);
-		string[] lineSplit = SplitStringNewlines(allLines);
+		string allText = ReadAllText(gameplayConfigFilePath);
+		string[] lineSplit = SplitStringNewlines(allText);
 		string usejoystickKey = "UseJoystick";
 		int keyLine = GetLineOfKeyFromLines(lineSplit, usejoystickKey);
 		// Only the UseJoystick line is replaced. Every other line is written back unchanged, each
