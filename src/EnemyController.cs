@@ -641,14 +641,14 @@ public class EnemyController : MonoBehaviour
     private int CalculateEnemyDamage(bool isRangedAttack, EnemyController ec, EnemyController.EnemyType et, Unit enemyUnit, Unit target)
     {
         // Talent
-        int[] tts = TalentManager.GetTalentModifiers(target);
-        int heroicMove = tts[30];
-        int plating = tts[10];
-        int hardenedPlating = tts[11];
-        int critimmunity = tts[12];
-        int thermalResistance = tts[29];
-        int wiredReflexesEvasion = tts[34];
-        int redoubt = tts[41];
+        int[] modifiers = TalentManager.GetTalentModifiers(target);
+        int heroicMove = modifiers[(int)TalentClass.Modifiers.HeroicMove];
+        int plating = modifiers[(int)TalentClass.Modifiers.Plating];
+        int hardenedPlating = modifiers[(int)TalentClass.Modifiers.HardenedPlating];
+        int critImmunity = modifiers[(int)TalentClass.Modifiers.CritImmunity];
+        int thermalResistance = modifiers[(int)TalentClass.Modifiers.ThermalResistance];
+        int wiredReflexesEvasion = modifiers[(int)TalentClass.Modifiers.Evasion];
+        int redoubt = modifiers[(int)TalentClass.Modifiers.Redoubt];
 
         // Talents
         // Heroic Move will force all enemy damage to be 0.
@@ -696,7 +696,7 @@ public class EnemyController : MonoBehaviour
 
             // Kinetic, thermal and energy weapons are reduced by crit immunity.
             if (ec.weaponDamageType == 1 || ec.weaponDamageType == 2 || ec.weaponDamageType == 3)
-                damage -= critimmunity;
+                damage -= critImmunity;
 
             // Check if target is in guard and negate one instance of damage, or 1 + redoubt damage if redoubt > 0.
             if (target.isGuarding && damage > 0)
