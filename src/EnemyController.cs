@@ -703,11 +703,11 @@ public class EnemyController : MonoBehaviour
             {
                 if(redoubt != 0)
                 {
-                    damage -= (1 + redoubt);
+                    damage -= (guardDamageMitigation + redoubt);
                 }
                 else
                 {
-                    damage--;
+                    damage -= guardDamageMitigation;
                 }
             }
         }
@@ -1665,7 +1665,7 @@ public class EnemyController : MonoBehaviour
     public void ModArmor(int mod)
     {
         // Searches from the root of the hierarchy, so the loadout may sit on any object under it.
-        ArmorLoadout al = base.gameObject.transform.root.GetComponentInChildren<ArmorLoadout>();
+        ArmorLoadout al = gameObject.transform.root.GetComponentInChildren<ArmorLoadout>();
 
         // Integrity never drops below 0. Example: integrity 1 with mod -3 becomes 0, not -2.
         if ((al.integrity + mod) < 0)
