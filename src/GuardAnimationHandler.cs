@@ -12,8 +12,7 @@ public class GuardAnimationHandler : MonoBehaviour
 		{
 			// Each clip starts at a random time from 0 to 10 s, so instances sharing clips play
 			// out of step.
-			float disrupt = Random.Range(0f, 10f);
-			animState.time = disrupt;
+			animState.time = Random.Range(0f, 10f);
 		}
 	}
 }
