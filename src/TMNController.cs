@@ -138,27 +138,27 @@ public class TMNController : MonoBehaviour
     public void SelectUnitAtIndex(int index)
     {
         GameController gc = this as GameController;
-        if (gc == null || gc.units[0] == null || index < 0 || index >= gc.units[0].Count || gc.units[0][index] == null)
+        if (gc == null || gc.units[Constants.PLAYER] == null || index < 0 || index >= gc.units[Constants.PLAYER].Count || gc.units[Constants.PLAYER][index] == null)
         {
             return;
         }
-        OnNaviUnitClick(gc.units[0][index].gameObject);
+        OnNaviUnitClick(gc.units[Constants.PLAYER][index].gameObject);
     }
 
     // Selects the next living marine after the selected one, wrapping round.
     public void CycleNextMarineUnit()
     {
         GameController gc = this as GameController;
-        if (gc == null || gc.units[0] == null || gc.units[0].Count == 0)
+        if (gc == null || gc.units[Constants.PLAYER] == null || gc.units[Constants.PLAYER].Count == 0)
         {
             return;
         }
-        int count = gc.units[0].Count;
-        int start = gc.selectedUnit != null ? gc.units[0].IndexOf(gc.selectedUnit) : -1;
+        int count = gc.units[Constants.PLAYER].Count;
+        int start = gc.selectedUnit != null ? gc.units[Constants.PLAYER].IndexOf(gc.selectedUnit) : -1;
         for (int i = 1; i <= count; i++)
         {
             int index = ((start + i) % count + count) % count;
-            Unit u = gc.units[0][index];
+            Unit u = gc.units[Constants.PLAYER][index];
             if (u != null && !u.playerUnitIsDead && u.gameObject.activeInHierarchy)
             {
                 SelectUnitAtIndex(index);
