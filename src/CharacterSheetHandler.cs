@@ -328,7 +328,7 @@ public class CharacterSheetHandler : MonoBehaviour
         // The enum value is the 1-based slot plus eight per class, so each class owns a block of
         // eight consecutive talents. Example: class value 2 and slot 5 give 5 + 16 = 21.
         // Reordering MarineClass or adding talents per tier shifts every mapping.
-        talentManager.talentList[talentIndex-1].SetTalent(talentManager.gameObject,(TalentManager.MarineTalents)(talentIndex+((int)marineClass*8)), true);
+        talentManager.talentList[talentIndex-1].SetTalent(talentManager.gameObject,(TalentManager.MarineTalents)(talentIndex+((int)marineClass*TalentManager.talentSlots)), true);
 
         string talentName = GetTalentNameFromDescription(talentIndex, marineClass);
         // The closing tag pairs with the color tag left at the front of the name taken from the
@@ -398,8 +398,7 @@ public class CharacterSheetHandler : MonoBehaviour
 
     public Unit.MarineClass GetCurrentMarineClass()
     {
-        Unit.MarineClass marineClass = (Unit.MarineClass)sds.marineRoster[sds.marineRosterIndex].GetComponent<Unit>().marineClass;
-        return marineClass;
+        return (Unit.MarineClass)sds.marineRoster[sds.marineRosterIndex].GetComponent<Unit>().marineClass;
     }
 
     public string GetCompactTalentDescriptionsFromIndex(Unit.MarineClass marineClass, int index)
