@@ -414,35 +414,35 @@ public class CharacterSheetHandler : MonoBehaviour
     /// </summary>
     private string GetTalentDescriptionsFromIndex(Unit.MarineClass marineClass, int index)
     {
-        string truncDescription = string.Empty;
+        string description = string.Empty;
         switch (index)
         {
             case 0:
-                truncDescription = GetTier11TalentDescription(marineClass);
+                description = GetTier11TalentDescription(marineClass);
                 break;
             case 1:
-                truncDescription = GetTier12TalentDescription(marineClass);
+                description = GetTier12TalentDescription(marineClass);
                 break;
             case 2:
-                truncDescription = GetTier21TalentDescription(marineClass);
+                description = GetTier21TalentDescription(marineClass);
                 break;
             case 3:
-                truncDescription = GetTier22TalentDescription(marineClass);
+                description = GetTier22TalentDescription(marineClass);
                 break;
             case 4:
-                truncDescription = GetTier31TalentDescription(marineClass);
+                description = GetTier31TalentDescription(marineClass);
                 break;
             case 5:
-                truncDescription = GetTier32TalentDescription(marineClass);
+                description = GetTier32TalentDescription(marineClass);
                 break;
             case 6:
-                truncDescription = GetTier41TalentDescription(marineClass);
+                description = GetTier41TalentDescription(marineClass);
                 break;
             case 7:
-                truncDescription = GetTier42TalentDescription(marineClass);
+                description = GetTier42TalentDescription(marineClass);
                 break;
         }
-        return truncDescription;
+        return description;
     }
 
     /// <summary>
