@@ -142,15 +142,15 @@ public class FileManager : MonoBehaviour {
 	/// </summary>
 	protected int SafeParseInt(string valueString) {
 		valueString = GetSanitizedString(valueString);
-		int kvps = 0;
+		int value = 0;
 		try {
-			int.TryParse(valueString, out kvps);
+			int.TryParse(valueString, out value);
 		}
 		catch (System.Exception e) {
 			ThrowParseSaveFileException(e, "int SafeParseInt(" 
 					+ valueString + ")");
 		}
-		return kvps;
+		return value;
 	}
 
 	/// <summary>
@@ -353,8 +353,8 @@ public class FileManager : MonoBehaviour {
 	
 	protected bool AreSaveFileAndBackupDuplicates() {
 		bool result = false;
-		string saveFileP = gameSavePath + saveFileName;
-		string saveFileBackupP = gameSavePath + saveFileNameBackup;
+		string savePath = gameSavePath + saveFileName;
+		string backupPath = gameSavePath + saveFileNameBackup;
 		
 		// Checking existence also creates the save folder if absent; no save means the pair is
 		// never treated as duplicates.
@@ -362,10 +362,10 @@ public class FileManager : MonoBehaviour {
 			return result;
 		}
 		
-		string saveFileReader = ReadAllText(saveFileP);
-		string saveFileBackReader = ReadAllText(saveFileBackupP);
+		string saveText = ReadAllText(savePath);
+		string backupText = ReadAllText(backupPath);
 		
-		if (string.CompareOrdinal(saveFileReader, saveFileBackReader) == 0) {
+		if (string.CompareOrdinal(saveText, backupText) == 0) {
 			result = true;
 		}
 		
@@ -409,15 +409,15 @@ public class FileManager : MonoBehaviour {
 		// To handle version record
 		// 0 File Created Using version 0.7.1.1
 		// 1 Version 0.7.1.1
-		int lineForSkillInit = -1;
+		int keyLine = -1;
 		for (int  i = 0; i < fileLines.Length; i++) {
 			if (fileLines[i].IndexOf(key, System.StringComparison.Ordinal) != -1) {
-				lineForSkillInit = i;
+				keyLine = i;
 				// Setting i past the end stops the loop at the first match.
 				i = fileLines.Length;
 			}
 		}
 		
-		return lineForSkillInit;
+		return keyLine;
 	}
 }
