@@ -46,7 +46,7 @@ public class SpaceBattleLevelGenerator : MonoBehaviour {
 	void CreateTileNodeInLevelMapNav(int tileType, int x, int y, int count)
 	{
 		// Create the node, and mess with its transform and colors.
-		GameObject node = (GameObject)Object.Instantiate(nodePrefab, CalculateTilePositionFromIndices(x, y), Quaternion.identity);
+		GameObject node = Object.Instantiate(nodePrefab, CalculateTilePositionFromIndices(x, y), Quaternion.identity);
 		node.name = "node_" + x + "_" + y;
 		node.layer = map.tilesLayer;
 		node.tag = "Node";

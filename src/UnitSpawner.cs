@@ -135,7 +135,7 @@ public class UnitSpawner : MonoBehaviour
     /// </summary>
     Unit CreateMarine(SaveManager.MarineUnit mr, Transform parent, Vector3 position, bool newMarine)
     {
-        GameObject go = (GameObject)Instantiate(marinePrefab, position, Quaternion.identity);
+        GameObject go = Instantiate(marinePrefab, position, Quaternion.identity);
         go.name = "Marine_" + mr.serialNumber;
         go.tag = "Player";
         if (parent != null)
@@ -267,7 +267,7 @@ public class UnitSpawner : MonoBehaviour
         bool dead = loadedFromSave && health <= 0;
         TileNode node = dead ? null : GetSpawnNode(mapIndex, false);
         SaveManager sm = GameObject.Find("_SaveManager").GetComponent<SaveManager>();
-        GameObject go = (GameObject)Instantiate(prefab, NodePosition(node, mapIndex), Quaternion.identity);
+        GameObject go = Instantiate(prefab, NodePosition(node, mapIndex), Quaternion.identity);
         go.tag = "Enemy";
         go.transform.SetParent(sm.enemyUnitsTransform, true);
 
@@ -373,7 +373,7 @@ public class UnitSpawner : MonoBehaviour
         {
             bool enemy = i >= playerCount;
             int pick = Random.Range(0, free.Count);
-            GameObject go = (GameObject)Instantiate(prefabs[enemy && prefabs.Length > 1 ? 1 : 0], free[pick].transform.position, Quaternion.identity);
+            GameObject go = Instantiate(prefabs[enemy && prefabs.Length > 1 ? 1 : 0], free[pick].transform.position, Quaternion.identity);
             Unit u = go.GetComponent<Unit>();
             u.playerSide = (int)(enemy ? Unit.TeamSide.Ai : Unit.TeamSide.Player);
             PlaceOnNode(u, free[pick]);
