@@ -356,7 +356,7 @@ public class LevelGenerator : MonoBehaviour
 
     /// <summary>
     /// Brings the objects in line with the maze after blasts: every destroyed cell loses its wall and has a node.
-    /// The fog-of-war stand-in recomputes visibility every frame, so it needs no call of its own.
+    /// FOWSystem recomputes visibility every frame, so it needs no call of its own.
     /// </summary>
     void UpdateDestroyedTilesForFoW()
     {
