@@ -20,11 +20,11 @@ public class BattleTests
 
     static int Cell(int x, int z)
     {
-        if (Floor(x, z)) return 1;
+        if (Floor(x, z)) return (int)LevelGenerator.NodeType.floor;
         for (int i = -1; i <= 1; i++)
             for (int j = -1; j <= 1; j++)
-                if (Floor(x + i, z + j)) return 2;
-        return 0;
+                if (Floor(x + i, z + j)) return (int)LevelGenerator.NodeType.wall;
+        return (int)LevelGenerator.NodeType.space;
     }
 
     /// <summary>A launched mission's save, rewritten to the known field (made once), loaded into a fresh save folder.</summary>
@@ -39,7 +39,7 @@ public class BattleTests
                 int marine = 0, enemy = 0;
                 string save = Regex.Replace(File.ReadAllText(Path.Combine(launch.SaveFolder, "Save.bum")), @"^(LevelData_(\d+)_(\d+)|mapIndex|enemyMapIndex) .*$", m =>
                     m.Groups[2].Success ? m.Groups[1].Value + " " + Cell(int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value))
-                    : m.Groups[1].Value == "mapIndex" ? "mapIndex " + (2 + 64 * (2 + 3 * marine++)) : "enemyMapIndex " + (40 + enemy++ + 64 * 45), RegexOptions.Multiline);
+                    : m.Groups[1].Value == "mapIndex" ? "mapIndex " + (2 + LevelGenerator.mazeDimension * (2 + 3 * marine++)) : "enemyMapIndex " + (40 + enemy++ + LevelGenerator.mazeDimension * 45), RegexOptions.Multiline);
                 fieldSave = save;
             }
         }
@@ -53,7 +53,7 @@ public class BattleTests
 
     static GameController GC { get { return GameObject.Find("GAME_MAIN").GetComponent<GameController>(); } }
 
-    static TileNode Node(int x, int z) { return GameObject.Find("MasterObject").GetComponent<LevelGenerator>().map[x + 64 * z]; }
+    static TileNode Node(int x, int z) { return GameObject.Find("MasterObject").GetComponent<LevelGenerator>().map[x + LevelGenerator.mazeDimension * z]; }
 
     /// <summary>Stands a unit on tile (x, z) as the spawner does.</summary>
     static Unit Put(Unit u, int x, int z)

@@ -49,7 +49,7 @@ public class ShipStrikeTests
             // A marine on the side away from the camera (a marine between would take the click), the two enemies (the
             // second at 2 health) on the other sides, on the saved field.
             Vector3 cam = Camera.main.transform.position;
-            int[] at = new[] { x0 - 1 + 64 * z0, x0 + 1 + 64 * z0, x0 + 64 * (z0 - 1) }.OrderBy(i => -Vector3.Distance(new Vector3(i % 64, cam.y, i / 64), cam)).ToArray();
+            int[] at = new[] { x0 - 1 + LevelGenerator.mazeDimension * z0, x0 + 1 + LevelGenerator.mazeDimension * z0, x0 + LevelGenerator.mazeDimension * (z0 - 1) }.OrderBy(i => -Vector3.Distance(new Vector3(i % LevelGenerator.mazeDimension, cam.y, i / LevelGenerator.mazeDimension), cam)).ToArray();
             string path = Path.Combine(game.SaveFolder, "Save.bum");
             string save = Put(File.ReadAllText(path), @"^enemyMapIndex \d+\nenemyHealth \d+$", "enemyMapIndex " + at[1] + "\nenemyHealth 6", "enemyMapIndex " + at[2] + "\nenemyHealth 2");
             File.WriteAllText(path, Put(save, @"^mapIndex \d+$", "mapIndex " + gc.units[0][0].mapIndex, "mapIndex " + at[0]));
@@ -60,7 +60,7 @@ public class ShipStrikeTests
             Unit commander = gc.units[0][0], marine = gc.units[0][1];
             Unit[] enemies = { gc.units[1][0], gc.units[1][1] };
             Assert.Same(commander, gc.selectedUnit);
-            Assert.False(lg.map[x0 + 64 * z0].IsVisible);
+            Assert.False(lg.map[x0 + LevelGenerator.mazeDimension * z0].IsVisible);
 
             Strike(game, "node_" + x0 + "_" + z0);
             game.Run("wait 3");
@@ -77,7 +77,7 @@ public class ShipStrikeTests
                     Assert.NotEqual(w, lg.mazeRoom[x, z]);
                     Assert.Null(GameObject.Find("WallTile_" + x + "_" + z));
                 }
-            Assert.NotNull(lg.map[x0 + 64 * (z0 + 1)]);
+            Assert.NotNull(lg.map[x0 + LevelGenerator.mazeDimension * (z0 + 1)]);
             string[] scores = Find<SaveManager>("_SaveManager").GetLevelScoreStats();
             Assert.Contains("SpaceStrikes 1", scores);
             Assert.Contains("FriendlyFire 1", scores);

@@ -93,15 +93,15 @@ public class TacticalFieldTests
             Assert.Equal(first, lg.mazeRoom);
 
             int doors = 0;
-            for (int x = 0; x < 64; x++)
-                for (int z = 0; z < 64; z++)
+            for (int x = 0; x < LevelGenerator.mazeDimension; x++)
+                for (int z = 0; z < LevelGenerator.mazeDimension; z++)
                 {
                     LevelGenerator.NodeType cell = (LevelGenerator.NodeType)first[x, z];
                     bool door = cell == LevelGenerator.NodeType.closedDoor;
                     doors += door ? 1 : 0;
                     Assert.Equal(cell == LevelGenerator.NodeType.wall, GameObject.Find("WallTile_" + x + "_" + z) != null);
                     Assert.Equal(door, GameObject.Find("door_" + x + "_" + z) != null);
-                    TileNode node = lg.map[x + 64 * z];
+                    TileNode node = lg.map[x + LevelGenerator.mazeDimension * z];
                     Assert.Equal(cell == LevelGenerator.NodeType.floor || door, node != null);
                     if (node != null) Assert.Equal(door ? TileNode.TileType.Wall : TileNode.TileType.Normal, node.tileTypeMask);
                 }
