@@ -37,10 +37,9 @@ public class BattleTests
                 launch.Run("click NewGameButton", "wait 3", "click LaunchMissionButton", "wait 10");
                 saveFolder = Path.GetRelativePath(launch.ConfigHome, launch.SaveFolder);
                 int marine = 0, enemy = 0;
-                string save = Regex.Replace(File.ReadAllText(Path.Combine(launch.SaveFolder, "Save.bum")), @"^(LevelData_(\d+)_(\d+)|mapIndex|enemyMapIndex) .*$", m =>
+                fieldSave = Regex.Replace(File.ReadAllText(Path.Combine(launch.SaveFolder, "Save.bum")), @"^(LevelData_(\d+)_(\d+)|mapIndex|enemyMapIndex) .*$", m =>
                     m.Groups[2].Success ? m.Groups[1].Value + " " + Cell(int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value))
                     : m.Groups[1].Value == "mapIndex" ? "mapIndex " + (2 + LevelGenerator.mazeDimension * (2 + 3 * marine++)) : "enemyMapIndex " + (40 + enemy++ + LevelGenerator.mazeDimension * 45), RegexOptions.Multiline);
-                fieldSave = save;
             }
         }
         TestGame game = new TestGame();

@@ -66,8 +66,7 @@ public class NewCampaignTests
 
             sds = Reload(game);
             Unit commander = sds.marineRoster.First(u => u.GetComponent<UnitClass>().isCommander);
-            ClassTalent taken = commander.GetComponent<TalentManager>().talentList[0];
-            Assert.True(taken.talentTaken);
+            Assert.True(commander.GetComponent<TalentManager>().talentList[0].talentTaken);
             Assert.Equal("Scout_Helmet", commander.GetComponent<ArmourManager>().currentHEAD.GetComponent<ArmorLoadout>().callsign);
             Assert.Empty(game.Faults);
         }
@@ -130,8 +129,7 @@ public class NewCampaignTests
             Assert.Null(sds.currentPortraitImage.sprite);
             game.Run("click PreviousMarineButton");
             Assert.Same(loader.sprites[1], sds.currentPortraitImage.sprite);
-            string screen = GameHost.Show();
-            Assert.Contains("SelectedMarineLabel: 1/4 Scout: Ada Vance", screen);
+            Assert.Contains("SelectedMarineLabel: 1/4 Scout: Ada Vance", GameHost.Show());
             game.Run("click PreviousMarineButton", "click CharacterSheetButton");
             Assert.Equal(3, sds.marineRosterIndex);
             Assert.Contains("ClassTalentLabel: <color=", GameHost.Show());
