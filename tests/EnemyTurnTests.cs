@@ -28,8 +28,8 @@ public class EnemyTurnTests
     static Unit Spawn(GameController gc, EnemyController.EnemyType type, int idx)
     {
         UnitSpawner us = gc.GetComponent<UnitSpawner>();
-        UnitClass t = us.enemyPrefabs[(int)type].GetComponent<UnitClass>();
-        Unit u = us.SpawnEnemyUnitAtPosition((int)type, idx, t.maximumHealth, t.maximumAction, t.armorRating, true, false, 0, false, false, 0, false, 0, false, false);
+        UnitClass template = us.enemyPrefabs[(int)type].GetComponent<UnitClass>();
+        Unit u = us.SpawnEnemyUnitAtPosition((int)type, idx, template.maximumHealth, template.maximumAction, template.armorRating, true, false, 0, false, false, 0, false, 0, false, false);
         u.GetComponent<EnemyController>().weaponAccuracy = 100;
         u.GetComponent<EnemyController>().weaponCritRange = -1;
         GameHost.Frames(1);

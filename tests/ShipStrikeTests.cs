@@ -40,11 +40,11 @@ public class ShipStrikeTests
         {
             // A floor tile out of the squad's reach with a wall above it, floor on either side and below.
             GameController gc = Find<GameController>("GAME_MAIN");
-            int[,] m = Find<LevelGenerator>("MasterObject").mazeRoom;
-            int f = (int)LevelGenerator.NodeType.floor, w = (int)LevelGenerator.NodeType.wall;
-            var t = Enumerable.Range(4, 56).SelectMany(x => Enumerable.Range(4, 56).Select(z => new { x, z }))
-                .First(p => m[p.x, p.z] == f && m[p.x, p.z + 1] == w && m[p.x - 1, p.z] == f && m[p.x + 1, p.z] == f && m[p.x, p.z - 1] == f && Far(gc, p.x, p.z));
-            int x0 = t.x, z0 = t.z;
+            int[,] maze = Find<LevelGenerator>("MasterObject").mazeRoom;
+            int floor = (int)LevelGenerator.NodeType.floor, wall = (int)LevelGenerator.NodeType.wall;
+            var tile = Enumerable.Range(4, 56).SelectMany(x => Enumerable.Range(4, 56).Select(z => new { x, z }))
+                .First(p => maze[p.x, p.z] == floor && maze[p.x, p.z + 1] == wall && maze[p.x - 1, p.z] == floor && maze[p.x + 1, p.z] == floor && maze[p.x, p.z - 1] == floor && Far(gc, p.x, p.z));
+            int x0 = tile.x, z0 = tile.z;
 
             // A marine on the side away from the camera (a marine between would take the click), the two enemies (the
             // second at 2 health) on the other sides, on the saved field.
@@ -74,7 +74,7 @@ public class ShipStrikeTests
             for (int x = x0 - 3; x <= x0 + 3; x++)
                 for (int z = z0 - 3; z <= z0 + 3; z++)
                 {
-                    Assert.NotEqual(w, lg.mazeRoom[x, z]);
+                    Assert.NotEqual(wall, lg.mazeRoom[x, z]);
                     Assert.Null(GameObject.Find("WallTile_" + x + "_" + z));
                 }
             Assert.NotNull(lg.map[x0 + LevelGenerator.mazeDimension * (z0 + 1)]);
