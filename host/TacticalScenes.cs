@@ -266,15 +266,15 @@ public static partial class Scenes
         spc.sidePanelsUnitInfoPanelUITargetFollow = new UnitInfoPanelUITargetFollow[panels];
         for (int i = 0; i < panels; i++)
         {
-            GameObject p = Add<Image>("SidePanel" + i, spc.anchor.transform).gameObject;
-            p.AddComponent<SidePanelMouseInteraction>().gc = gc;
-            UnitInfoPanelUI info = p.AddComponent<UnitInfoPanelUI>();
-            info.nameText = Label("SidePanel" + i + "Name", p.transform);
-            info.healthText = Label("SidePanel" + i + "Health", p.transform);
-            info.armorText = Label("SidePanel" + i + "Armor", p.transform);
-            spc.sidePanelsUnitInfoPanelUITargetFollow[i] = p.AddComponent<UnitInfoPanelUITargetFollow>();
+            GameObject panel = Add<Image>("SidePanel" + i, spc.anchor.transform).gameObject;
+            panel.AddComponent<SidePanelMouseInteraction>().gc = gc;
+            UnitInfoPanelUI info = panel.AddComponent<UnitInfoPanelUI>();
+            info.nameText = Label("SidePanel" + i + "Name", panel.transform);
+            info.healthText = Label("SidePanel" + i + "Health", panel.transform);
+            info.armorText = Label("SidePanel" + i + "Armor", panel.transform);
+            spc.sidePanelsUnitInfoPanelUITargetFollow[i] = panel.AddComponent<UnitInfoPanelUITargetFollow>();
             spc.sidePanelsUnitInfoPanelUITargetFollow[i].enabled = false;
-            spc.sidePanels[i] = p;
+            spc.sidePanels[i] = panel;
             spc.sideUnitInfoPanelUI[i] = info;
         }
     }
@@ -373,40 +373,40 @@ public static partial class Scenes
         foreach (string kind in kinds)
         {
             string[] parts = kind.Split(':');
-            string[] f = parts[0].Split(' ');
-            int[] n = System.Array.ConvertAll(f, s => int.TryParse(s, out int v) ? v : 0);
-            GameObject go = TacUnitRoot(f[1], "Enemy");
+            string[] fields = parts[0].Split(' ');
+            int[] values = System.Array.ConvertAll(fields, s => int.TryParse(s, out int v) ? v : 0);
+            GameObject go = TacUnitRoot(fields[1], "Enemy");
             Unit u = go.AddComponent<Unit>();
             UnitClass uc = go.AddComponent<UnitClass>();
             EnemyController ec = go.AddComponent<EnemyController>();
-            ec.enemyType = (EnemyController.EnemyType)n[0];
-            ec.canRanged = n[3] == 1;
+            ec.enemyType = (EnemyController.EnemyType)values[0];
+            ec.canRanged = values[3] == 1;
             ec.canMelee = !ec.canRanged;
-            ec.maxTileRange = ec.canRanged ? n[4] : 0;
-            ec.maxMeleeTileRange = ec.canMelee ? n[4] : 0;
-            ec.weaponDamage = n[5];
-            ec.weaponAccuracy = n[6];
-            ec.weaponCritDamage = n[7];
-            ec.weaponCritRange = n[8];
-            ec.weaponDamageType = n[9];
+            ec.maxTileRange = ec.canRanged ? values[4] : 0;
+            ec.maxMeleeTileRange = ec.canMelee ? values[4] : 0;
+            ec.weaponDamage = values[5];
+            ec.weaponAccuracy = values[6];
+            ec.weaponCritDamage = values[7];
+            ec.weaponCritRange = values[8];
+            ec.weaponDamageType = values[9];
             ec.experienceGivenUponKilled = 1;
-            uc.className = f[1];
-            uc.maximumHealth = u.health = n[10];
-            uc.maximumAction = u.maxMoves = u.currMoves = n[11];
-            uc.armorRating = n[12];
-            uc.isAlien = n[13] == 1;
-            uc.isRobot = n[14] == 1;
-            ec.weaponFireSFX1 = TacClip(f[1] + "_Fire");
-            ec.moveSFX1 = ec.moveSFX2 = ec.moveSFX3 = ec.moveSFX4 = TacClip(f[1] + "_Step");
-            ec.hitDamageSFX1 = ec.hitDamageSFX2 = ec.hitDamageSFX3 = ec.hitDamageSFX4 = TacClip(f[1] + "_Hit");
+            uc.className = fields[1];
+            uc.maximumHealth = u.health = values[10];
+            uc.maximumAction = u.maxMoves = u.currMoves = values[11];
+            uc.armorRating = values[12];
+            uc.isAlien = values[13] == 1;
+            uc.isRobot = values[14] == 1;
+            ec.weaponFireSFX1 = TacClip(fields[1] + "_Fire");
+            ec.moveSFX1 = ec.moveSFX2 = ec.moveSFX3 = ec.moveSFX4 = TacClip(fields[1] + "_Step");
+            ec.hitDamageSFX1 = ec.hitDamageSFX2 = ec.hitDamageSFX3 = ec.hitDamageSFX4 = TacClip(fields[1] + "_Hit");
 
             // The first child carries the body renderer that targeting reads as "seen": a MeshRenderer, or for the
             // Ripsaw the skeleton's SkinnedMeshRenderer.
-            if (f[1] != "Ripsaw")
+            if (fields[1] != "Ripsaw")
             {
                 Obj("Body", go.transform).AddComponent<MeshRenderer>();
             }
-            GameObject skeleton = Obj(f[2], go.transform);
+            GameObject skeleton = Obj(fields[2], go.transform);
             Animation anim = skeleton.AddComponent<Animation>();
             foreach (string clip in parts[1].Split(' '))
             {
@@ -415,10 +415,10 @@ public static partial class Scenes
             skeleton.AddComponent<SkinnedMeshRenderer>();
             ec.unitObject = ec.headMaterialParentObject = ec.bodyMaterialParentObject = skeleton;
             ArmorLoadout armor = Obj("Armor", go.transform).AddComponent<ArmorLoadout>();
-            armor.callsign = f[1] + "_Armor";
-            armor.integrity = n[12];
+            armor.callsign = fields[1] + "_Armor";
+            armor.integrity = values[12];
             TacOverlay(go);
-            prefabs[n[0]] = go;
+            prefabs[values[0]] = go;
         }
         return prefabs;
     }
