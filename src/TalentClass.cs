@@ -1,9 +1,8 @@
 public static class TalentClass
 {
     /// <summary>
-    /// Slots of the array TalentManager.GetTalentModifiers returns. The raw numbers read in GameController,
-    /// EnemyController and UnitAbilities (10-13, 15, 17-20, 28-30, 34, 41, 43, 44) are fixed; the other slots hold
-    /// the values of talents that nothing outside ClassTalent reads yet. Each comment names the talent(s).
+    /// Slots of the array TalentManager.GetTalentModifiers returns. The raw numbers read in GameController and
+    /// EnemyController (10-13, 28-30, 34, 41, 43, 44) are fixed. Each comment names the talent(s).
     /// </summary>
     public enum Modifiers
     {

@@ -655,7 +655,7 @@ public class UnitAbilities : MonoBehaviour
     {
         int[] talentModifiers = TalentManager.GetTalentModifiers(gc.selectedUnit);
         // Talent slot 15 adds to the base 3 heal. The message always says +3.
-        int talentMod = talentModifiers[15];
+        int talentMod = talentModifiers[(int)TalentClass.Modifiers.MedkitBonus];
         int medkit = 3 + talentMod;
         gc.selectedUnit.ModHealth(medkit);
         gc.dm.UpdateDialogue(gc.selectedUnit.gameObject.transform, "<color=cyan>Medkit</color>: Granted +3 Health!");
@@ -729,7 +729,7 @@ public class UnitAbilities : MonoBehaviour
     {
         int[] talentModifiers = TalentManager.GetTalentModifiers(gc.selectedUnit);
         // Any positive value in talent slot 18 doubles the refill.
-        int talentMod = talentModifiers[18];
+        int talentMod = talentModifiers[(int)TalentClass.Modifiers.AmmoCrateDoubled];
         if (talentMod > 0)
         {
             gc.RefillAmmoCrate();
@@ -748,7 +748,7 @@ public class UnitAbilities : MonoBehaviour
         //grenade damage
         int[] talentModifiers = TalentManager.GetTalentModifiers(gc.selectedUnit);
         // Talent slot 17 is added to the damage before capping.
-        int damageBonus = talentModifiers[17];
+        int damageBonus = talentModifiers[(int)TalentClass.Modifiers.FragBonus];
 
         //play animation
         ExplosionTrigger et = GameObject.Find("_ExplosionHandler").GetComponent<ExplosionTrigger>();
@@ -1035,7 +1035,7 @@ public class UnitAbilities : MonoBehaviour
     {
         int[] talentModifiers = TalentManager.GetTalentModifiers(gc.selectedUnit);
         // Talent slot 19 is added to the +2 enemy Action gain, so a negative value reduces it.
-        int talentMod = talentModifiers[19];
+        int talentMod = talentModifiers[(int)TalentClass.Modifiers.HourglassEnemyAction];
 
         //marine action assignments
         for (int i = 0; i < gc.units[0].Count; i++)
@@ -1125,7 +1125,7 @@ public class UnitAbilities : MonoBehaviour
     private void UACursedDice()
     {
         int[] talentModifiers = TalentManager.GetTalentModifiers(gc.selectedUnit);
-        int talentMod = talentModifiers[20];
+        int talentMod = talentModifiers[(int)TalentClass.Modifiers.CursedDiceHitBonus];
         // With talent slot 20 set, that value is added to hit chance in place of the -100 penalty.
         if (talentMod != 0)
         {
