@@ -607,12 +607,12 @@ public class UnitAbilities : MonoBehaviour
         {
             return 0;
         }
-        int ability; 
+        int cost; 
         // Only the first character is parsed, so a cost of 10 or more would be read as 1. If the
         // character is not a digit, TryParse leaves the cost at 0.
         string costSubstring = abilityCost.Substring(0, 1);
-        int.TryParse(costSubstring, out ability);
-        return ability;
+        int.TryParse(costSubstring, out cost);
+        return cost;
     }
 
     private int GetUnitAbilityAttackCost(string abilityCost)
@@ -622,10 +622,10 @@ public class UnitAbilities : MonoBehaviour
         {
             return 0;
         }
-        int ability;
+        int cost;
         string costSubstring = abilityCost.Substring(0, 1);
-        int.TryParse(costSubstring, out ability);
-        return ability;
+        int.TryParse(costSubstring, out cost);
+        return cost;
     }
 
 
