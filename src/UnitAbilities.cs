@@ -634,16 +634,16 @@ public class UnitAbilities : MonoBehaviour
     /* TACTICAL */
     private void UAAdrenalShot()
     {
-        int adrenalShot = 3;
+        int maxRestore = 3;
         int maxActions = gc.selectedUnit.gameObject.GetComponent<UnitClass>().maximumAction;
         // Action is topped up toward the maximum by at most 3. For example, a maximum of 6 with 1
         // left restores 3, and with 5 left restores 1. At or above the maximum nothing changes.
         int diff = maxActions - gc.selectedUnit.currMoves;
         if (diff > 0)
         {
-            if (diff > adrenalShot)
+            if (diff > maxRestore)
             {
-                diff = adrenalShot;
+                diff = maxRestore;
             }
             gc.selectedUnit.ModAction(diff);
             gc.RefreshNearbyTileNodes();
@@ -984,19 +984,19 @@ public class UnitAbilities : MonoBehaviour
             case 3:
                 // The cap is 6, which is what the message shows rather than the amount actually
                 // restored.
-                int maxAction = 6;
+                int maxRestore = 6;
                 int maxActions = gc.selectedUnit.gameObject.GetComponent<UnitClass>().maximumAction;
                 int diff = maxActions - gc.selectedUnit.currMoves;
                 if (diff > 0)
                 {
-                    if (diff > maxAction)
+                    if (diff > maxRestore)
                     {
-                        diff = maxAction;
+                        diff = maxRestore;
                     }
                     gc.selectedUnit.ModAction(diff);
                     gc.RefreshNearbyTileNodes();
                 }
-                gc.dm.UpdateDialogue(gc.selectedUnit.gameObject.transform, "<color=cyan>Alien Serum</color>: Restored up to +" + maxAction + " Action!");
+                gc.dm.UpdateDialogue(gc.selectedUnit.gameObject.transform, "<color=cyan>Alien Serum</color>: Restored up to +" + maxRestore + " Action!");
                 break;
             //restore health
             case 4:
@@ -1214,14 +1214,14 @@ public class UnitAbilities : MonoBehaviour
             case 5:
                 // The cap is 1 to 5. The message shows diff, which is the raw gap when the unit is
                 // at or above its maximum.
-                int maxAction = Random.Range(1, 6);
+                int maxRestore = Random.Range(1, 6);
                 int maxActions = gc.selectedUnit.gameObject.GetComponent<UnitClass>().maximumAction;
                 int diff = maxActions - gc.selectedUnit.currMoves;
                 if (diff > 0)
                 {
-                    if (diff > maxAction)
+                    if (diff > maxRestore)
                     {
-                        diff = maxAction;
+                        diff = maxRestore;
                     }
                     gc.selectedUnit.ModAction(diff);
                     gc.RefreshNearbyTileNodes();
