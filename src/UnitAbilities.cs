@@ -214,9 +214,7 @@ public class UnitAbilities : MonoBehaviour
     //retrieve a string describing an ability
     public string GetAbilityName(UnitClass.UnitAbilities unitAbility)
     {
-        string abilityName = unitAbility.ToString();
-        abilityName = AddSpacesToMultiWord(abilityName, true);
-        return abilityName;
+        return AddSpacesToMultiWord(unitAbility.ToString(), true);
     }
     /// <summary>
     /// Inserts a space before an uppercase letter that follows a lowercase one. It also inserts one
