@@ -967,13 +967,13 @@ public class Unit : NaviUnit
         Say(transform, "<color=#B57EDC>Willpower</color>: Shrugs it off! Damage reduced to " + damage + ".");
     }
 
-    public void TriggerMarineCustomDialogue(GameObject speaker, string text, bool flag)
+    public void TriggerMarineCustomDialogue(GameObject speaker, string text, bool interrupt)
     {
         GameController g = GetGC();
         Transform speakerTransform = (speaker != null ? speaker : gameObject).transform;
         if (g != null && g.dm != null)
         {
-            g.dm.UpdateDialogue(speakerTransform, text, flag, IsMarineSpeaker(speakerTransform));
+            g.dm.UpdateDialogue(speakerTransform, text, interrupt, IsMarineSpeaker(speakerTransform));
         }
     }
 
