@@ -237,7 +237,7 @@ public class GameController: TMNController
                     break;
                 case ((int)Unit.MarineClass.Engineer):
                     int[] modifiers = TalentManager.GetTalentModifiers(selectedUnit);
-                    int engineerRangeBonus = modifiers[28];
+                    int engineerRangeBonus = modifiers[(int)TalentClass.Modifiers.RangeBonus];
                     int engineerRangeAdjustment = 0;
                     if (engineerRangeBonus != 0)
                     {
@@ -984,7 +984,7 @@ public class GameController: TMNController
         }
 
         int[] modifiers = TalentManager.GetTalentModifiers(gc.selectedUnit);
-        int grenadierDamageBonus = modifiers[13];
+        int grenadierDamageBonus = modifiers[(int)TalentClass.Modifiers.MeleeDamageBonus];
 
         for (i = 0; i < units[1].Count; i++)
         {
@@ -2642,7 +2642,7 @@ public class GameController: TMNController
                     tacticalElementControl.GetComponent<TacticalElementControl>().HideTacticalElementPanel();
 
                     int[] modifiers = TalentManager.GetTalentModifiers(selectedUnit);
-                    int painter = modifiers[44];
+                    int painter = modifiers[(int)TalentClass.Modifiers.TargetPainting];
 
                     if (painter != 0 && fired)
                     {
@@ -3035,7 +3035,7 @@ public class GameController: TMNController
         for (int i = 0; i < units[0].Count; i++)
         {
             int[] modifiers = TalentManager.GetTalentModifiers(units[0][i]);
-            int spaceShipStrike = modifiers[43];
+            int spaceShipStrike = modifiers[(int)TalentClass.Modifiers.CounterFire];
 
             if (spaceShipStrike != 0)
             {
