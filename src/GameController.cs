@@ -263,7 +263,7 @@ public class GameController: TMNController
                 //Perform a Los Check.
                 Vector3 directionToTarget = target.gameObject.transform.position - selectedUnit.gameObject.transform.position;
 
-                if (Physics.Raycast(selectedUnit.gameObject.transform.position + new Vector3(0f, 0.5f, 0f),
+                if (Physics.Raycast(selectedUnit.gameObject.transform.position + verticalShift,
                 directionToTarget, out rhit))
                 {
                     if (rhit.collider.gameObject.CompareTag("Enemy") && !rhit.collider.gameObject.GetComponent<Unit>().enemyIsDead)
@@ -671,11 +671,11 @@ public class GameController: TMNController
                     else if (yMove != 0 && xMove == 0)
                     {
                         //DPAD is on a flipped coordinate system...ugh
-                        dir = 64;
+                        dir = LevelGenerator.mazeDimension;
 
                         if (yMove > 0)
                         {
-                            dir = -64;
+                            dir = -LevelGenerator.mazeDimension;
                         }
                     }
                     int idx = currentHoverNode;
