@@ -687,9 +687,9 @@ public class GameController: TMNController
                     if (lg.map[selectedUnit.mapIndex] != null && lg.map[dir + idx] != null)
                     {
                         TileNode theDestination = lg.map[dir + idx];
-                        TileNode[] p = theDestination.mapnav.GetPath(lg.map[selectedUnit.mapIndex], lg.map[dir + idx], TileNode.TileType.Normal);
+                        TileNode[] path = theDestination.mapnav.GetPath(lg.map[selectedUnit.mapIndex], lg.map[dir + idx], TileNode.TileType.Normal);
 
-                        if (p != null)
+                        if (path != null)
                         {
                             currentHoverNode = dir + idx;
 
@@ -708,7 +708,7 @@ public class GameController: TMNController
                             }
 
                             //set to new tiles
-                            tileNodePath = p;
+                            tileNodePath = path;
                             for (int i = 0; i < tileNodePath.Length; i++)
                             {
                                 if (i == tileNodePath.Length - 1)
@@ -1000,30 +1000,30 @@ public class GameController: TMNController
         //Walls
         Vector3 pos = target.transform.position;
 
-        int minX = Mathf.RoundToInt(pos.x);
-        int minZ = Mathf.RoundToInt(pos.z);
+        int centerX = Mathf.RoundToInt(pos.x);
+        int centerZ = Mathf.RoundToInt(pos.z);
 
-        for (i = -1 * wallBombRange + minX; i <= wallBombRange + minX; i++)
+        for (i = -1 * wallBombRange + centerX; i <= wallBombRange + centerX; i++)
         {
-            for (int j = -1 * wallBombRange + minZ; j <= wallBombRange + minZ; j++)
+            for (int j = -1 * wallBombRange + centerZ; j <= wallBombRange + centerZ; j++)
             {
-                GameObject tch = GameObject.Find("WallTile_" + i + "_" + j);
+                GameObject wallTile = GameObject.Find("WallTile_" + i + "_" + j);
 
-                if (tch != null)
+                if (wallTile != null)
                 {
-                    lg.mazeRoom[(int)tch.transform.position.x, (int)tch.transform.position.z] = MapLoader.TileType.Nothing;
+                    lg.mazeRoom[(int)wallTile.transform.position.x, (int)wallTile.transform.position.z] = MapLoader.TileType.Nothing;
                 }
             }
         }
 
-        for (i = -1 * wallBombRange + minX; i <= wallBombRange + minX; i++)
+        for (i = -1 * wallBombRange + centerX; i <= wallBombRange + centerX; i++)
         {
-            for (int j = -1 * wallBombRange + minZ; j <= wallBombRange + minZ; j++)
+            for (int j = -1 * wallBombRange + centerZ; j <= wallBombRange + centerZ; j++)
             {
-                GameObject tch = GameObject.Find("WallTile_" + i + "_" + j);
-                if (tch != null)
+                GameObject wallTile = GameObject.Find("WallTile_" + i + "_" + j);
+                if (wallTile != null)
                 {
-                    lg.DestroyWallTile(tch);
+                    lg.DestroyWallTile(wallTile);
                 }
             }
         }
@@ -1336,12 +1336,12 @@ public class GameController: TMNController
 
         base.OnNaviUnitClick(unitGo);
 
-        Unit selectedUnitTemp = unitGo.GetComponent<Unit>();
+        Unit clickedUnit = unitGo.GetComponent<Unit>();
         camMover.Follow(unitGo.transform);
 
         if (useTurns)
         {
-            if (selectedUnitTemp.playerSide == (currPlayerTurn + 1))
+            if (clickedUnit.playerSide == (currPlayerTurn + 1))
             {
                 selectedUnit = unitGo.GetComponent<Unit>();
                 MarineSelected();
@@ -1359,7 +1359,7 @@ public class GameController: TMNController
             {
                 if (combatOn)
                 {
-                    if (selectedUnit.Attack(selectedUnitTemp))
+                    if (selectedUnit.Attack(clickedUnit))
                     {
                         allowInput = false;
                         attackRangeMarker.HideAll();
@@ -1375,7 +1375,7 @@ public class GameController: TMNController
             {
                 if (combatOn)
                 {
-                    if (selectedUnit.Attack(selectedUnitTemp))
+                    if (selectedUnit.Attack(clickedUnit))
                     {
                         updateSelection = false;
                         allowInput = false;
@@ -1386,7 +1386,7 @@ public class GameController: TMNController
             }
             if (updateSelection)
             {
-                selectedUnit = selectedUnitTemp;
+                selectedUnit = clickedUnit;
                 MarineSelected();
                 activeTalentTooltips.SetCurrentMarine(selectedUnit);
                 selectionMarker.Show(unitGo.transform);
@@ -2022,9 +2022,9 @@ public class GameController: TMNController
 
         Vector3 position = currentTarget.transform.position + new Vector3(0, 0.5f, 0);
 
-        Vector2 vec = Camera.main.WorldToViewportPoint(position);
-        Vector2 newPos = new Vector2(((vec.x * canvasRect.sizeDelta.x) - (canvasRect.sizeDelta.x * 0.5f))
-        , (vec.y * canvasRect.sizeDelta.y) - (canvasRect.sizeDelta.y * 0.5f));
+        Vector2 viewportPoint = Camera.main.WorldToViewportPoint(position);
+        Vector2 newPos = new Vector2(((viewportPoint.x * canvasRect.sizeDelta.x) - (canvasRect.sizeDelta.x * 0.5f))
+        , (viewportPoint.y * canvasRect.sizeDelta.y) - (canvasRect.sizeDelta.y * 0.5f));
 
         targetUI.anchoredPosition = newPos;
 
