@@ -286,7 +286,7 @@ public class GameController: TMNController
     
     Unit[] losEnemyList;
     int losEnemyCount = 0;
-    Unit closestEnemyUnit;
+    Unit targetedEnemyUnit;
 
     public override void CycleNextTarget()
     {
@@ -359,10 +359,10 @@ public class GameController: TMNController
                 targetIndex = 0;
             }
 
-            closestEnemyUnit = losEnemyList[targetIndex];
-            if (closestEnemyUnit != null)
+            targetedEnemyUnit = losEnemyList[targetIndex];
+            if (targetedEnemyUnit != null)
             {
-                SetupTargetingUI(closestEnemyUnit);
+                SetupTargetingUI(targetedEnemyUnit);
             }
         }
         else
@@ -371,14 +371,14 @@ public class GameController: TMNController
         }
     }
 
-    private void SetupTargetingUI(Unit closestEnemyUnit)
+    private void SetupTargetingUI(Unit targetedEnemyUnit)
     {
         DestroyTargetingIcon();
         targetingIcon = GameObject.Instantiate(targetingIconPrefab,
-        closestEnemyUnit.transform.position + verticalShift,
+        targetedEnemyUnit.transform.position + verticalShift,
         Quaternion.identity);
 
-        SetCurrentTarget(closestEnemyUnit);
+        SetCurrentTarget(targetedEnemyUnit);
         selectedUnit.SetCurrentTarget(currentTarget);
         inTargetingMode = true;
         turningTowardTarget = true;
@@ -455,15 +455,15 @@ public class GameController: TMNController
                 targetIndex = losEnemyCount - 1;
             }
 
-            closestEnemyUnit = losEnemyList[targetIndex];
-            if (closestEnemyUnit != null)
+            targetedEnemyUnit = losEnemyList[targetIndex];
+            if (targetedEnemyUnit != null)
             {
                 DestroyTargetingIcon();
                 targetingIcon = GameObject.Instantiate(targetingIconPrefab,
-                closestEnemyUnit.transform.position + verticalShift,
+                targetedEnemyUnit.transform.position + verticalShift,
                 Quaternion.identity);
 
-                SetCurrentTarget(closestEnemyUnit);
+                SetCurrentTarget(targetedEnemyUnit);
                 selectedUnit.SetCurrentTarget(currentTarget);
                 inTargetingMode = true;
                 turningTowardTarget = true;
