@@ -1,8 +1,7 @@
 public static class TalentClass
 {
     /// <summary>
-    /// Slots of the array TalentManager.GetTalentModifiers returns. The raw numbers read in GameController and
-    /// EnemyController (10-13, 28-30, 34, 41, 43, 44) are fixed. Each comment names the talent(s).
+    /// Slots of the array TalentManager.GetTalentModifiers returns. Each comment names the talent(s).
     /// </summary>
     public enum Modifiers
     {
