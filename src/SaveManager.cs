@@ -1215,8 +1215,8 @@ public class SaveManager : FileManager {
         {
             string[] lines;
             const string key = "SquadAmmo";
-            string value = ReadAllText(gameSavePath + saveFileName);
-            lines = SplitStringNewlines(value);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            lines = SplitStringNewlines(data);
             int lineIndex = GetLineOfKeyFromLines(lines, key);
             lines[lineIndex] = "SquadAmmo 200";
 
@@ -1241,8 +1241,8 @@ public class SaveManager : FileManager {
         {
             string[] lines;
             string key = "InTacticalField";
-            string value = ReadAllText(gameSavePath + saveFileName);
-            lines = SplitStringNewlines(value);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            lines = SplitStringNewlines(data);
             int lineIndex = GetLineOfKeyFromLines(lines, key);
             lines[lineIndex] = "InTacticalField 1";
 
@@ -1267,8 +1267,8 @@ public class SaveManager : FileManager {
         {
             string[] lines;
             string key = "InTacticalField";
-            string value = ReadAllText(gameSavePath + saveFileName);
-            lines = SplitStringNewlines(value);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            lines = SplitStringNewlines(data);
             int lineIndex = GetLineOfKeyFromLines(lines, key);
             lines[lineIndex] = "InTacticalField 0";
 
@@ -1288,8 +1288,8 @@ public class SaveManager : FileManager {
         {
             string[] lines;
             string key = "CurrentWarpSystem";
-            string value = ReadAllText(gameSavePath + saveFileName);
-            lines = SplitStringNewlines(value);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            lines = SplitStringNewlines(data);
             int lineIndex = GetLineOfKeyFromLines(lines, key);
             lines[lineIndex] = "CurrentWarpSystem " + currentWarpSystem;
 
@@ -1308,8 +1308,8 @@ public class SaveManager : FileManager {
         {
             String[] lines;
             string key = "MissionIndex";
-            string value = ReadAllText(gameSavePath + saveFileName);
-            lines = value.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            lines = data.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
             int lineIndex = GetLineOfKeyFromLines(lines, key);
             lines[lineIndex] = "MissionIndex " + missionIndex;
 
@@ -1330,8 +1330,8 @@ public class SaveManager : FileManager {
         {
             isSettingKeyValue = true;
             string[] lines;            
-            string filePath = ReadAllText(gameSavePath + saveFileName);
-            lines = filePath.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            lines = data.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
             int lineIndex = GetLineOfKeyFromLines(lines, key);
             lines[lineIndex] = key + " " + value;
 
@@ -1361,8 +1361,8 @@ public class SaveManager : FileManager {
         if (CheckSaveFile())
         {
 			GAME_MAIN main = GameObject.Find("GAME_MAIN").GetComponent<GAME_MAIN>(); 
-            string filePath = ReadAllText(gameSavePath + saveFileName);
-            string[] lines = SplitStringNewlines(filePath);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            string[] lines = SplitStringNewlines(data);
             string key = "LevelNumber";
             int lineIndex = GetLineOfKeyFromLines(lines, key);
             
@@ -1395,8 +1395,8 @@ public class SaveManager : FileManager {
 
         if (CheckSaveFile())
         {
-            string filePath = ReadAllText(gameSavePath + saveFileName);
-            string[] lines = SplitStringNewlines(filePath);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            string[] lines = SplitStringNewlines(data);
             string key = "PlayerShipXPosition";
             int lineIndex = GetLineOfKeyFromLines(lines, key);
 
@@ -1423,8 +1423,8 @@ public class SaveManager : FileManager {
 	{
         if (CheckSaveFile())
         {
-            string filePath = ReadAllText(gameSavePath + saveFileName);
-            string[] lines = SplitStringNewlines(filePath);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            string[] lines = SplitStringNewlines(data);
             string key = "PlayerShipXPosition";
             int lineIndex = GetLineOfKeyFromLines(lines, key);
             
@@ -1443,8 +1443,8 @@ public class SaveManager : FileManager {
 	{
         if (CheckSaveFile())
         {
-            string filePath = ReadAllText(gameSavePath + saveFileName);
-            string[] lines = SplitStringNewlines(filePath);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            string[] lines = SplitStringNewlines(data);
             string key = "CurrentWarpSystem";
             int lineIndex = GetLineOfKeyFromLines(lines, key);
 
@@ -1463,8 +1463,8 @@ public class SaveManager : FileManager {
     {
         if (CheckSaveFile())
         {
-            string filePath = ReadAllText(gameSavePath + saveFileName);
-            string[] lines = SplitStringNewlines(filePath);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            string[] lines = SplitStringNewlines(data);
             string key = "GameMode";
             int lineIndex = GetLineOfKeyFromLines(lines, key);
 
@@ -1483,8 +1483,8 @@ public class SaveManager : FileManager {
     public string GetSaveFileMissionIndex() {
         if (CheckSaveFile())
         {
-            string filePath = ReadAllText(gameSavePath + saveFileName);
-            string[] lines = SplitStringNewlines(filePath);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            string[] lines = SplitStringNewlines(data);
             string key = "MissionIndex";
             int lineIndex = GetLineOfKeyFromLines(lines, key);
             return lines[lineIndex];
@@ -1500,8 +1500,8 @@ public class SaveManager : FileManager {
 	{
         if (CheckSaveFile())
         {
-            string filePath = ReadAllText(gameSavePath + saveFileName);
-            string[] lines = SplitStringNewlines(filePath);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            string[] lines = SplitStringNewlines(data);
             string key = "LevelDataType";
             int lineIndex = GetLineOfKeyFromLines(lines, key);
             if (lineIndex == -1)
@@ -1524,8 +1524,8 @@ public class SaveManager : FileManager {
 	public void SetSaveFileLevelDataType(int levelData) {
         if (CheckSaveFile())
         {
-            string filePath = ReadAllText(gameSavePath + saveFileName);
-            string[] lines = SplitStringNewlines(filePath);
+            string data = ReadAllText(gameSavePath + saveFileName);
+            string[] lines = SplitStringNewlines(data);
             string key = "LevelDataType";            
             int lineIndex = GetLineOfKeyFromLines(lines, key);
             lines[lineIndex] = key + " " + levelData;
@@ -1560,8 +1560,8 @@ public class SaveManager : FileManager {
 		}		
 
 		if (CheckSaveFile()) {
-			string filePath = ReadAllText(gameSavePath + saveFileName);
-			string[] lines = SplitStringNewlines(filePath);
+			string data = ReadAllText(gameSavePath + saveFileName);
+			string[] lines = SplitStringNewlines(data);
 			StringBuilder sb = new StringBuilder ();
 			WriteAllText(gameSavePath + saveFileName, string.Empty);
 
