@@ -566,8 +566,8 @@ public class SaveManager : FileManager {
 
         // 1 means the save was made in the tactical field. SavedInTacticalScene treats any
         // non-zero value as true.
-        int mfInt = (saveFromTacticalField == true) ? 1 : 0;
-		sb.Append ("InTacticalField " + mfInt + Environment.NewLine);
+        int inTacticalField = (saveFromTacticalField == true) ? 1 : 0;
+		sb.Append ("InTacticalField " + inTacticalField + Environment.NewLine);
 		sb.Append ("LevelNumber " + game_main.levelNumber + Environment.NewLine);
 
 		// The MissionStatus lines must follow LevelNumber directly. SetMissionStatuses rewrites
@@ -689,8 +689,8 @@ public class SaveManager : FileManager {
 				sb.Append("unitAbility3 " + (int)uc.unitAbilities[2] + Environment.NewLine);
 				for (int k = 0; k < uc.unitActionSize; k++)
 				{
-					int knInt = (uc.unitActions[k] == true) ? 1 : 0;
-					sb.Append("marineAction" + k + " " + knInt + Environment.NewLine);
+					int actionFlag = (uc.unitActions[k] == true) ? 1 : 0;
+					sb.Append("marineAction" + k + " " + actionFlag + Environment.NewLine);
 				}
 
 				// A marine without an ArmourManager gets no armour lines. Position-based loading
@@ -839,9 +839,9 @@ public class SaveManager : FileManager {
 		if (timeSaveProcess)
 		{
 			float saveTimeStop = Time.realtimeSinceStartup;
-			float saveEndTime = (saveTimeStop - saveTime);
+			float saveDuration = (saveTimeStop - saveTime);
 			Debug.Log("STOP SAVE time = " + saveTimeStop);
-			Debug.Log("Total save time = " + saveEndTime);
+			Debug.Log("Total save time = " + saveDuration);
 		}
 
 		if (SceneManager.GetActiveScene().name == "squareTileShipInterior")
@@ -1366,10 +1366,10 @@ public class SaveManager : FileManager {
             string key = "LevelNumber";
             int lineIndex = GetLineOfKeyFromLines(lines, key);
             
-            int myIndex = lineIndex + 1;
-            for (int i = myIndex; i < main.numberOfMissions + myIndex; i++)
+            int firstStatusLine = lineIndex + 1;
+            for (int i = firstStatusLine; i < main.numberOfMissions + firstStatusLine; i++)
             {
-                lines[i] = "MissionStatus" + (i-myIndex) + " " + ((int)main.missionStatusFlags[i-myIndex]);
+                lines[i] = "MissionStatus" + (i-firstStatusLine) + " " + ((int)main.missionStatusFlags[i-firstStatusLine]);
             }
 
             StringBuilder sb = new StringBuilder();
@@ -1665,9 +1665,9 @@ public class SaveManager : FileManager {
             for (int i = 0; i < lineCount; i++)
             {
                 lineIndex++;
-                int rsmsnfInt = GetIntValueFromString(lines[lineIndex]);
+                int serialNumberFrom = GetIntValueFromString(lines[lineIndex]);
                 lineIndex++;
-                int rsmsntInt = GetIntValueFromString(lines[lineIndex]);
+                int serialNumberTo = GetIntValueFromString(lines[lineIndex]);
                 lineIndex++;
                 int romanceInt = GetIntValueFromString(lines[lineIndex]);
                 lineIndex++;
@@ -1675,7 +1675,7 @@ public class SaveManager : FileManager {
                 lineIndex++;
                 int dislikeInt = GetIntValueFromString(lines[lineIndex]);
 
-                game_main.marineRelationshipHandler.AddRelationship(rsmsnfInt, rsmsntInt, romanceInt, likeInt, dislikeInt);
+                game_main.marineRelationshipHandler.AddRelationship(serialNumberFrom, serialNumberTo, romanceInt, likeInt, dislikeInt);
             }
             game_main.AssignTestMarineRelationshipValues();
         }
@@ -2001,10 +2001,10 @@ public class SaveManager : FileManager {
             InitializeGameMain();
             game_main.InitializeMarineRelationships(units);
 
-            GameObject ssObject = GameObject.Find("_Ship_Menu_Buttons");
-            ShipDeckSelection ss = ssObject.GetComponent<ShipDeckSelection>();
-			ss.SetMarineRoster(units);
-            ss.DelayUpdateAllRosterArmor(2f);
+            GameObject rosterObject = GameObject.Find("_Ship_Menu_Buttons");
+            ShipDeckSelection rosterSelection = rosterObject.GetComponent<ShipDeckSelection>();
+			rosterSelection.SetMarineRoster(units);
+            rosterSelection.DelayUpdateAllRosterArmor(2f);
         }		
 	}
 
@@ -2056,7 +2056,7 @@ public class SaveManager : FileManager {
 
 		// The last line starting with "EnemyUnits" wins. If no such line exists, lineIndex stays
 		// -1.
-		int units = GetIntValueFromString(lines[lineIndex]);		
+		int enemyCount = GetIntValueFromString(lines[lineIndex]);		
 		lineIndex++;		
 
 		int myType, myMapIndex, myHealth, myAction, myArmor;
@@ -2100,8 +2100,8 @@ public class SaveManager : FileManager {
 			int skippedUnits = 0;
 			// enemyUnitCount holds the count from the file before any skips. CheckEnemyUnitsLoaded
 			// compares against this value.
-			enemyUnitCount = units;
-			for (int i = 0; i < units; i++)
+			enemyUnitCount = enemyCount;
+			for (int i = 0; i < enemyCount; i++)
 			{
 				lineIndex++;				
 				myType = GetIntValueFromString(lines[lineIndex]);
@@ -2147,10 +2147,10 @@ public class SaveManager : FileManager {
 					skippedUnits++;
 				}
 			}
-			units -= skippedUnits;
-			if (units < 0)
+			enemyCount -= skippedUnits;
+			if (enemyCount < 0)
             {
-				units = 0;
+				enemyCount = 0;
 			}
 			CheckEnemyUnitsLoaded();
 		}
@@ -2203,12 +2203,12 @@ public class SaveManager : FileManager {
     /// Base armour per class: Scout 1, Leader and Engineer 2, Grenadier and Support 3. An unknown
     /// class gets 1.
     /// </summary>
-    int GetMarineClassBaseArmorRating(int className)
+    int GetMarineClassBaseArmorRating(int classIndex)
     {
 
         int result = 1;
 
-        switch (className)
+        switch (classIndex)
         {
             case (int)MarineClass.Leader:
                 result = 2;
@@ -3296,8 +3296,8 @@ public class SaveManager : FileManager {
 			// The key must already be in the file. The stored value is added to, not replaced.
 			int lineIndex = GetLineOfKeyFromLines(currentDataLines, key);
 
-			int killsInt = GetIntValueFromString(currentDataLines[lineIndex]);
-			currentDataLines[lineIndex] = key + " " + (killsInt + value);
+			int storedValue = GetIntValueFromString(currentDataLines[lineIndex]);
+			currentDataLines[lineIndex] = key + " " + (storedValue + value);
 
 			StringBuilder sb = new StringBuilder();
 			string filePath = GetRunScoresPath() + levelScoresFileName;
