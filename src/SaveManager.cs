@@ -551,7 +551,7 @@ public class SaveManager : FileManager {
 
         ShipHangar.ShipData sd;
         // Exactly three hangar slots are written. LoadShipData reads the same three back.
-        for (int i  = 0; i < 3; i++)
+        for (int i  = 0; i < ShipHangar.shipHangarSizeLimit; i++)
         {
             sd = game_main.shipHangar.shipsControlled[i];
             sb.Append("ShipName" + i + " " + sd.name + Environment.NewLine);
@@ -1099,7 +1099,7 @@ public class SaveManager : FileManager {
         // in the middle of a write.
         if (SaveFileInUse())
         {
-            Invoke("LoadMissionStatusData", 0.01f);
+            Invoke("LoadMissionStatusData", saveFileInUseRetryDelay);
             return;
         }
 
@@ -1169,7 +1169,7 @@ public class SaveManager : FileManager {
     /// </summary>
     void LoadLevelData(string filePath) {
 
-        mazeDimension = 64;
+        mazeDimension = LevelGenerator.mazeDimension;
         int index = -1;        
 
         string[] lines = GetFileLines(filePath, "LevelDataSeed", ref index);
@@ -2021,7 +2021,7 @@ public class SaveManager : FileManager {
         int lineIndex = -1;
         string filePath = gameSavePath + saveFileName;
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < ShipHangar.shipHangarSizeLimit; i++)
         {
             lines = GetFileLines(filePath, "ShipName" + i, ref lineIndex);
             game_main.shipHangar.shipsControlled[i].name = GetValueFromString(lines[lineIndex]);
@@ -2039,7 +2039,7 @@ public class SaveManager : FileManager {
 	/// </summary>
 	void LoadEnemyData(string filePath, bool newMapGeneration)
 	{
-        mazeDimension = 64;
+        mazeDimension = LevelGenerator.mazeDimension;
 
 		string data = ReadAllText(filePath);
 		string[] lines = SplitStringNewlines(data);
