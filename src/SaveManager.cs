@@ -1031,7 +1031,7 @@ public class SaveManager : FileManager {
     {
         AmmoBarTween at = ammoFillObject.GetComponent<AmmoBarTween>();
         at.totalAmmoCount = int.Parse(GetValueFromKey(filePath, "SquadAmmo"));
-        at.currentAmmoFillWidth = (float)at.totalAmmoCount / (float)at.maxAmmoCount;
+        at.currentAmmoFillWidth = (float)at.totalAmmoCount / at.maxAmmoCount;
 
         at.TweenCurrentAmmoBar();
     }
@@ -1428,9 +1428,9 @@ public class SaveManager : FileManager {
             string key = "PlayerShipXPosition";
             int lineIndex = GetLineOfKeyFromLines(lines, key);
             
-            return new Vector3((float)(GetIntValueFromString(lines[lineIndex])),
-                (float)(GetIntValueFromString(lines[lineIndex+1])),
-                (float)(GetIntValueFromString(lines[lineIndex+2])));
+            return new Vector3(GetIntValueFromString(lines[lineIndex]),
+                GetIntValueFromString(lines[lineIndex+1]),
+                GetIntValueFromString(lines[lineIndex+2]));
         }
         return new Vector3(0f, 0f, 25f);
 	}
