@@ -292,8 +292,7 @@ public class SaveManager : FileManager {
 	{
 		if (CheckSaveFile())
 		{
-			int intValue = SafeParseInt(GetValueFromKey(gameSavePath + saveFileName, name));
-			return intValue;
+			return SafeParseInt(GetValueFromKey(gameSavePath + saveFileName, name));
 		}
 		return 0;
 	}
@@ -3204,8 +3203,7 @@ public class SaveManager : FileManager {
         string saveData = ReadAllText(filePath);
 
         // Splitting on '\n' leaves an empty last entry after a trailing newline.
-        string[] lines = saveData.Split('\n');
-        return lines;
+        return saveData.Split('\n');
     }
     
     void WriteRunScoreToFile(int runScore)
