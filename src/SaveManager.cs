@@ -540,9 +540,9 @@ public class SaveManager : FileManager {
 
         // The version string written here must match gameVersion exactly. CheckSaveFile treats any
         // other value as no save.
-        WriteAllText(filePath, "Steam Marines 2 v0.8.3.3.1a" + Environment.NewLine);
+        WriteAllText(filePath, gameTitle + " " + gameVersion + Environment.NewLine);
 
-        sb.Append("SaveVersion v0.8.3.3.1a" + Environment.NewLine);
+        sb.Append("SaveVersion " + gameVersion + Environment.NewLine);
         sb.Append ("START Save" + Environment.NewLine);        
 
         game_main = GameObject.Find("GAME_MAIN").GetComponent<GAME_MAIN>();
@@ -855,7 +855,7 @@ public class SaveManager : FileManager {
 		if (saveFileValid)
 		{
 			string backupSave = filePath + FileManager.saveFileNameBackupExtensionAddon;
-            WriteAllText(backupSave, "Steam Marines 2 v0.8.3.3.1a" + Environment.NewLine);
+            WriteAllText(backupSave, gameTitle + " " + gameVersion + Environment.NewLine);
 			ThreadedSaveFile(backupSave, sb);
 		}
 		else
