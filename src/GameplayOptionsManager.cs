@@ -76,7 +76,7 @@ public class GameplayOptionsManager : FileManager
 	{
 		// WriteAllText replaces the whole file with the header line, and the append below adds the
 		// rest, so every save is a full rewrite.
-		System.IO.File.WriteAllText(gameplayConfigFilePath, "Steam Marines 2 v0.8.3.3.1a" + System.Environment.NewLine);
+		System.IO.File.WriteAllText(gameplayConfigFilePath, gameTitle + " " + gameVersion + System.Environment.NewLine);
 		System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
 		stringBuilder.Append("ConfigGameplayVersion " + gameplayConfigVersion + System.Environment.NewLine);
 		stringBuilder.Append("START ConfigGameplay\n");

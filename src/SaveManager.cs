@@ -538,8 +538,7 @@ public class SaveManager : FileManager {
 			}
 		}
 
-        // The version string written here must match gameVersion exactly. CheckSaveFile treats any
-        // other value as no save.
+        // CheckSaveFile treats a save whose version is not gameVersion as no save.
         WriteAllText(filePath, gameTitle + " " + gameVersion + Environment.NewLine);
 
         sb.Append("SaveVersion " + gameVersion + Environment.NewLine);
