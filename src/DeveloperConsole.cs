@@ -876,13 +876,13 @@ public class DeveloperConsole : FileManager
             GameController gc = GameObject.Find("GAME_MAIN").GetComponent<GameController>();
 
             // Adds 999 to each stat of every unit in group 0, then refreshes that unit's overlay.
-            for (int i = 0; i < gc.units[0].Count; i++)
+            for (int i = 0; i < gc.units[Constants.PLAYER].Count; i++)
             {
-                gc.units[0][i].GetComponent<Unit>().health += 999;
-                gc.units[0][i].GetComponent<UnitClass>().armorRating += 999;
-                gc.units[0][i].GetComponent<Unit>().currMoves += 999;
-                gc.units[0][i].GetComponent<Unit>().currAttacks += 999;
-                gc.units[0][i].GetComponent<Unit>().UpdateUnitInfoOverlay();
+                gc.units[Constants.PLAYER][i].GetComponent<Unit>().health += 999;
+                gc.units[Constants.PLAYER][i].GetComponent<UnitClass>().armorRating += 999;
+                gc.units[Constants.PLAYER][i].GetComponent<Unit>().currMoves += 999;
+                gc.units[Constants.PLAYER][i].GetComponent<Unit>().currAttacks += 999;
+                gc.units[Constants.PLAYER][i].GetComponent<Unit>().UpdateUnitInfoOverlay();
             }
         }
     }
@@ -897,9 +897,9 @@ public class DeveloperConsole : FileManager
     {
         GameController gc = GameObject.Find("GAME_MAIN").GetComponent<GameController>();
 
-        for (int i = 0; i < gc.units[0].Count; i++)
+        for (int i = 0; i < gc.units[Constants.PLAYER].Count; i++)
         {
-            gc.units[0][i].gameObject.GetComponent<UnitClass>().SetRandomAbilities();
+            gc.units[Constants.PLAYER][i].gameObject.GetComponent<UnitClass>().SetRandomAbilities();
         }
     }
 
@@ -1492,7 +1492,7 @@ public class DeveloperConsole : FileManager
     {
         GameController gc = GameObject.Find("GAME_MAIN").GetComponent<GameController>();
         // int.Parse throws on a non-numeric index, and an index outside group 0 throws as well.
-        gc.units[0][int.Parse(index)].TriggerDeath(null);
+        gc.units[Constants.PLAYER][int.Parse(index)].TriggerDeath(null);
     }
 
     private void ExplodeTarget(string[] words)

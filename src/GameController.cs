@@ -172,9 +172,9 @@ public class GameController: TMNController
             units[ 0 ][i].Init( OnUnitEvent );
         }
         
-        for( int i = 0; i < units[1].Count; i++ )
+        for( int i = 0; i < units[Constants.ENEMY].Count; i++ )
         {
-            units[1][i].Init( OnUnitEvent );
+            units[Constants.ENEMY][i].Init( OnUnitEvent );
         }
 
         SelectUnitAtIndex(0);
@@ -295,11 +295,11 @@ public class GameController: TMNController
             return;
         }
         
-        losEnemyList = new Unit[units[1].Count];
+        losEnemyList = new Unit[units[Constants.ENEMY].Count];
         losEnemyCount = 0;
-        for (int i = 0; i < units[1].Count; i++)
+        for (int i = 0; i < units[Constants.ENEMY].Count; i++)
         {
-            enemyUnit = units[1][i];
+            enemyUnit = units[Constants.ENEMY][i];
 
             if (enemyUnit.gameObject.activeInHierarchy && enemyUnit.enemyIsDead == false)
             {
@@ -393,11 +393,11 @@ public class GameController: TMNController
             return;
         }
         
-        losEnemyList = new Unit[units[1].Count];
+        losEnemyList = new Unit[units[Constants.ENEMY].Count];
         losEnemyCount = 0;
-        for (int i = 0; i < units[1].Count; i++)
+        for (int i = 0; i < units[Constants.ENEMY].Count; i++)
         {
-            enemyUnit = units[1][i];
+            enemyUnit = units[Constants.ENEMY][i];
 
             if (enemyUnit.gameObject.activeInHierarchy && enemyUnit.enemyIsDead == false)
             {
@@ -532,9 +532,9 @@ public class GameController: TMNController
     {
         Unit u;
         int playerDeadCount = 0;
-        for (int i = 0; i < units[0].Count; i++)
+        for (int i = 0; i < units[Constants.PLAYER].Count; i++)
         {
-            u = units[0][i];
+            u = units[Constants.PLAYER][i];
 
             if (u.playerUnitIsDead == true)
             {
@@ -542,7 +542,7 @@ public class GameController: TMNController
             }
         }
         
-        if (playerDeadCount >= units[0].Count)
+        if (playerDeadCount >= units[Constants.PLAYER].Count)
         {
             Invoke("DelayedEnemyWinState", winStateDelay);
         }
@@ -554,23 +554,23 @@ public class GameController: TMNController
     {
         enemyDeadCount = 0;
         enemyBossCount = 0;
-        for (int i = 0; i < units[1].Count; i++)
+        for (int i = 0; i < units[Constants.ENEMY].Count; i++)
         {
-            if (units[1][i].enemyIsDead == true)
+            if (units[Constants.ENEMY][i].enemyIsDead == true)
             {
                 enemyDeadCount++;
             }
             else
             {
                 //check for boss
-                if (units[1][i].gameObject.GetComponent<UnitClass>().isBoss)
+                if (units[Constants.ENEMY][i].gameObject.GetComponent<UnitClass>().isBoss)
                 {
                     enemyBossCount++;
                 }
             }
         }
 
-        if (enemyDeadCount >= units[1].Count)
+        if (enemyDeadCount >= units[Constants.ENEMY].Count)
         {
             Invoke("DelayedPlayerWinState", winStateDelay);
         }
@@ -864,7 +864,7 @@ public class GameController: TMNController
 
     public void AbortShipStrafe()
     {
-        selectedUnit = units[0][0];
+        selectedUnit = units[Constants.PLAYER][0];
         HideShipStrafeMenu();
         UnlockHandlePlayerInput();
     }
@@ -966,11 +966,11 @@ public class GameController: TMNController
         int damage;
         Unit u;
         GameController gc = GameObject.Find("GAME_MAIN").GetComponent<GameController>();
-        for (i = 0; i < units[0].Count; i++)
+        for (i = 0; i < units[Constants.PLAYER].Count; i++)
         {
-            if (Mathf.Abs(Vector3.Distance(units[0][i].gameObject.transform.position, target.transform.position)) <= range)
+            if (Mathf.Abs(Vector3.Distance(units[Constants.PLAYER][i].gameObject.transform.position, target.transform.position)) <= range)
             {
-                u = units[0][i];
+                u = units[Constants.PLAYER][i];
                 if (gc.selectedUnit != u)
                 {
                     damage = GetCappedAoeDamage(marineExplosiveMeleeAttackDamage, u.health);
@@ -986,11 +986,11 @@ public class GameController: TMNController
         int[] modifiers = TalentManager.GetTalentModifiers(gc.selectedUnit);
         int grenadierDamageBonus = modifiers[(int)TalentClass.Modifiers.MeleeDamageBonus];
 
-        for (i = 0; i < units[1].Count; i++)
+        for (i = 0; i < units[Constants.ENEMY].Count; i++)
         {
-            if (Mathf.Abs(Vector3.Distance(units[1][i].gameObject.transform.position, target.transform.position)) <= range)
+            if (Mathf.Abs(Vector3.Distance(units[Constants.ENEMY][i].gameObject.transform.position, target.transform.position)) <= range)
             {
-                u = units[1][i];
+                u = units[Constants.ENEMY][i];
                 damage = GetCappedAoeDamage((marineExplosiveMeleeAttackDamage + grenadierDamageBonus), u.health);
                 u.ModHealth(damage);
                 u.TriggerMarineDamageDialogue(-1 * damage, 0);
@@ -1046,20 +1046,20 @@ public class GameController: TMNController
 
     void HandleMissionEndStateTriggers()
     {
-        if (units[1].Count > 0 && missionEndStateLocked == false)
+        if (units[Constants.ENEMY].Count > 0 && missionEndStateLocked == false)
         {
             CheckEnemyDead();
         }
-        else if (units[1].Count <= 0 && missionEndStateLocked == false)
+        else if (units[Constants.ENEMY].Count <= 0 && missionEndStateLocked == false)
         {
             Invoke("DelayedPlayerWinState", winStateDelay);
         }
 
-        if (units[0].Count > 0 && missionEndStateLocked == false)
+        if (units[Constants.PLAYER].Count > 0 && missionEndStateLocked == false)
         {
             CheckPlayerDead();
         }
-        else if (units[0].Count <= 0 && missionEndStateLocked == false)
+        else if (units[Constants.PLAYER].Count <= 0 && missionEndStateLocked == false)
         {
             Invoke("DelayedEnemyWinState", winStateDelay);
         }
@@ -1414,11 +1414,11 @@ public class GameController: TMNController
         selectedUnit = null;
         _selectedUnitGo = null;
 
-        for (int i = 0; i < units[0].Count; i++)
+        for (int i = 0; i < units[Constants.PLAYER].Count; i++)
         {
-            if (units[0][i] == unitToDestruct)
+            if (units[Constants.PLAYER][i] == unitToDestruct)
             {
-                units[0].RemoveAt(i);
+                units[Constants.PLAYER].RemoveAt(i);
                 return;
             }
         }
@@ -1681,11 +1681,11 @@ public class GameController: TMNController
 
     private void TriggerPersonalityEffects()
     {
-        for (int i = 0; i < units[0].Count; i++)
+        for (int i = 0; i < units[Constants.PLAYER].Count; i++)
         {
-            if (units[0][i])
+            if (units[Constants.PLAYER][i])
             {
-                units[0][i].GetComponent<UnitClass>().TriggerPersonalityEffects();
+                units[Constants.PLAYER][i].GetComponent<UnitClass>().TriggerPersonalityEffects();
             }
         }
     }
@@ -1722,16 +1722,16 @@ public class GameController: TMNController
         {
             int[] modifiers;
             int wingItChance = 0;
-            for (int i = 0; i < units[0].Count; i++)
+            for (int i = 0; i < units[Constants.PLAYER].Count; i++)
             {
-                modifiers = TalentManager.GetTalentModifiers(units[0][i]);
+                modifiers = TalentManager.GetTalentModifiers(units[Constants.PLAYER][i]);
                 wingItChance = modifiers[(int)TalentClass.Modifiers.WingItChance];
                 if (wingItChance != 0)
                 {
                     if (wingItChance > UnityEngine.Random.Range(0, 100))
                     {
-                        units[0][i].ModAttack(1);
-                        dm.MarineWingItDialogue(units[0][i].transform);
+                        units[Constants.PLAYER][i].ModAttack(1);
+                        dm.MarineWingItDialogue(units[Constants.PLAYER][i].transform);
                     }
                 }
             }
@@ -1765,46 +1765,46 @@ public class GameController: TMNController
             case TurnEvents.GammaRayBurst:
                 turnEvent = "Gamma Ray Burst";
                 turnEventEffect = "Organics all gain <color=#009607FF>1 Health</color> and <color=red>are sterilized.</color>";
-                for (int i = 0; i < units[0].Count; i++)
+                for (int i = 0; i < units[Constants.PLAYER].Count; i++)
                 {
-                    units[0][i].ModHealth(1);
+                    units[Constants.PLAYER][i].ModHealth(1);
                 }
-                for (int i = 0; i < units[1].Count; i++)
+                for (int i = 0; i < units[Constants.ENEMY].Count; i++)
                 {
-                    if (units[1][i].GetComponent<UnitClass>().isAlien)
+                    if (units[Constants.ENEMY][i].GetComponent<UnitClass>().isAlien)
                     {
-                        units[1][i].ModHealth(1);
+                        units[Constants.ENEMY][i].ModHealth(1);
                     }
                 }
                 break;
             case TurnEvents.GravityWell:
                 turnEvent = "Gravity Well";
                 turnEventEffect = "All units lose <color=#008CA8FF>2 Action.</color>";
-                for (int i = 0; i < units[0].Count; i++)
+                for (int i = 0; i < units[Constants.PLAYER].Count; i++)
                 {
-                    units[0][i].ModAction(-2);
+                    units[Constants.PLAYER][i].ModAction(-2);
                 }
-                for (int i = 0; i < units[1].Count; i++)
+                for (int i = 0; i < units[Constants.ENEMY].Count; i++)
                 {
-                    units[1][i].ModAction(-2);
+                    units[Constants.ENEMY][i].ModAction(-2);
                 }
                 break;
             case TurnEvents.SpookyAction:
                 turnEvent = "Spooky Action";
                 turnEventEffect = "All marines gain <color=#948F4CFF>1 Attack.</color>";
-                for (int i = 0; i < units[0].Count; i++)
+                for (int i = 0; i < units[Constants.PLAYER].Count; i++)
                 {
-                    units[0][i].ModAttack(1);
+                    units[Constants.PLAYER][i].ModAttack(1);
                 }
                 break;
             case TurnEvents.OvalineRain:
                 turnEvent = "Ovaline Rain";
                 turnEventEffect = "All mechanical units lose <color=#FF69DD>1 Armor.</color>";
-                for (int i = 0; i < units[1].Count; i++)
+                for (int i = 0; i < units[Constants.ENEMY].Count; i++)
                 {
-                    if (units[1][i].GetComponent<UnitClass>().isRobot)
+                    if (units[Constants.ENEMY][i].GetComponent<UnitClass>().isRobot)
                     {
-                        units[1][i].GetComponent<UnitClass>().ModArmor(-1);
+                        units[Constants.ENEMY][i].GetComponent<UnitClass>().ModArmor(-1);
                     }
                 }
                 break;
@@ -1834,10 +1834,10 @@ public class GameController: TMNController
         int hardenedExoshell;
         int hardenedExoshellMax;
         int improviseAndAdapt;
-        for (int i = 0; i < units[0].Count; i++)
+        for (int i = 0; i < units[Constants.PLAYER].Count; i++)
         {
             //reset stacking modifiers right here...hardened exoshell updates as well
-            modifiers = TalentManager.GetTalentModifiers(units[0][i]);
+            modifiers = TalentManager.GetTalentModifiers(units[Constants.PLAYER][i]);
 
             //Armor per Turn, capped at the talent's maximum rating (+2 up to 4 on the sheet). Hardened Exosuit
             hardenedExoshell = modifiers[(int)TalentClass.Modifiers.HardenedExoshell];
@@ -1846,12 +1846,12 @@ public class GameController: TMNController
             if (hardenedExoshell != 0)
             {
                 int amountToMod = hardenedExoshell;
-                if (units[0][i].GetComponent<UnitClass>().armorRating + amountToMod > hardenedExoshellMax)
+                if (units[Constants.PLAYER][i].GetComponent<UnitClass>().armorRating + amountToMod > hardenedExoshellMax)
                 {
-                    amountToMod = Mathf.Max(0, hardenedExoshellMax - units[0][i].GetComponent<UnitClass>().armorRating);
+                    amountToMod = Mathf.Max(0, hardenedExoshellMax - units[Constants.PLAYER][i].GetComponent<UnitClass>().armorRating);
                 }
-                units[0][i].GetComponent<UnitClass>().ModArmor(amountToMod);
-                units[0][i].TriggerMarineCustomDialogue(units[0][i].gameObject, "Hardened Shell: +" +
+                units[Constants.PLAYER][i].GetComponent<UnitClass>().ModArmor(amountToMod);
+                units[Constants.PLAYER][i].TriggerMarineCustomDialogue(units[Constants.PLAYER][i].gameObject, "Hardened Shell: +" +
                     amountToMod.ToString() + " Armor!", true);
             }
 
@@ -1859,12 +1859,12 @@ public class GameController: TMNController
             improviseAndAdapt = modifiers[(int)TalentClass.Modifiers.ImproviseAndAdapt];
             if (improviseAndAdapt != 0)
             {
-                units[0][i].gameObject.GetComponent<UnitClass>().SetRandomAbilities();
-                units[0][i].TriggerMarineCustomDialogue(units[0][i].gameObject, "Improvise and Adapt: Cycling skills!", true);
+                units[Constants.PLAYER][i].gameObject.GetComponent<UnitClass>().SetRandomAbilities();
+                units[Constants.PLAYER][i].TriggerMarineCustomDialogue(units[Constants.PLAYER][i].gameObject, "Improvise and Adapt: Cycling skills!", true);
             }
 
             //reset marines
-            units[0][i].GetComponent<Unit>().Reset();
+            units[Constants.PLAYER][i].GetComponent<Unit>().Reset();
             if (selectedUnit)
             {
                 OnNaviUnitClick(selectedUnit.gameObject);
@@ -1879,9 +1879,9 @@ public class GameController: TMNController
 
     void EndAllGuardModes()
     {
-        for (int i = 0; i < units[0].Count; i++)
+        for (int i = 0; i < units[Constants.PLAYER].Count; i++)
         {
-            units[0][i].ExitGuardMode();
+            units[Constants.PLAYER][i].ExitGuardMode();
         }
     }
 
@@ -1901,13 +1901,13 @@ public class GameController: TMNController
 
     public void RefreshNearbyTileNodes()
     {
-        for (int i = 0; i < units[0].Count; i++)
+        for (int i = 0; i < units[Constants.PLAYER].Count; i++)
         {
-            if (units[0][i] != null)
+            if (units[Constants.PLAYER][i] != null)
             {
-                units[0][i].node.mapnav.ShowAllTileNodes(false);
+                units[Constants.PLAYER][i].node.mapnav.ShowAllTileNodes(false);
                 //All I had to do was select the FIRST UNIT.
-                i = units[0].Count;
+                i = units[Constants.PLAYER].Count;
             }
         }
 
@@ -1963,14 +1963,14 @@ public class GameController: TMNController
                 float closestDistance = 9999.9f;
                 float distance;
                 float witnessProximity = 1.5f;
-                for (int i = 0; i < units[0].Count; i++)
+                for (int i = 0; i < units[Constants.PLAYER].Count; i++)
                 {
-                    if (selectedUnit != units[0][i])
+                    if (selectedUnit != units[Constants.PLAYER][i])
                     {
-                        distance = Mathf.Abs(Vector3.Distance(currentTarget.transform.position, units[0][i].gameObject.transform.position));
+                        distance = Mathf.Abs(Vector3.Distance(currentTarget.transform.position, units[Constants.PLAYER][i].gameObject.transform.position));
                         if (distance <= witnessProximity && distance < closestDistance)
                         {
-                            closestWitness = units[0][i].gameObject;
+                            closestWitness = units[Constants.PLAYER][i].gameObject;
                             closestDistance = distance;
                         }
                     }
@@ -2218,9 +2218,9 @@ public class GameController: TMNController
 
         GameObject.Find("_DeveloperConsole").GetComponent<SteamScript>().UnlockWinOneLevel();
 
-        for (int i = 0; i < units[0].Count; i++)
+        for (int i = 0; i < units[Constants.PLAYER].Count; i++)
         {
-            units[0][i].gameObject.GetComponent<UnitClass>().IncreaseVeteran(1);
+            units[Constants.PLAYER][i].gameObject.GetComponent<UnitClass>().IncreaseVeteran(1);
         }
 
 
@@ -2424,7 +2424,7 @@ public class GameController: TMNController
 
     void ContentFillEnemyWinUIObject(int runScore)
     {
-        enemyWinUIText.text = units[0][0].gameObject.GetComponent<UnitClass>().GetFullNameAndRank() +
+        enemyWinUIText.text = units[Constants.PLAYER][0].gameObject.GetComponent<UnitClass>().GetFullNameAndRank() +
         " has died.\nThe space station remains in enemy hands.\n\n" +
         "Run Score: " +
         runScore.ToString();
@@ -2752,11 +2752,11 @@ public class GameController: TMNController
     public int GetPlayerUnitCount()
     {
         int playerUnitCount = 0;
-        for (int i = 0; i < units[0].Count; i++)
+        for (int i = 0; i < units[Constants.PLAYER].Count; i++)
         {
-            if (units[0][i])
+            if (units[Constants.PLAYER][i])
             {
-                if (units[0][i].GetComponent<Unit>().playerUnitIsDead == false)
+                if (units[Constants.PLAYER][i].GetComponent<Unit>().playerUnitIsDead == false)
                 {
                     playerUnitCount++;
                 }
@@ -2769,7 +2769,7 @@ public class GameController: TMNController
     {
         if (isPlayerTurn)
         {
-            selectedUnit = units[0][0];
+            selectedUnit = units[Constants.PLAYER][0];
             selectedUnit.TriggerPaintShipTargetDialogue(selectedUnit.gameObject);
             selectedUnit.SetAttack(0);
             selectedUnit.SetAction(0);
@@ -2918,9 +2918,9 @@ public class GameController: TMNController
         }
 
         //Update all unit UI info panel colors.
-        for (int i = 0; i < units[0].Count; i++)
+        for (int i = 0; i < units[Constants.PLAYER].Count; i++)
         {
-            units[0][i].UpdateUnitInfoPanelColor();
+            units[Constants.PLAYER][i].UpdateUnitInfoPanelColor();
         }
 
         if(gm == null)
@@ -2955,14 +2955,14 @@ public class GameController: TMNController
 
     public void ToggleUnitOverlays()
     {
-        for (int i = 0; i < units[0].Count; i++)
+        for (int i = 0; i < units[Constants.PLAYER].Count; i++)
         {
-            units[0][i].ToggleUnitOverlay();
+            units[Constants.PLAYER][i].ToggleUnitOverlay();
         }
 
-        for (int i = 0; i < units[1].Count; i++)
+        for (int i = 0; i < units[Constants.ENEMY].Count; i++)
         {
-            units[1][i].ToggleUnitOverlay();
+            units[Constants.ENEMY][i].ToggleUnitOverlay();
         }
 
         SetOverlayStatusAtLockTime(GetUnitOverlayStatus());
@@ -2975,9 +2975,9 @@ public class GameController: TMNController
 
     public bool GetUnitOverlayStatus()
     {
-        for (int i = 0; i < units[0].Count; i++)
+        for (int i = 0; i < units[Constants.PLAYER].Count; i++)
         {
-            if (units[0][i].overlayShown)
+            if (units[Constants.PLAYER][i].overlayShown)
             {
                 return true;
             }
@@ -3006,12 +3006,12 @@ public class GameController: TMNController
     private void ExecuteTargetPainting()//this is here so that it can account for marines in the team that didn't fire, maybe change this after I dial in the process
     {
         targetPaintedTarget = currentTarget;
-        for (int i = 0; i < units[0].Count; i++)
+        for (int i = 0; i < units[Constants.PLAYER].Count; i++)
         {
-            if (selectedUnit != units[0][i])
+            if (selectedUnit != units[Constants.PLAYER][i])
             {
 
-                queuedAttacker = units[0][i];
+                queuedAttacker = units[Constants.PLAYER][i];
                 FaceTarget();
                 AttackTarget();
             }
@@ -3032,14 +3032,14 @@ public class GameController: TMNController
     //space station fire logic handler
     public void HandleEnemyAttackStep(EnemyController ec)
     {
-        for (int i = 0; i < units[0].Count; i++)
+        for (int i = 0; i < units[Constants.PLAYER].Count; i++)
         {
-            int[] modifiers = TalentManager.GetTalentModifiers(units[0][i]);
+            int[] modifiers = TalentManager.GetTalentModifiers(units[Constants.PLAYER][i]);
             int spaceShipStrike = modifiers[(int)TalentClass.Modifiers.CounterFire];
 
             if (spaceShipStrike != 0)
             {
-                queuedAttacker = units[0][i];
+                queuedAttacker = units[Constants.PLAYER][i];
                 targetPaintedTarget = ec.gameObject.GetComponent<Unit>();
                 FaceTarget();
                 AttackTarget();
@@ -3058,9 +3058,9 @@ public class GameController: TMNController
 
     public void HoverOverMarine(int marineIndex)
     {
-        if (marineIndex >= 0 && marineIndex < units[0].Count)
+        if (marineIndex >= 0 && marineIndex < units[Constants.PLAYER].Count)
         {
-            camMover.SetCameraTarget(units[0][marineIndex].transform);
+            camMover.SetCameraTarget(units[Constants.PLAYER][marineIndex].transform);
         }
     }
 

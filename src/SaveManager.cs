@@ -474,8 +474,8 @@ public class SaveManager : FileManager {
 					Transform[] units = playerUnits.GetComponentsInChildren<Transform>();
 
 					gc.units = new List<Unit>[2];
-					gc.units[0] = new List<Unit>();
-					gc.units[1] = new List<Unit>();
+					gc.units[Constants.PLAYER] = new List<Unit>();
+					gc.units[Constants.ENEMY] = new List<Unit>();
 
 					foreach (Transform unit in units)
 					{
@@ -483,7 +483,7 @@ public class SaveManager : FileManager {
 						// marines. This excludes short-named child transforms such as model parts.
 						if (unit.gameObject.name.Length >= 6 && unit.gameObject.CompareTag("Player"))
 						{
-							gc.units[0].Add(unit.GetComponent<Unit>());
+							gc.units[Constants.PLAYER].Add(unit.GetComponent<Unit>());
 						}
 					}
 
@@ -496,7 +496,7 @@ public class SaveManager : FileManager {
 						interiorSpawner.SpawnMarineUnitInShipInterior(marineRoster[i], false);
 					}
 
-					rosterCount = gc.units[0].Count;
+					rosterCount = gc.units[Constants.PLAYER].Count;
 				}				
 			}
 			else
@@ -510,14 +510,14 @@ public class SaveManager : FileManager {
 			gc.units = new List<Unit>[2];
 			gc.units = gm.GetComponent<GameController>().units;
 
-			if (gc.units[0] == null) {
+			if (gc.units[Constants.PLAYER] == null) {
 
 			}
 			else
 			{
 				// With an empty player list nothing is written, so the existing file stays as it
 				// is.
-				if (gc.units[0].Count <= 0) {
+				if (gc.units[Constants.PLAYER].Count <= 0) {
 					currentlySavingFile = false;
 					HideSavingMessage();
 					return;
@@ -526,10 +526,10 @@ public class SaveManager : FileManager {
 				// rosterCount becomes the number of living marines. This is the count written in
 				// the MarineData header.
 				int validMarineIndexes = 0;
-				rosterCount = gc.units[0].Count;
+				rosterCount = gc.units[Constants.PLAYER].Count;
 				for (int i = 0; i < rosterCount; i++)
 				{
-					if (gc.units[0][i].GetComponent<Unit>().playerUnitIsDead == false)
+					if (gc.units[Constants.PLAYER][i].GetComponent<Unit>().playerUnitIsDead == false)
 					{
 						validMarineIndexes++;
 					}
@@ -607,12 +607,12 @@ public class SaveManager : FileManager {
 		// counters, the three abilities, unitActionSize marineAction lines, and five 6-line armour
 		// blocks. LoadMarineData depends on this exact order and length. Every unit is visited, so
 		// the dead ones skipped leave exactly MarineCount records.
-		for (int j = 0; j < gc.units[0].Count; j++) {
-			u = gc.units[0][j].GetComponent<Unit>();
+		for (int j = 0; j < gc.units[Constants.PLAYER].Count; j++) {
+			u = gc.units[Constants.PLAYER][j].GetComponent<Unit>();
 			if (u.playerUnitIsDead == false)
 			{
-				uc = gc.units[0][j].GetComponent<UnitClass>();
-				m = gc.units[0][j].GetComponent<ArmourManager>();
+				uc = gc.units[Constants.PLAYER][j].GetComponent<UnitClass>();
+				m = gc.units[Constants.PLAYER][j].GetComponent<ArmourManager>();
 				
 				sb.Append("marine " + j + Environment.NewLine);
 				sb.Append("class " + u.marineClass + Environment.NewLine);
@@ -631,7 +631,7 @@ public class SaveManager : FileManager {
 				sb.Append("currentAttacks " + u.currAttacks + Environment.NewLine);
 				sb.Append("maximumAttacks " + uc.maximumAttacks + Environment.NewLine);
 				sb.Append("armorRating " + uc.armorRating + Environment.NewLine);
-				sb.Append("weaponIndex " + gc.units[0][j].GetComponent<WeaponLoadout>().index + Environment.NewLine);
+				sb.Append("weaponIndex " + gc.units[Constants.PLAYER][j].GetComponent<WeaponLoadout>().index + Environment.NewLine);
 				sb.Append("weaponDamageMod " + uc.weaponDamageMod + Environment.NewLine);
 				sb.Append("weaponCritDamageMod " + uc.weaponCritDamageMod + Environment.NewLine);
 				sb.Append("weaponCritRangeMod " + uc.weaponCritRangeMod + Environment.NewLine);
@@ -643,7 +643,7 @@ public class SaveManager : FileManager {
 				sb.Append("confidence " + uc.confidence + Environment.NewLine);
 				sb.Append("will " + uc.will + Environment.NewLine);
 				sb.Append("mapIndex " + u.mapIndex + Environment.NewLine);
-				List<ClassTalent> talentList = gc.units[0][j].GetComponent<TalentManager> ().talentList;
+				List<ClassTalent> talentList = gc.units[Constants.PLAYER][j].GetComponent<TalentManager> ().talentList;
 				sb.Append ("talent11 " + talentList [0].talentTaken + Environment.NewLine);
 				sb.Append ("talent12 " + talentList [1].talentTaken + Environment.NewLine);
 				sb.Append ("talent21 " + talentList [2].talentTaken + Environment.NewLine);
@@ -731,15 +731,15 @@ public class SaveManager : FileManager {
 		UnitSpawner us = GameObject.Find ("GAME_MAIN").GetComponent<UnitSpawner>();
 
 		// save the enemy roster
-		int savedEnemySize = us.units[1].Count;
+		int savedEnemySize = us.units[Constants.ENEMY].Count;
 		sb.Append("EnemyUnits " + savedEnemySize + Environment.NewLine);
 
 		Unit eu;
 		UnitClass euc;
 		for (int j = 0; j < savedEnemySize; j++)
 		{
-			eu = us.units[1][j].GetComponent<Unit>();
-			euc = us.units[1][j].GetComponent<UnitClass>();
+			eu = us.units[Constants.ENEMY][j].GetComponent<Unit>();
+			euc = us.units[Constants.ENEMY][j].GetComponent<UnitClass>();
 
 			sb.Append("enemyUnit " + j + Environment.NewLine);			
 			sb.Append("enemyType " + (int)eu.gameObject.GetComponent<EnemyController>().enemyType + Environment.NewLine);
@@ -1894,7 +1894,7 @@ public class SaveManager : FileManager {
                     e_unitAbility1, e_unitAbility2, e_unitAbility3,
                     e_headArmorIndex, e_torsoArmorIndex, e_armsArmorIndex, e_legsArmorIndex, e_packArmorIndex);
 
-                gc.units[0].Add(spawnedUnit);
+                gc.units[Constants.PLAYER].Add(spawnedUnit);
             }
             else
             {
@@ -2138,7 +2138,7 @@ public class SaveManager : FileManager {
 					spawnedUnit = us.SpawnEnemyUnitAtPosition(myType, myMapIndex, myHealth, myAction, myArmor, true,
                     isBoss, bossTier, canSummon, isOnPlayerSide, turnsRemainingOnPlayerSide, isChanneling, resurrections, isLootPinata, hasDeathExplosion);
 					
-					gc.units[1].Add(spawnedUnit);
+					gc.units[Constants.ENEMY].Add(spawnedUnit);
 				}
 				else
                 {
@@ -2162,7 +2162,7 @@ public class SaveManager : FileManager {
     {
 		
 		if(enemyUnitCount >= enemyUnitsTransform.childCount && 
-            enemyUnitCount >= GameObject.Find("GAME_MAIN").GetComponent<UnitSpawner>().units[1].Count) {
+            enemyUnitCount >= GameObject.Find("GAME_MAIN").GetComponent<UnitSpawner>().units[Constants.ENEMY].Count) {
 			enemyDataLoaded = true;
 		} else {
 			Invoke("CheckEnemyUnitsLoaded", 0.1f);
@@ -3075,9 +3075,9 @@ public class SaveManager : FileManager {
         int x;
         int z;
 
-        for (int i = 0; i < gc.units[0].Count; i++)
+        for (int i = 0; i < gc.units[Constants.PLAYER].Count; i++)
         {
-            unit = gc.units[0][i];
+            unit = gc.units[Constants.PLAYER][i];
             x = (int)unit.transform.position.x;
             z = (int)unit.transform.position.z;
             node = GameObject.Find("node_" + x + "_" + z);
@@ -3094,9 +3094,9 @@ public class SaveManager : FileManager {
 		
 		gc.DelaySelectFirstUnit ();		
 
-        for (int j = 0; j < gc.units[1].Count; j++)
+        for (int j = 0; j < gc.units[Constants.ENEMY].Count; j++)
         {
-            unit = gc.units[1][j];            
+            unit = gc.units[Constants.ENEMY][j];            
 			x = (int)unit.transform.position.x;
 			z = (int)unit.transform.position.z;
 			node = GameObject.Find("node_" + x + "_" + z);
@@ -3164,7 +3164,7 @@ public class SaveManager : FileManager {
         ArmourManager am = spawnedUnit.gameObject.GetComponent<ArmourManager>();
         am.QueueLoadCustomArmorSet(mr.headArmorIndex, mr.torsoArmorIndex, mr.armsArmorIndex, mr.legsArmorIndex, mr.packArmorIndex);
 
-        rosterCount = gc.units[0].Count;
+        rosterCount = gc.units[Constants.PLAYER].Count;
     }
 
 	/// <summary>

@@ -275,7 +275,7 @@ public class Unit : NaviUnit
             return null;
         }
         float nearestDistance = float.MaxValue;
-        foreach (Unit u in g.units[0])
+        foreach (Unit u in g.units[Constants.PLAYER])
         {
             if (u != null && !u.playerUnitIsDead && u.gameObject.activeInHierarchy)
             {
@@ -567,7 +567,7 @@ public class Unit : NaviUnit
         {
             return;
         }
-        foreach (Unit u in g.units[1])
+        foreach (Unit u in g.units[Constants.ENEMY])
         {
             if (u != null && u != target && !u.IsDead() && Vector3.Distance(u.transform.position, target.transform.position) <= 1.5f)
             {
@@ -831,7 +831,7 @@ public class Unit : NaviUnit
 
         UnitClass uc = GetComponent<UnitClass>();
         bool anyMarineAlive = false;
-        foreach (Unit u in g.units[0])
+        foreach (Unit u in g.units[Constants.PLAYER])
         {
             if (u != null && u != this && !u.playerUnitIsDead)
             {
@@ -848,7 +848,7 @@ public class Unit : NaviUnit
         g.PreUnitDestructionDeselect(this);
 
         //the side panels follow the shortened roster
-        foreach (Unit u in g.units[0])
+        foreach (Unit u in g.units[Constants.PLAYER])
         {
             if (u != null)
             {

@@ -38,7 +38,7 @@ public class UnitAbilities : MonoBehaviour
         // Costs are paid here before any effect runs. On failure the slot is kept and the unit
         // only gets a refusal message, as does a marine beacon on a full roster.
         if ((uc.GetUnitAbilitySlotType(slot) == UnitClass.UnitAbilities.MarineBeacon &&
-            gc.units[0].Count >= GAME_MAIN.maxMarinesPerRoster) || !DeductUnitAbilityCost(uc.GetUnitAbilitySlotType(slot)))
+            gc.units[Constants.PLAYER].Count >= GAME_MAIN.maxMarinesPerRoster) || !DeductUnitAbilityCost(uc.GetUnitAbilitySlotType(slot)))
         {
             gc.dm.MarineCantUseSkillDialogue(gc.selectedUnit.transform, "Can't use ability!");
             
@@ -1036,17 +1036,17 @@ public class UnitAbilities : MonoBehaviour
         int talentMod = talentModifiers[(int)TalentClass.Modifiers.HourglassEnemyAction];
 
         //marine action assignments
-        for (int i = 0; i < gc.units[0].Count; i++)
+        for (int i = 0; i < gc.units[Constants.PLAYER].Count; i++)
         {
             // Marine moves are assigned directly for the whole squad, and then SetAction is
             // applied to the selected unit through its own setter.
-            gc.units[0][i].currMoves = gc.units[0][i].gameObject.GetComponent<UnitClass>().maximumAction;
+            gc.units[Constants.PLAYER][i].currMoves = gc.units[Constants.PLAYER][i].gameObject.GetComponent<UnitClass>().maximumAction;
         }
         //enemy action assignments
-        for (int j = 0; j < gc.units[1].Count; j++)
+        for (int j = 0; j < gc.units[Constants.ENEMY].Count; j++)
         {
             // Enemy Action is added on top of the current value with no cap.
-            gc.units[1][j].currMoves += 2 + talentMod;
+            gc.units[Constants.ENEMY][j].currMoves += 2 + talentMod;
         }
 
         gc.selectedUnit.SetAction(gc.selectedUnit.gameObject.GetComponent<UnitClass>().maximumAction);
@@ -1167,10 +1167,10 @@ public class UnitAbilities : MonoBehaviour
 
     private void UAJozheesHandbook()
     {
-        for (int i = 0; i < gc.units[0].Count; i++)
+        for (int i = 0; i < gc.units[Constants.PLAYER].Count; i++)
         {
             // Every squad member is set to its maximum health, the selected unit included.
-            gc.units[0][i].SetHealth(gc.units[0][i].GetComponent<UnitClass>().maximumHealth);
+            gc.units[Constants.PLAYER][i].SetHealth(gc.units[Constants.PLAYER][i].GetComponent<UnitClass>().maximumHealth);
         }
         gc.dm.UpdateDialogue(gc.selectedUnit.gameObject.transform, "<color=cyan>Jozhee's Handbook</color>: Fully restores squad's health to max levels!");
     }

@@ -75,7 +75,7 @@ public class UnitSpawner : MonoBehaviour
         Unit unit = CreateMarine(mr, null, NodePosition(node, mapIndex), false);
         PlaceOnNode(unit, node);
         RegisterUnit(unit);
-        units[0].Add(unit);
+        units[Constants.PLAYER].Add(unit);
         return unit;
     }
 
@@ -107,7 +107,7 @@ public class UnitSpawner : MonoBehaviour
                 Invoke("NameNewMarines", 0.05f);
             }
         }
-        units[0].Add(unit);
+        units[Constants.PLAYER].Add(unit);
         return unit;
     }
 
@@ -304,7 +304,7 @@ public class UnitSpawner : MonoBehaviour
             PlaceOnNode(u, node);
         }
         RegisterUnit(u);
-        units[1].Add(u);
+        units[Constants.ENEMY].Add(u);
         return u;
     }
 
@@ -342,7 +342,7 @@ public class UnitSpawner : MonoBehaviour
                 template != null ? template.armorRating : 0, false, boss, boss ? gm.levelNumber + 1 : 0, false, false, 0, false, 0, false, false);
         }
 
-        sm.enemyUnitCount = units[1].Count;
+        sm.enemyUnitCount = units[Constants.ENEMY].Count;
         sm.CheckEnemyUnitsLoaded();
     }
 
@@ -452,7 +452,7 @@ public class UnitSpawner : MonoBehaviour
     List<Unit> LivingMarinesOnMap()
     {
         List<Unit> marines = new List<Unit>();
-        foreach (Unit u in units[0])
+        foreach (Unit u in units[Constants.PLAYER])
         {
             if (u != null && u.node != null && !u.playerUnitIsDead)
             {
