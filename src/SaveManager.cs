@@ -3324,8 +3324,7 @@ public class SaveManager : FileManager {
 	public string[,] GetSplitLevelScoreStats()
 	{
 		string[] levelScoreStatsData = GetLevelScoreStats();		
-		// Row i matches enum
-		// entry i+1, so its score value is read from scoreValues[i + 1].
+		// Row i matches enum entry i+1, so its score value is read from scoreValues[i + 1].
 		string[,] tokens = new string[levelScoreStatsData.Length, 3];
 
 		for (int i = 0; i < levelScoreStatsData.Length; i++)
