@@ -335,32 +335,32 @@ public class EnemyController : MonoBehaviour
     {
         // Four axis-aligned rays of doorOpenRange (1 unit) from the unit's position. Each door
         // tagged "Door" that is hit gets its open sequence started.
-        Vector3 projection = gc.units[(int)GameController.Team.Enemy][enemyIndex].gameObject.transform.position;
+        Vector3 origin = gc.units[(int)GameController.Team.Enemy][enemyIndex].gameObject.transform.position;
         RaycastHit hit;
 
         // Right.
-        if (Physics.Raycast(projection, Vector3.right, out hit, doorOpenRange))
+        if (Physics.Raycast(origin, Vector3.right, out hit, doorOpenRange))
         {
             if (hit.collider.gameObject.CompareTag("Door"))
                 doorController.OpenDoorSequence(hit.collider.gameObject);
         }
 
         // Forward.
-        if (Physics.Raycast(projection, Vector3.forward, out hit, doorOpenRange))
+        if (Physics.Raycast(origin, Vector3.forward, out hit, doorOpenRange))
         {
             if (hit.collider.gameObject.CompareTag("Door"))
                 doorController.OpenDoorSequence(hit.collider.gameObject);
         }
 
         // Left.
-        if (Physics.Raycast(projection, Vector3.right * -1, out hit, doorOpenRange))
+        if (Physics.Raycast(origin, Vector3.right * -1, out hit, doorOpenRange))
         {
             if (hit.collider.gameObject.CompareTag("Door"))
                 doorController.OpenDoorSequence(hit.collider.gameObject);
         }
 
         // Backward.
-        if (Physics.Raycast(projection, Vector3.forward * -1, out hit, doorOpenRange))
+        if (Physics.Raycast(origin, Vector3.forward * -1, out hit, doorOpenRange))
         {
             if (hit.collider.gameObject.CompareTag("Door"))
                 doorController.OpenDoorSequence(hit.collider.gameObject);

@@ -20,15 +20,15 @@ public class PortraitLoader : MonoBehaviour {
 	}
 
 	void LoadAllPNGs() {
-		string savePath = GetPortraitsPath();
+		string portraitsPath = GetPortraitsPath();
 
-		DirectoryInfo directory = new DirectoryInfo(savePath);
+		DirectoryInfo directory = new DirectoryInfo(portraitsPath);
 
 		// if file directory doesn't exist, create directory
-		if (!Directory.Exists(savePath)) {
+		if (!Directory.Exists(portraitsPath)) {
 			// This has to run before GetFiles below, which throws on a missing folder. A new empty
 			// folder gives zero portraits.
-			Directory.CreateDirectory(savePath);
+			Directory.CreateDirectory(portraitsPath);
 		}
 
 		// Load sprite textures
@@ -42,7 +42,7 @@ public class PortraitLoader : MonoBehaviour {
 			if (Application.isEditor) {
 				importedPNGs[i] = LoadPNG(files[i].ToString());
 			} else  {
-				importedPNGs[i] = LoadPNG(savePath + files[i].Name);
+				importedPNGs[i] = LoadPNG(portraitsPath + files[i].Name);
 			}
 		}
 
